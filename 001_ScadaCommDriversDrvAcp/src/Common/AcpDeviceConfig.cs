@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using Scada.Comm.Devices;
+
+namespace Scada.Comm.Drivers.DrvAcp.Common
+{
+    /// <summary>
+    /// 驱动设备的配置
+    /// </summary>
+    public class AcpDeviceConfig : DeviceConfigBase
+    {
+        /// <summary>
+        /// 设备信号
+        /// </summary>
+        public List<ReadConfig> ReadConfigs { get; set; }
+
+        public List<WriteConfig> WriteConfig { get; set; }
+
+        /// <summary>
+        /// 获取设备配置的文件名
+        /// </summary>
+        public static string GetFileName(int deviceNum)
+        {
+            return DeviceConfigBase.GetFileName(DriverUtils.DriverCode, deviceNum);
+        }
+
+        /// <summary>
+        /// 设置配置文件保存的默认内容
+        /// </summary>
+        protected override void SetToDefault()
+        {
+            // Both lists must exist before Load runs, because Load appends to them rather than
+            // creating them.
+            ReadConfigs = new List<ReadConfig>();
+            this.WriteConfig = new List<WriteConfig>();
+        }
+
+        /// <summary>
+        /// 从文件中加载配置
+        /// </summary>
+        protected override void Load(TextReader reader)
+        {
+            XmlDocument xmlDoc = new XmlDocument();
+            xmlDoc.Load(reader);
+            XmlElement rootElem = xmlDoc.DocumentElement;
+
+            // reads
+            XmlNode readsNodeNodes = rootElem.SelectSingleNode("Reads");
+            // A missing "Reads" section is allowed and leaves the read list empty.
+            if (readsNodeNodes != null)
+            {
+                // Each "Read" element becomes one ReadConfig in file order; duplicates are kept as
+                // they are.
+                foreach (XmlElement readsNodeElem in readsNodeNodes.SelectNodes("Read"))
+                {
+                    ReadConfig readConfig = new ReadConfig();
+                    readConfig.LoadFromXml(readsNodeElem);
+                    ReadConfigs.Add(readConfig);
+                }
+            }
+
+            // writes
+            XmlNode cmdNodes = rootElem.SelectSingleNode("Writes");
+            // A missing "Writes" section is allowed and leaves the command list empty.
+            if (cmdNodes != null)
+            {
+                foreach (XmlElement cmdElem in cmdNodes.SelectNodes("Write"))
+                {
+                    WriteConfig writeConfig = new WriteConfig();
+                    writeConfig.LoadFromXml(cmdElem);
+                    this.WriteConfig.Add(writeConfig);
+                }
+            }
+        }
+        /// <summary>
+        /// Сохраняет конфигурацию в файле.
+        /// </summary>
+        protected override void Save(TextWriter writer)
+        {
+            // сформирование документа
+            XmlDocument xmlDoc = new XmlDocument();
+            XmlDeclaration xmlDecl = xmlDoc.CreateXmlDeclaration("1.0", "utf-8", null);
+            xmlDoc.AppendChild(xmlDecl);
+
+            // Load does not check the root name, so any root element with these child sections is
+            // accepted.
+            XmlElement rootElem = xmlDoc.CreateElement("AcpDeviceConfig");
+            xmlDoc.AppendChild(rootElem);
+
+            // reads
+            XmlElement readsElem = ScadaUtils.AppendElem(rootElem, "Reads");
+            // Both section elements are created before the loops, so a saved file always has
+            // "Reads" and "Writes", even when empty, and reloads to empty lists.
+            XmlElement cmdsElem = ScadaUtils.AppendElem(rootElem, "Writes");
+
+            foreach (var item in ReadConfigs)
+            {
+                XmlElement readsElem2 = ScadaUtils.AppendElem(readsElem, "Read");
+                item.SaveToXml(readsElem2);
+            }
+
+            // writes
+            foreach (WriteConfig item in this.WriteConfig)
+            {
+                XmlElement cmdsElem2 = ScadaUtils.AppendElem(cmdsElem, "Write");
+                item.SaveToXml(cmdsElem2);
+            }
+
+            // сохранение файла
+            xmlDoc.Save(writer);
+        }
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace ScadaAdminPresentation.ViewModels.Interfaces
+{
+    /// <summary>
+    /// Supplies the text shown as the hosting window's title.
+    /// </summary>
+    public interface ITitleVM
+    {
+        string Title { get; }
+    }
+}

@@ -1,0 +1,23 @@
+using Scada.Web.Records;
+
+namespace LiveData.Engine.Models;
+/// <summary>
+/// Holds the data point IDs of a view together with their channel information.
+/// </summary>
+public class ViewInfoCacheModel
+{
+    int[] dataPoint;
+    IReadOnlyDictionary<int, ChannelInfo> cnls;
+    public ViewInfoCacheModel(int[] dataPoint, IReadOnlyDictionary<int, ChannelInfo> cnls)
+    {
+        this.dataPoint = dataPoint;
+        this.cnls = cnls;
+    }
+
+    public int[] DataPoint => dataPoint;
+    public IReadOnlyDictionary<int, ChannelInfo> Cnls => cnls;
+    /// <summary>
+    /// Set by callers after construction; it is not part of the constructor.
+    /// </summary>
+    public long CnlsId { get; set; }
+}

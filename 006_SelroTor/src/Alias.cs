@@ -1,0 +1,9 @@
+global using BllUserNode = XvisualCommon.Models.BllUserNode;
+global using Channel = Scada.Comm.Config.Channel;
+global using Device = XvisualCommon.Models.Device;
+global using File = System.IO.File;
+global using GenericModelMapper = XvisualCommon.GenericModelMapper;
+global using GroupEditViewModel = ScadaAdminPresentation.ViewModels.GroupEditViewModel;
+global using Tag = XvisualCommon.Models.Tag;
+global using TcpListener = Scada.Comm.Config.TcpListener;
+global using UserAccess = Scada.Admin.Project.UserAccess;

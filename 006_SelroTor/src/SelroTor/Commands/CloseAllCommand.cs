@@ -1,0 +1,28 @@
+using CommunityToolkit.Mvvm.Input;
+using BridavelCommon.AutoRegister.Attributes;
+using BridavelCommon.Commands;
+using BridavelCommon.Interfaces;
+
+namespace SelroTor.Commands;
+
+
+[RegisterAsCommand(Key = "CloseAll")]
+public partial class CloseAllCommand : CommandBase
+{
+    IDockManager _dockManager;
+
+    public CloseAllCommand(IDockManager _dockManager)
+    {
+        this._dockManager = _dockManager;
+    }
+
+    /// <summary>
+    /// The generated ExecuteCommand ignores the cancel result; views that refuse to close just stay
+    /// open.
+    /// </summary>
+    [RelayCommand]
+    public override void Execute(object paramter = null)
+    {
+        _dockManager.CloseAllViews(out var cancel);
+    }
+}

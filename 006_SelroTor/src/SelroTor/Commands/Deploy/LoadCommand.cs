@@ -1,0 +1,44 @@
+using System.Linq.Expressions;
+using DryIoc;
+using PropertyChainObserver;
+using Scada.Admin.App.Forms;
+using XvisualCommon.AutoRegister.Attributes;
+using XvisualCommon.Commands;
+using XvisualCommon.Interfaces;
+
+namespace SelroTor.Commands.Deploy
+{
+    [RegisterAsCommand(Key = "Load")]
+    public class LoadCommand : CommandBase
+    {
+        private readonly IProjectCore _projectCore;
+        private readonly IContainer container;
+
+        public LoadCommand(IProjectCore projectCore, IContainer container)
+        {
+            _projectCore = projectCore;
+            this.container = container;
+
+            // Downloading configuration is enabled only while a project is open; a null or
+            // non-bool value disables it.
+            _projectCore.ObservePropertyChain(x => x.HasOpendProject, x =>
+            {
+                _canExecute = x is true;
+                RaiseCanExecuteChanged();
+            });
+        }
+
+        public override void Execute(object paramter = null)
+        {
+            // The work is delegated to the main form's download handler.
+            container.Resolve<FrmMain>().miDeployDownloadConfig_Click(null, null);
+        }
+
+        private bool _canExecute;
+
+        public override bool CanExecute(object parameter)
+        {
+            return _canExecute;
+        }
+    }
+}

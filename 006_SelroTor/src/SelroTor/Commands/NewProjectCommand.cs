@@ -1,0 +1,61 @@
+using System.Windows.Forms;
+using CommunityToolkit.Mvvm.Input;
+using Scada.Admin.App.Code;
+using Scada.Admin.App.Forms;
+using Scada.Admin.Project;
+using Scada.Forms;
+using XvisualCommon.AutoRegister.Attributes;
+using XvisualCommon.Commands;
+using XvisualCommon.Interfaces;
+
+namespace SelroTor.Commands
+{
+    [RegisterAsCommand(Key = "NewProject")]
+    public partial class NewProjectCommand : CommandBase
+    {
+
+
+        private readonly AppData appData;
+        private readonly IDockManager editorProvider;
+        private readonly IProjectCore projectCore;
+        private readonly ICommandCenter cmdc;
+
+        public NewProjectCommand(AppData appData, IDockManager editorProvider, IProjectCore projectCore, ICommandCenter cmdc)
+        {
+            this.appData = appData;
+            this.editorProvider = editorProvider;
+            this.projectCore = projectCore;
+            this.cmdc = cmdc;
+        }
+
+        [RelayCommand]
+        public override void Execute(object paramter = null)
+        {
+            var frmProjectNew = new FrmProjectNew(appData);
+
+            // Closing the current project comes first, so a cancelled close leaves the open
+            // project untouched and skips the new-project dialog.
+            projectCore.CloseProject(out var cancelled);
+            if (cancelled) return;
+
+            // Nothing is created unless the dialog returns OK; any other result leaves no project
+            // open.
+            if (frmProjectNew.ShowDialog() == DialogResult.OK)
+            {
+                editorProvider.CloseStartPage();
+                // On success the project is opened through the open command by file name, so both
+                // paths share the same loading steps.
+                if (ScadaProject.Create(frmProjectNew.ProjectName, frmProjectNew.ProjectLocation, frmProjectNew.ProjectTemplate, out ScadaProject newProject, out string errMsg))
+                {
+                    cmdc.GetCommand<OpenProjectCommand>().Execute(newProject.FileName);
+                }
+                else
+                {
+                    // Creation errors are logged and shown rather than thrown.
+                    ScadaUiUtils.HandleError(appData.ErrLog, errMsg);
+                }
+
+            }
+        }
+    }
+}

@@ -1,0 +1,198 @@
+using AutoMapper;
+using DryIoc;
+using System.ComponentModel;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Input;
+using BridavelCommon.AutoRegister;
+using BridavelCommon.AutoRegister.Attributes;
+using BridavelCommon.Commands;
+
+
+namespace SelroTor.Infrastructure
+{
+    public static class RegisterExt
+    {
+        /// <summary>
+        /// Scans the whole assembly of each module type; types that do not implement
+        /// IBridavelModule are skipped silently, and passing two modules from one assembly
+        /// registers its types twice.
+        /// </summary>
+        public static void RegistModules(this IContainer container, params Type[] modules)
+        {
+            foreach (var moduleType in modules)
+            {
+                if (typeof(IBridavelModule).IsAssignableFrom(moduleType))
+                {
+                    var assembly = Assembly.GetAssembly(moduleType);
+                    var types = assembly.GetTypes();
+
+                    // Services are registered in a first pass so that commands and views
+                    // registered later can depend on them, whatever order the types come back in.
+                    foreach (var type in types)
+                    {
+                        var serviceAttr = type.GetCustomAttribute<RegisterAsServiceAttribute>();
+                        if (serviceAttr != null)
+                        {
+                            RegisterService(container, type, serviceAttr);
+                        }
+                    }
+                    // Commands come after services because a shortcut registration resolves
+                    // ICommandCenter, which must already be registered.
+                    foreach (var type in types)
+                    {
+                        var cmdAttr = type.GetCustomAttribute<RegisterAsCommandAttribute>();
+                        if (cmdAttr != null)
+                        {
+                            RegisterCommand(container, type, cmdAttr);
+                        }
+                    }
+                    foreach (var type in types)
+                    {
+                        var viewAttri = type.GetCustomAttribute<RegisterAsViewAttribute>();
+                        if (viewAttri != null)
+                        {
+                            RegisterView(container, type, viewAttri);
+                        }
+                    }
+
+                    // The module's Loaded hook runs only after all its attributed types are
+                    // registered, so it can resolve them; the module needs a parameterless
+                    // constructor.
+                    var modInstance = Activator.CreateInstance(moduleType) as IBridavelModule;
+
+                    modInstance.Loaded(container);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The concrete type is always registered as a service of itself, plus any interfaces
+        /// listed on the attribute, all sharing one reuse.
+        /// </summary>
+        private static void RegisterService(this IContainer container, Type type, RegisterAsServiceAttribute attr)
+        {
+            List<Type> serviceTypes = new List<Type>();
+            serviceTypes.Add(type);
+
+            if (attr?.InterfaceTypes?.Any() == true)
+            {
+                serviceTypes.AddRange(attr.InterfaceTypes);
+            }
+
+            switch (attr.Lifetime)
+            {
+                case Lifetime.Transient:
+                    container.RegisterMany(serviceTypes.ToArray(), type, reuse: Reuse.Transient);
+                    break;
+                case Lifetime.Singleton:
+                    container.RegisterMany(serviceTypes.ToArray(), type, reuse: Reuse.Singleton);
+                    break;
+                case Lifetime.Scoped:
+                    container.RegisterMany(serviceTypes.ToArray(), type, reuse: Reuse.Scoped);
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException();
+            }
+        }
+
+        /// <summary>
+        /// The command type is a singleton, and it is also exposed as IBridavelCommand under the
+        /// attribute key, so a command can be looked up by key or by type.
+        /// </summary>
+        private static void RegisterCommand(this IContainer container, Type type, RegisterAsCommandAttribute attr)
+        {
+            var reuseLifeTime = Reuse.Singleton;
+            container.Register(type, reuse: reuseLifeTime);
+            // The Lazy is read straight away, so it defers nothing; the delegate just resolves the
+            // singleton registered above.
+            container.RegisterDelegate(typeof(IBridavelCommand), r
+                    => new Lazy<IBridavelCommand>(() => (IBridavelCommand)r.Resolve(type)).Value,
+                    reuse: Reuse.Singleton,
+                    ifAlreadyRegistered: default,
+                    serviceKey: attr.Key);
+
+            // A shortcut string that KeyGestureConverter cannot parse throws here and stops the
+            // module's registration.
+            if (attr.Shortcut != null)
+            {
+                if (new KeyGestureConverter().ConvertFromString(attr.Shortcut) is KeyGesture keyGesture)
+                {
+                    container.Resolve<ICommandCenter>().RegisterShortcut(attr.Key, keyGesture);
+                }
+            }
+        }
+
+        /// <summary>
+        /// For FrameworkElement views a decorator sets the DataContext from the attribute's view
+        /// model each time the view is resolved; other types are registered plainly.
+        /// </summary>
+        private static void RegisterView(this IContainer container, Type type, RegisterAsViewAttribute attr)
+        {
+            if (typeof(FrameworkElement).IsAssignableFrom(type))
+            {
+                container.Register(type);
+                container.Register<object>(
+                    made: Made.Of(
+                        some => typeof(ViewDecoratorHelper).GetMethod(nameof(ViewDecoratorHelper.DecorateView)).MakeGenericMethod(new Type[] { some.ServiceType })
+                        , parameters: Parameters.Of
+                            .Type<IResolverContext>(request => request.Container)
+                    ),
+                    setup: Setup.DecoratorWith(request => request.ServiceType == type));
+            }
+            else
+            {
+                container.Register(type);
+            }
+        }
+
+        /// <summary>
+        /// Profiles are collected as an appended multi-registration of Profile, then one
+        /// MapperConfiguration and one mapper are built from every Profile resolved at that moment.
+        /// </summary>
+        private static void RegisterAutoMapperProfiles(this IContainer container, Type[] types)
+        {
+            var profiles = types.Where(t =>
+                typeof(Profile).IsAssignableFrom(t) &&
+                !t.IsAbstract &&
+                !t.IsInterface
+            );
+            foreach (var profileType in profiles)
+            {
+                container.Register(typeof(Profile), profileType,
+                    reuse: Reuse.Singleton,
+                    ifAlreadyRegistered: IfAlreadyRegistered.AppendNewImplementation
+                );
+            }
+            if (profiles.Any())
+            {
+                var allProfiles = container.ResolveMany<Profile>();
+                var config = new MapperConfiguration(
+                    cfg => { cfg.AddProfiles(allProfiles); }
+                );
+                container.RegisterInstance(config);
+                container.RegisterInstance(config.CreateMapper());
+            }
+        }
+
+    }
+
+    static class ViewDecoratorHelper
+    {
+        /// <summary>
+        /// Reads the attribute from the runtime type, so a view with no attribute or no view model
+        /// type keeps its DataContext.
+        /// </summary>
+        public static T DecorateView<T>(T view, IResolverContext ctx) where T : FrameworkElement
+        {
+            var attr = view.GetType().GetCustomAttribute<RegisterAsViewAttribute>();
+            var viewModelType = attr?.ViewModelType;
+            if (viewModelType is not null)
+            {
+                view.DataContext = ctx.Resolve(viewModelType);
+            }
+
+            return view;
+        }
+    }
+}

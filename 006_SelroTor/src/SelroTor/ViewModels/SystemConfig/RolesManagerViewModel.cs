@@ -1,0 +1,1441 @@
+using AutoMapper;
+using AvalonDock.Layout;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
+using DryIoc;
+using DryIoc.ImTools;
+using Microsoft.IdentityModel.Tokens;
+using Scada.Admin;
+using Scada.Admin.Messages;
+using Scada.Data.Entities;
+using ScadaAdmin;
+using ScadaAdmin.ViewModels.Tables;
+using ScadaAdminPresentation.Extension;
+using ScadaAdminPresentation.Models;
+using ScadaAdminPresentation.UserControls.Select;
+using ScadaAdminPresentation.UserControls.TableControl;
+using ScadaAdminPresentation.ViewModels.ManagerTree.Views;
+using ScadaCommon;
+using ScadaMapping.Entities;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using XvisualCommon.AutoRegister.Attributes;
+using XvisualCommon.Extensions;
+using XvisualCommon.Interfaces;
+using XvisualCommon.Language;
+using XvisualCommon.Services;
+using XvisualControls;
+using XvisualControls.Args;
+using SelroTor.Converters;
+using SelroTor.Events;
+using SelroTor.Messages;
+using SelroTor.Models;
+using SelroTor.Providers;
+using SelroTor.Support.Services;
+using SelroTor.Support.Windows;
+using SelroTor.ViewModels.DiagramEditor;
+using SelroTor.Views.SystemConfig;
+
+namespace SelroTor.ViewModels.SystemConfig
+{
+    /// <summary>
+    /// 角色管理
+    /// </summary>
+    [RegisterAsService(Lifetime.Transient)]
+    public partial class RolesManagerViewModel : ViewModelBase, IDisposable, XvisualCommon.Interfaces.ICloseGuard
+    {
+        private IContainer _container;
+
+        public string ContentId { get; set; }
+
+        private DockManager _DockManager;
+
+        private ViewManagerViewModel _ViewManagerViewModel;
+
+
+        public bool IsInit { get; set; }
+
+        /// <summary>
+        /// 角色权限表集合
+        /// </summary>
+        private List<SelroTor.Models.RoleModel> RoleModelsCloneList = new List<SelroTor.Models.RoleModel>();
+
+        public XvisualCommon.Services.RoleService RoleService { get; set; }
+        public XvisualCommon.Services.UserService UserService { get; set; }
+        /// <summary>
+        /// 当前修改的用户角色表
+        /// </summary>
+        private List<Scada.Data.Entities.Role> RolesEdit { get; set; } = new();
+
+        /// <summary>
+        /// 当前添加的用户角色表
+        /// </summary>
+        private List<Scada.Data.Entities.Role> RolesAdd { get; set; } = new();
+
+        /// <summary>
+        /// 当前删除的用户角色表
+        /// </summary>
+        private List<Scada.Data.Entities.Role> RolesRemove { get; set; } = new();
+
+        /// <summary>
+        /// 查询到的全部角色
+        /// </summary>
+        private List<Scada.Data.Entities.Role> SearchAllRole { get; set; } = new();
+        /// <summary>
+        /// 角色待删除集合
+        /// </summary>
+        private List<SelroTor.Models.RoleModel> RemoveRoleModel { get; set; } = new();
+
+        private bool SearchFlag = false;
+
+        /// <summary>
+        /// 语言文件
+        /// </summary>
+        private XvisualCommon.Language.ILanguageDictionary _LanguageManager;
+        public XvisualCommon.Language.ILanguageDictionary LanguageManager
+        {
+            get => _LanguageManager;
+            set => SetProperty(ref _LanguageManager, value);
+        }
+
+        /// <summary>
+        /// 列集合
+        /// </summary>
+        private ObservableCollection<DataGridColumn> _DataGridColumns = new();
+        public ObservableCollection<DataGridColumn> DataGridColumns
+        {
+            get { return _DataGridColumns; }
+            set { _DataGridColumns = value; }
+        }
+
+        /// <summary>
+        /// 显示到界面的角色权限表Model
+        /// </summary>
+        private ObservableCollection<SelroTor.Models.RoleModel> _RoleModels = new ObservableCollection<SelroTor.Models.RoleModel>();
+        public ObservableCollection<SelroTor.Models.RoleModel> RoleModels
+        {
+            get => _RoleModels;
+            set => SetProperty(ref _RoleModels, value);
+        }
+
+        /// <summary>
+        /// 全部角色集合
+        /// </summary>
+        private ObservableCollection<Scada.Data.Entities.Role> _RolesAll = new ObservableCollection<Scada.Data.Entities.Role>();
+        public ObservableCollection<Scada.Data.Entities.Role> RolesAll
+        {
+            get { return _RolesAll; }
+            set { _RolesAll = value; }
+        }
+
+        private ObservableCollection<ScadaAdminPresentation.Models.ViewNode> _viewNodes = new ObservableCollection<ScadaAdminPresentation.Models.ViewNode>();
+        public ObservableCollection<ScadaAdminPresentation.Models.ViewNode> ViewNodes
+        {
+            get { return _viewNodes; }
+            set { _viewNodes = value; }
+        }
+
+        private bool? _AreAllItemsSelected = false;
+        public bool? AreAllItemsSelected
+        {
+            get => _AreAllItemsSelected;
+            set => SetProperty(ref _AreAllItemsSelected, value);
+        }
+
+        /// <summary>
+        /// 总页数
+        /// </summary>
+        private int _TotalPages;
+        public int TotalPages
+        {
+            get => _TotalPages;
+            set => SetProperty(ref _TotalPages, value);
+        }
+        /// <summary>
+        /// 总条数
+        /// </summary>
+        private int _TotalItems;
+        public int TotalItems
+        {
+            get => _TotalItems;
+            set => SetProperty(ref _TotalItems, value);
+        }
+
+        /// <summary>
+        /// 分页大小选项
+        /// </summary>
+        private ObservableCollection<string> _PageSizeOptions = new ObservableCollection<string>();
+        public ObservableCollection<string> PageSizeOptions
+        {
+            get => _PageSizeOptions;
+            set { _PageSizeOptions = value; }
+        }
+
+        private int OldPageSize;
+        private int _PageSize;
+        /// <summary>
+        /// 每页大小
+        /// </summary>
+        public int PageSize
+        {
+            get => _PageSize;
+            set
+            {
+                OldPageSize = _PageSize > 0 ? _PageSize : 10;
+                SetProperty(ref _PageSize, value);
+            }
+        }
+
+        private int OldCurrentPage;
+        private int _CurrentPage;
+        /// <summary>
+        /// 当前页
+        /// </summary>
+        public int CurrentPage
+        {
+            get => _CurrentPage;
+            set
+            {
+                OldCurrentPage = _CurrentPage > 0 ? _CurrentPage : 1;
+                SetProperty(ref _CurrentPage, value);
+            }
+        }
+
+        private string _SearchText;
+        /// <summary>
+        /// 查询字符
+        /// </summary>
+        public string SearchText
+        {
+            get => _SearchText;
+            set => SetProperty(ref _SearchText, value);
+        }
+
+        private string _Watermark;
+        public string Watermark
+        {
+            get => _Watermark;
+            set => SetProperty(ref _Watermark, value);
+        }
+
+        public RelayCommand HeaderCheckCommand { get; set; }
+
+        public RelayCommand PageChangeCommand { get; set; }
+
+        public RelayCommand AddLineBtnCommand { get; set; }
+
+        public RelayCommand SearchCommand { get; set; }
+
+        public RelayCommand<DataGridCellEditEndingEventArgs> CellEditEndingCommand { get; set; }
+
+        public RelayCommand TestBtnCommand { get; set; }
+
+        private bool IsRecover = true;
+
+        [ObservableProperty]
+        [NotifyCanExecuteChangedFor(nameof(DelLineBtnCommand))]
+        private bool _anyItemsSelected;
+
+        [ObservableProperty]
+        [NotifyCanExecuteChangedFor(nameof(UploadBtnCommand))]
+        private bool hasErrors = false;
+
+        /// <summary>
+        /// 判断上传按钮是否启用
+        /// </summary>
+        [ObservableProperty]
+        [NotifyCanExecuteChangedFor(nameof(UploadBtnCommand))]
+        private bool hasUpdate = false;
+
+        // 构造函数
+        public RolesManagerViewModel(IContainer container,
+                                     XvisualCommon.Language.ILanguageManager languageManager,
+                                     DockManager dockManager,
+                                     UserService userService,
+                                     RoleService roleService,
+                                     ViewManagerViewModel viewManager)
+        {
+            _container = container;
+            RoleService = roleService;
+            UserService = userService;
+
+            _ViewManagerViewModel = viewManager;
+            ViewNodes = new ObservableCollection<ViewNode>(_ViewManagerViewModel.ViewList);
+
+            LanguageManager = languageManager["SelroTor"];
+            _DockManager = dockManager;
+
+            // The view list is kept in sync with view configuration changes. The weak registration
+            // does not keep this instance alive.
+            WeakReferenceMessenger.Default.Register<ViewsConfigChangedMessage>(this, ViewsConfigChangedExecute);
+
+            // 监听集合变化
+            RoleModels.CollectionChanged -= CollectionChanged;
+            RoleModels.CollectionChanged += CollectionChanged;
+            // The converter's label is static, so the last created instance sets it for all
+            // instances.
+            PageSizeSelectStrToIntConverter.ItemAndPage = LanguageManager["ItemAndPage"];
+
+            Init();
+            InitDataGridColumns();
+            HasUpdate = false;
+        }
+
+        /// <summary>
+        /// 监听集合变化
+        /// </summary>
+        private void CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            // 处理新增项
+            if (e.NewItems != null && e.NewItems.Count > 0)
+            {
+                foreach (INotifyPropertyChanged item in e.NewItems)
+                {
+                    if (item != null)
+                    {
+                        // Handlers are removed before they are added so that a re-added item never
+                        // gets duplicate subscriptions. The weak event manager does not keep rows
+                        // alive.
+                        PropertyChangedEventManager.RemoveHandler(item, OnItemPropertyChanged, nameof(SelroTor.Models.RoleModel.NameModel));
+                        PropertyChangedEventManager.RemoveHandler(item, OnItemIsSelectPropertyChanged, nameof(RoleModel.IsSelect));
+                        PropertyChangedEventManager.RemoveHandler(item, OnItemEnablePropertyChanged, nameof(RoleModel.EnabledModel));
+                        PropertyChangedEventManager.AddHandler(item, OnItemPropertyChanged, nameof(SelroTor.Models.RoleModel.NameModel));
+                        PropertyChangedEventManager.AddHandler(item, OnItemIsSelectPropertyChanged, nameof(RoleModel.IsSelect));
+                        PropertyChangedEventManager.AddHandler(item, OnItemEnablePropertyChanged, nameof(RoleModel.EnabledModel));
+                    }
+                    // Every inserted row is validated at once, which sets HasUpdate. The
+                    // constructor and the loaders reset HasUpdate afterwards for that reason.
+                    ValidCurrentPage((SelroTor.Models.RoleModel)item, nameof(SelroTor.Models.RoleModel.NameModel));
+                }
+            }
+            // 处理移除项
+            if (e.OldItems != null && e.OldItems.Count > 0)
+            {
+                foreach (INotifyPropertyChanged item in e.OldItems)
+                {
+                    if (item != null)
+                    {
+                        PropertyChangedEventManager.RemoveHandler(item, OnItemPropertyChanged, nameof(SelroTor.Models.RoleModel.NameModel));
+                        PropertyChangedEventManager.RemoveHandler(item, OnItemIsSelectPropertyChanged, nameof(RoleModel.IsSelect));
+                        PropertyChangedEventManager.RemoveHandler(item, OnItemEnablePropertyChanged, nameof(RoleModel.EnabledModel));
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// 列中属性变化
+        /// </summary>
+        private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            var item = sender as SelroTor.Models.RoleModel;
+            if (item != null)
+            {
+                ValidCurrentPage(item, e.PropertyName);
+            }
+        }
+
+        /// <summary>
+        /// 选择状态变化
+        /// </summary>
+        private void OnItemIsSelectPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            RefreshAllSeletctedState();
+        }
+
+        private void OnItemEnablePropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            SelroTor.Models.RoleModel item = sender as SelroTor.Models.RoleModel;
+            // Only a NoChange row becomes Edited, so the AddNew and Remove states are kept.
+            // HasUpdate is raised in every case.
+            if (item != null && item.EditedType == EditType.NoChange)
+            {
+                item.EditedType = EditType.Edited;
+                UpDataIsModified(true);
+            }
+            HasUpdate = true;
+        }
+
+        /// <summary>
+        /// 列数据验证
+        /// </summary>
+        private void ValidCurrentPage(SelroTor.Models.RoleModel roleModel, string PropertyName)
+        {
+            // 验证属性
+            if (PropertyName.Equals(nameof(SelroTor.Models.RoleModel.NameModel)))
+            {
+                if (string.IsNullOrWhiteSpace(roleModel.NameModel))
+                {
+                    roleModel.SetNameModelError(LanguageManager["RoleNameCantNull"]);
+                    HasUpdate = true;
+                    // HasErrors ignores rows pending deletion, so deleting an invalid row can
+                    // re-enable upload.
+                    HasErrors = RoleModels.Any(x => x.EditedType != EditType.Remove && x.HasErrors);
+                    return;
+                }
+
+                // Duplicate names are found after trimming and ignoring case, against both the
+                // visible rows and the full RolesAll cache. Because RolesAll is not refreshed by
+                // pending renames, a role's old saved name still counts as taken.
+                var normalizedName = roleModel.NameModel.Trim().ToLower();
+                var sameNamesInCur = RoleModels
+                .Where(x => x.ID != roleModel.ID && x?.NameModel?.Trim()?.ToLower() == normalizedName);
+                var sameNamesInCurPage = RoleModels
+                .Where(x => x.ID != roleModel.ID)
+                .Count(x => x?.NameModel?.Trim()?.ToLower() == normalizedName);
+                var sameNamesInAllPage = RolesAll
+                .Where(x => x.ID != roleModel.ID)
+                .Count(x => x?.Name?.Trim()?.ToLower() == normalizedName);
+
+                // Every clashing row on the page is marked along with the edited row. The errors
+                // on those other rows are not cleared here when the clash goes away.
+                if (sameNamesInCur.Count() + sameNamesInAllPage > 0)
+                {
+                    foreach (var item in sameNamesInCur)
+                    {
+                        item.SetNameModelError(LanguageManager["RoleNameAlreadyExists"]);
+                    }
+                    roleModel.SetNameModelError(LanguageManager["RoleNameAlreadyExists"]);
+                    HasUpdate = true;
+                    HasErrors = RoleModels.Any(x => x.EditedType != EditType.Remove && x.HasErrors);
+                    return;
+                }
+                else
+                {
+                    roleModel.ClearErrors(nameof(SelroTor.Models.RoleModel.NameModel));
+                }
+            }
+
+            HasUpdate = true;
+            HasErrors = RoleModels.Any(x => x.EditedType != EditType.Remove && x.HasErrors);
+        }
+
+        /// <summary>
+        /// 刷新选择状态
+        /// </summary>
+        private void RefreshAllSeletctedState()
+        {
+            // Rows pending deletion are left out. The header checkbox is false when none are
+            // selected, true when all are, and null (indeterminate) when only some are.
+            AnyItemsSelected = RoleModels.Where(x => x.EditedType != EditType.Remove).Any(x => x.IsSelect);
+            var IsTrue = RoleModels.Where(x => x.EditedType != EditType.Remove).All(x => x.IsSelect);
+            var IsFalse = RoleModels.Where(x => x.EditedType != EditType.Remove).All(x => !x.IsSelect);
+            AreAllItemsSelected = IsFalse ? false : IsTrue ? true : null;
+        }
+
+        /// <summary>
+        /// 初始化按钮命令
+        /// </summary>
+        private void InitCommand()
+        {
+            PageChangeCommand = new RelayCommand(PageChangedExeuute);
+
+            AddLineBtnCommand = new RelayCommand(AddLineBtnExecute);
+
+            SearchCommand = new RelayCommand(SearchExecute);
+
+            CellEditEndingCommand = new RelayCommand<DataGridCellEditEndingEventArgs>(CellEditEndingExecute);
+        }
+
+        private List<Scada.Data.Entities.Role> RoleList { get; set; }
+
+        /// <summary>
+        /// 缓存全部角色
+        /// </summary>
+        private void InitRolesAll()
+        {
+            Task<List<Scada.Data.Entities.Role>> rolelist = RoleService.LoadAllAsync();
+            RoleList = rolelist.GetAwaiter().GetResult();
+            // The ordered result is discarded, so RolesAll keeps the order returned by
+            // LoadAllAsync.
+            RoleList.OrderBy(r => r.ID).ToList();
+            RolesAll = new ObservableCollection<Scada.Data.Entities.Role>(RoleList);
+            // Only the first page (PageSize rows) is turned into RoleModels, and the snapshot is
+            // taken from that page.
+            int count = RolesAll.Count > PageSize ? PageSize : RolesAll.Count;
+            for (int i = 0; i < count; i++)
+            {
+                RoleModels.Add(RoleCloneToRoleModel(RolesAll[i]));
+            }
+            RoleModelsCloneList.Clear();
+            RoleModelsCloneList = new List<SelroTor.Models.RoleModel>(RoleModels);
+            RoleList.Clear();
+        }
+
+        /// <summary>
+        /// 初始化分页数据
+        /// </summary>
+        private void InitPagesParameter()
+        {
+            PageSizeOptions.Clear();
+            PageSizeOptions.Add("5条/页");
+            PageSizeOptions.Add("10条/页");
+            PageSizeOptions.Add("20条/页");
+            PageSizeOptions.Add("All");
+            if (RolesAll.Count > PageSize)
+            {
+                // Pages are rounded up. For example, 25 roles at 10 per page gives 3 pages, and
+                // any count up to PageSize gives 1.
+                if (RolesAll.Count % PageSize == 0)
+                    TotalPages = RolesAll.Count / PageSize;
+                else
+                    TotalPages = ((RolesAll.Count / PageSize) + 1);
+            }
+            else
+                TotalPages = 1;
+
+            CurrentPage = 1;
+
+            Watermark = LanguageManager["EnterRoleName"];
+        }
+
+        /// <summary>
+        /// 初始化列集合
+        /// </summary>
+        public void InitDataGridColumns()
+        {
+            DataGridColumns.Clear();
+            DataGridColumns.Add(new DataGridTemplateColumn
+            {
+                Header = CreateHeaderCheckBox(),
+                CellTemplate = TemplatesProvider.Instance.CreateCellTemplateCheckBox(nameof(SelroTor.Models.RoleModel.IsSelect), nameof(SelroTor.Models.RoleModel.IsDefult)),
+                CellEditingTemplate = TemplatesProvider.Instance.CreateCellingTemplateCheckBox(nameof(SelroTor.Models.RoleModel.IsSelect), nameof(SelroTor.Models.RoleModel.IsDefult))
+            });
+
+            DataGridColumns.Add(new DataGridTextColumn
+            {
+                IsReadOnly = true,
+                Header = LanguageManager["ID"],
+                Width = 80,
+                MaxWidth = 80,
+                MinWidth = 80,
+                Binding = new Binding(nameof(SelroTor.Models.RoleModel.ID))
+            });
+
+            DataGridColumns.Add(new DataGridTemplateColumn
+            {
+                Header = LanguageManager["RoleName"],
+                Width = 150,
+                CellTemplate = CreateCellTemplate(nameof(RoleModel.NameModel)),
+                CellEditingTemplate = CreateEditingTemplate(nameof(RoleModel.NameModel), nameof(RoleModel.IsNameEditable))
+            });
+
+            DataGridColumns.Add(new DataGridTemplateColumn
+            {
+                Header = LanguageManager["UDID"],
+                Width = 200,
+                CellTemplate = CreateCellTemplateComboxColumn(nameof(RoleModel.DefaultPageModel)),
+                CellEditingTemplate = CreateEditingTemplateComboxColumn(nameof(ViewNodes), nameof(RoleModel.DefaultPageModel))
+            });
+
+            DataGridColumns.Add(new DataGridTemplateColumn
+            {
+                Header = LanguageManager["EnabledStatus"],
+                Width = 90,
+                CellTemplate = TemplatesProvider.Instance.CreateCellTemplateCheckBoxColumn(nameof(SelroTor.Models.RoleModel.EnabledModel), nameof(SelroTor.Models.RoleModel.IsDefult))
+            });
+
+            DataGridColumns.Add(new DataGridTemplateColumn
+            {
+                Header = LanguageManager["Description"],
+                Width = 160,
+                CellTemplate = CreateCellTemplate(nameof(RoleModel.DescrModel)),
+                CellEditingTemplate = TemplatesProvider.Instance.CreateEditingTemplateDescrTextBox(nameof(RoleModel.DescrModel), nameof(SelroTor.Models.RoleModel.IsDefult))
+            });
+        }
+
+        private void ViewsConfigChangedExecute(object sender, ViewsConfigChangedMessage viewsConfig)
+        {
+
+            ViewNodes.Clear();
+            ViewNodes.AddRange(viewsConfig.Nodes);
+        }
+
+        // 创建表头的全选 CheckBox
+        private FrameworkElement CreateHeaderCheckBox()
+        {
+            var checkBox = new CheckBox()
+            {
+                HorizontalContentAlignment = HorizontalAlignment.Center,
+                HorizontalAlignment = HorizontalAlignment.Center,
+                VerticalAlignment = VerticalAlignment.Center
+            };
+
+            // 绑定到 ViewModel 的属性以控制表头 CheckBox 的状态
+            checkBox.SetBinding(ToggleButton.IsCheckedProperty, new Binding(nameof(AreAllItemsSelected))
+            {
+                Source = this,
+                Mode = BindingMode.TwoWay
+            });
+
+            checkBox.SetValue(ButtonBase.CommandProperty, SelectItemAllCheckCommand);
+            return checkBox;
+        }
+
+        /// <summary>
+        /// 全选
+        /// </summary>
+        [RelayCommand]
+        private void SelectItemAllCheck()
+        {
+            // 根据表头 CheckBox 的状态更新所有行的选中状态
+            if (AreAllItemsSelected.HasValue)
+            {
+                bool isChecked = AreAllItemsSelected.Value;
+                foreach (var item in RoleModels)
+                {
+                    // Built-in roles 1 and 2 are never toggled by select-all.
+                    if (item.ID != 1 && item.ID != 2)
+                    {
+                        item.IsSelect = isChecked;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// 切换页数
+        /// </summary>
+        private void PageChangedExeuute()
+        {
+            // Paging runs over SearchAllRole while a search filter is active, and over the full
+            // cache otherwise. Switching pages throws away pending change lists, so callers must
+            // confirm unsaved edits first.
+            if (!SearchFlag)
+            {
+                RoleModels.Clear();
+
+                // The page number is 1-based. For example, with page 3 and size 10 the start index
+                // is 20, and the last page takes only the remaining rows.
+                int startIndex = (CurrentPage - 1) * PageSize;
+                int count = RolesAll.Count - startIndex > PageSize ? PageSize : RolesAll.Count - startIndex;
+                for (int i = 0; i < count; i++)
+                {
+                    RoleModels.Add(RoleCloneToRoleModel(RolesAll[startIndex + i]));
+                }
+                TotalItems = RolesAll.Count;
+                RoleModelsCloneList.Clear();
+                RoleModelsCloneList = new List<SelroTor.Models.RoleModel>(RoleModels);
+            }
+            else
+            {
+                RoleModels.Clear();
+                int startIndex = (CurrentPage - 1) * PageSize;
+                int count = SearchAllRole.Count - startIndex > PageSize ? PageSize : SearchAllRole.Count - startIndex;
+                for (int i = 0; i < count; i++)
+                {
+                    RoleModels.Add(RoleCloneToRoleModel(SearchAllRole[startIndex + i]));
+                }
+                TotalItems = SearchAllRole.Count;
+            }
+            RolesAdd.Clear();
+            RolesRemove.Clear();
+            RolesEdit.Clear();
+            HasUpdate = false;
+        }
+
+        /// <summary>
+        /// 添加角色权限表
+        /// </summary>
+        private void AddLineBtnExecute()
+        {
+            // New IDs start at 100 and go one above the highest ID on the current page. For
+            // example, if the page holds IDs 1, 2 and 104, the next row gets 105. IDs on other
+            // pages are not taken into account.
+            var roleModel = RoleModels.Count > 0 ? RoleModels.Aggregate((s1, s2) => s1.ID > s2.ID ? s1 : s2) : null;
+
+            RoleModels.Add(new SelroTor.Models.RoleModel
+            {
+                ID = (roleModel == null || roleModel.ID < 100 ? 100 : roleModel.ID + 1),
+                EditedType = EditType.AddNew,
+                HasErrors = true,
+                IsNameEditable = false,
+                DefaultPageModel = ViewNodes.Count > 0 ? ViewNodes[0].Name : null,
+            });
+        }
+
+        /// <summary>
+        /// 删除角色权限表
+        /// </summary>
+        [RelayCommand(CanExecute = nameof(AnyItemsSelected))]
+        private void DelLineBtn()
+        {
+            if (DialogHelper.ShowConfrim(LanguageManager["IsDeleteData"], LanguageManager["Message"], LanguageManager["Confirm"],LanguageManager["Cancel"]))
+            {
+                // The loop runs backwards so that RemoveAt does not shift rows that have not been
+                // visited yet.
+                for (int i = RoleModels.Count - 1; i >= 0; i--)
+                {
+                    // Roles 1 and 2 are built in and are never deleted, even when selected.
+                    if (RoleModels[i].IsSelect && RoleModels[i].ID != 1 && RoleModels[i].ID != 2)
+                    {
+                        // A row added but never saved is simply dropped. A saved row is marked
+                        // Remove and greyed out, and is deleted only on submit.
+                        if (RoleModels[i].EditedType == EditType.AddNew)
+                        {
+                            RoleModels.RemoveAt(i);
+                        }
+                        else
+                        {
+                            RoleModels[i].RowEnable = false;
+                            RoleModels[i].IsDelete = true;
+                            RoleModels[i].EditedType = EditType.Remove;
+                            RemoveRoleModel.Add(RoleModels[i]);
+                            HasUpdate = true;
+                        }
+                    }
+                }
+                AnyItemsSelected = false;
+            }
+        }
+
+        private bool CanUpload => !HasErrors && HasUpdate;
+
+        /// <summary>
+        /// 上传按钮
+        /// </summary>
+        [RelayCommand(CanExecute = nameof(CanUpload))]
+        private void UploadBtn() => SubmitUserData(false);
+
+        /// <summary>
+        /// 查询角色表
+        /// </summary>
+        private void SearchExecute()
+        {
+            // Unsaved edits must be saved, discarded or the search cancelled first, because the
+            // search replaces RoleModels. Yes saves, No discards and Cancel aborts.
+            if (!JudgeUserDataEdited())
+            {
+                var result = DialogHelper.ShowYesNoCancel(LanguageManager["RoleDataNoSave"], LanguageManager["Message"]);
+                if (result == true)
+                {
+                    if (JudgeUserModelHasError())
+                    {
+                        return;
+                    }
+                    if (JudgeRoleCited())
+                    {
+                        return;
+                    }
+                    SubmitPage(RolesAdd, RolesRemove, RolesEdit);
+                    ReadCurrentPageUserData();    
+                    foreach (var item in RoleModels)
+                    {
+                        item.EditedType = EditType.NoChange;
+                    }
+                    RolesAdd.Clear();
+                    RolesRemove.Clear();
+                    RolesEdit.Clear();
+                    RemoveRoleModel.Clear();
+                    HasUpdate = false;
+                    UpDataIsModified(false);
+                }
+                else if (result == false)
+                {
+                    RolesAdd.Clear();
+                    RolesRemove.Clear();
+                    RolesEdit.Clear();
+                    RemoveRoleModel.Clear();
+                    HasUpdate = false;
+                    UpDataIsModified(false);
+                }
+                else
+                {
+                    return;
+                }
+            }
+            // An empty or blank search resets to unfiltered paging of the full cache at page 1.
+            if (string.IsNullOrEmpty(SearchText) || string.IsNullOrWhiteSpace(SearchText))
+            {
+                SearchFlag = false;
+                TotalItems = RolesAll.Count();
+                if (RolesAll.Count > PageSize)
+                {
+                    if (RolesAll.Count % PageSize == 0)
+                        TotalPages = RolesAll.Count / PageSize;
+                    else
+                        TotalPages = ((RolesAll.Count / PageSize) + 1);
+                }
+                else
+                    TotalPages = 1;
+                CurrentPage = 1;
+                PageChangedExeuute();
+                HasUpdate = false;
+                UpDataIsModified(false);
+                return;
+            }
+
+            if (IsRecover)
+            {
+                RoleModelsCloneList = new List<SelroTor.Models.RoleModel>(RoleModels);
+            }
+            var allRolesList = new List<Scada.Data.Entities.Role>(RolesAll);
+
+            int ID = -1;
+            // A numeric search that matches an ID exactly shows only that role and skips fuzzy
+            // matching.
+            if (int.TryParse(SearchText, out ID))
+            {
+                var searchRole = allRolesList.FindFirst(s => s.ID == ID);
+                if (searchRole != null)
+                {
+                    RoleModels.Clear();
+                    RoleModels.Add(RoleCloneToRoleModel(searchRole));
+                    IsRecover = false;
+                    return;
+                }
+            }
+            string GuiD = string.Empty;
+            // Only the first view whose name contains the text is used. Roles are matched on the
+            // "/Id" stored in DefaultPage.
+            var viewNode = ViewNodes.FirstOrDefault(s => s.Name.Contains(SearchText));
+            if (viewNode != null)
+            {
+                GuiD = "/" + viewNode.Id.ToString();
+            }
+            // Contains is ordinal and case-sensitive here, unlike the duplicate-name check.
+            var searchRolesList = allRolesList.Where(s => s.ID == ID || s.Name.Contains(SearchText) || (s.Descr != null && s.Descr.Contains(SearchText)) || (GuiD != string.Empty && s.DefaultPage != null && s.DefaultPage.Contains(GuiD)));
+            if (searchRolesList.Count() > 0)
+            {
+                //模糊匹配
+                SearchFlag = true;
+                SearchAllRole.Clear();
+                SearchAllRole = new List<Scada.Data.Entities.Role>(searchRolesList);
+                TotalItems = SearchAllRole.Count();
+                if (SearchAllRole.Count > PageSize)
+                {
+                    if (SearchAllRole.Count % PageSize == 0)
+                        TotalPages = SearchAllRole.Count / PageSize;
+                    else
+                        TotalPages = ((SearchAllRole.Count / PageSize) + 1);
+                }
+                else
+                    TotalPages = 1;
+                CurrentPage = 1;
+                // PageChangedExeuute already fills the first page, but RoleModels is then refilled
+                // with every match, so all matches show on a single page.
+                PageChangedExeuute();
+                RoleModels.Clear();
+                foreach (var roleData in searchRolesList)
+                {
+                    RoleModels.Add(RoleCloneToRoleModel(roleData));
+                }
+                IsRecover = false;
+                HasUpdate = false;
+            }
+            else
+            {
+                RoleModels.Clear();
+                SearchFlag = true;
+                TotalItems = 1;
+                TotalPages = 1;
+                CurrentPage = 1;
+                IsRecover = false;
+            }
+        }
+
+        /// <summary>
+        /// 单元格编辑结束提交数据
+        /// </summary>
+        private void CellEditEndingExecute(DataGridCellEditEndingEventArgs args)
+        {
+            if (args.EditAction == DataGridEditAction.Commit)
+            {
+                var editedItem = args.Row.Item as SelroTor.Models.RoleModel;
+
+                if (args.Column is DataGridCheckBoxColumn checkBoxColumn)
+                {
+                    // The explicit row-state bookkeeping below covers the name, default page and
+                    // description columns. Enabled changes are handled by
+                    // OnItemEnablePropertyChanged.
+                    if (checkBoxColumn.Header.Equals(LanguageManager["EnabledStatus"]) && editedItem.EditedType == EditType.NoChange)
+                    {
+                        editedItem.EditedType = EditType.Edited;
+                        HasUpdate = true;
+                    }
+                    return;
+                }
+                else if (args.Column.Header is CheckBox)
+                {
+                    return;
+                }
+                if (args.Column.Header == null)
+                {
+                    return;
+                }
+                if (args.Column.Header.Equals(LanguageManager["EnabledStatus"]))
+                {
+                    var ExpairTimeCheckBox = TemplatesProvider.Instance.FindVisualChild<CheckBox>(args.EditingElement);
+                    if (ExpairTimeCheckBox != null && ExpairTimeCheckBox.IsChecked == editedItem.EnabledModel)
+                    {
+                        return;
+                    }
+                }
+                if (args.Column.Header.Equals(LanguageManager["RoleName"]))
+                {
+                    var roleNameTextBox = TemplatesProvider.Instance.FindVisualChild<TextBox>(args.EditingElement);
+                    if (roleNameTextBox != null)
+                    {
+                        // The name is looked up in RolesAll by the edited value itself, so when a
+                        // match is found the second test always fails and the method returns here.
+                        var roleData = RolesAll.FirstOrDefault(s => s.Name.Equals(editedItem.NameModel));
+                        if (roleData != null && !roleData.Name.Equals(editedItem.NameModel))
+                        {
+                            if (editedItem.EditedType == EditType.NoChange)
+                            {
+                                editedItem.EditedType = EditType.Edited;
+                                HasUpdate = true;
+                            }
+                        }
+                        else
+                        {
+                            return;
+                        }
+                    }
+                }
+                if (args.Column.Header.Equals(LanguageManager["UDID"]))
+                {
+                    var defaultPageComboBox = TemplatesProvider.Instance.FindVisualChild<ComboBox>(args.EditingElement);
+                    if (defaultPageComboBox != null)
+                    {
+                        // A combobox with no string selection, or with the same page as before, is
+                        // not a change.
+                        if (!(defaultPageComboBox.SelectedItem is string DefaultPage) || DefaultPage.Equals(editedItem.DefaultPageModel))
+                        {
+                            return;
+                        }
+                    }
+                }
+                if (args.Column.Header.Equals(LanguageManager["Description"]))
+                {
+                    var descrTextBox = TemplatesProvider.Instance.FindVisualChild<TextBox>(args.EditingElement);
+                    if (descrTextBox != null)
+                    {
+                        // A null description and an empty text box count as equal, so merely
+                        // opening the cell does not flag an edit.
+                        if (editedItem.DescrModel == null && descrTextBox.Text.Equals(string.Empty))
+                        {
+                            return;
+                        }
+                        else if (descrTextBox.Text.Equals(editedItem.DescrModel))
+                        {
+                            return;
+                        }
+                    }
+                }
+                if (args.Column.Header.Equals(LanguageManager["ID"]))
+                {
+                    return;
+                }
+                else
+                {
+                    if (editedItem.EditedType == EditType.NoChange)
+                    {
+                        editedItem.EditedType = EditType.Edited;
+                        HasUpdate = true;
+                    }
+                }
+                UpDataIsModified(true);
+            }
+        }
+
+        /// <summary>
+        /// 页面发生变化时的命令
+        /// </summary>
+        /// <param name="arg"></param>
+        /// <returns></returns>
+        [RelayCommand]
+        private async Task OnPageChanging(PageChangingEventArgs arg)
+        {
+            arg.AllowChange = await ConfirmProceedWithUnsavedChangesAsync();
+        }
+
+        /// <summary>
+        /// 更改未保存后函数
+        /// </summary>
+        private async Task<bool> ConfirmProceedWithUnsavedChangesAsync()
+        {
+            // True lets the page change or close go ahead. False means an error, a cancel, or a
+            // delete vetoed because the role is still in use.
+            var result = true;
+            if (!JudgeUserDataEdited())
+            {
+                var resulttip = DialogHelper.ShowYesNoCancel(LanguageManager["RoleDataNoSave"], LanguageManager["Message"]);
+                if (resulttip == true)
+                {
+                    if (JudgeUserModelHasError())
+                    {
+                        result = false;
+                        return result;
+                    }
+                    if (JudgeRoleCited())
+                    {
+                        return result = false;
+                    }
+                    SubmitPage(RolesAdd, RolesRemove, RolesEdit);
+                    ReadCurrentPageUserData();
+                    foreach (var item in RoleModels)
+                    {
+                        item.EditedType = EditType.NoChange;
+                    }
+                    RolesAdd.Clear();
+                    RolesRemove.Clear();
+                    RolesEdit.Clear();
+                    RemoveRoleModel.Clear();
+                    UpDataIsModified(false);
+                    result = true;
+                    return result;
+                }
+                else if (resulttip == false)
+                {
+                    RolesAdd.Clear();
+                    RolesRemove.Clear();
+                    RolesEdit.Clear();
+                    result = true;
+                    HasUpdate = false;
+                    RemoveRoleModel.Clear();
+                    UpDataIsModified(false);
+                    return result;
+                }
+                // With Cancel, the tab stays flagged as modified and the action is blocked.
+                if (!resulttip.HasValue)
+                {
+                    result = false;
+                    UpDataIsModified(true);
+                    return result;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 关闭检查
+        /// </summary>
+        public (bool OK, string message) CanClose()
+        {
+            // This blocks synchronously. The awaited method contains no real await, so it
+            // completes on the calling thread and cannot deadlock here.
+            var Data = this.ConfirmProceedWithUnsavedChangesAsync();
+
+            bool OK = Data.GetAwaiter().GetResult();
+            return (OK, string.Empty);
+        }
+
+        /// <summary>
+        /// 克隆角色表
+        /// </summary>
+        /// <param name="roleModel"></param>
+        private Scada.Data.Entities.Role RoleModelCloneToRole(SelroTor.Models.RoleModel roleModel)
+        {
+            // AddNew rows are sent with ID 0. The ID shown in the grid (100 and up) is only a
+            // placeholder, and the real key is read back by name in ReadCurrentPageUserData.
+            var roleData = new Scada.Data.Entities.Role
+            {
+                ID = roleModel.EditedType == EditType.AddNew ? 0 : roleModel.ID,
+                Name = roleModel.NameModel,
+                Enabled = roleModel.EnabledModel,
+                DefaultPage = "/" + ViewNodes.FirstOrDefault(s => s.Name.Equals(roleModel.DefaultPageModel))?.Id.ToString(),
+                Descr = roleModel.DescrModel
+            };
+            return roleData;
+        }
+
+        /// <summary>
+        /// 克隆角色表
+        /// </summary>
+        /// <param name="role"></param>
+        private SelroTor.Models.RoleModel RoleCloneToRoleModel(Scada.Data.Entities.Role role)
+        {
+            string DefualtPage = string.Empty;
+            // DefaultPage is normally "/" plus a view Id, so the first character is dropped before
+            // matching. If that fails, the raw value is tried as a bare Id. Values of length 0 or
+            // 1 leave the default page empty.
+            if (!role.DefaultPage.IsNullOrEmpty() && role.DefaultPage.Length > 1)
+            {
+                var GuidStr = string.Empty;
+                GuidStr = role.DefaultPage.Remove(0, 1);
+                var view = ViewNodes.FirstOrDefault(s => s.Id.ToString().Equals(GuidStr));
+                if (view != null)
+                    DefualtPage = view.Name;
+                else
+                {
+                    GuidStr = role.DefaultPage;
+                    var different = ViewNodes.FirstOrDefault(s => s.Id.ToString().Equals(GuidStr));
+                    if (different != null)
+                        DefualtPage = different.Name;
+                }
+            }
+            var roleModel = new SelroTor.Models.RoleModel
+            {
+                ID = role.ID,
+                NameModel = role.Name,
+                DescrModel = role.Descr,
+                DefaultPageModel = DefualtPage,
+                EnabledModel = role.Enabled,
+                IsDefult = role.ID == 1 || role.ID == 2 ? false : true
+            };
+            return roleModel;
+        }
+
+        /// <summary>
+        /// 保存角色表数据，prompt 是否提示
+        /// </summary>
+        public bool SubmitUserData(bool prompt = true)
+        {
+            if (JudgeUserModelHasError())
+            {
+                return false;
+            }
+
+            var result = JudgeUserDataEdited();
+
+            if (result) return result;
+            else
+            {
+                if (!prompt)
+                {
+                    if (JudgeRoleCited())
+                    {
+                        return true;
+                    }
+                    SubmitPage(RolesAdd, RolesRemove, RolesEdit);
+                    ReadCurrentPageUserData();
+                    foreach (var item in RoleModels)
+                    {
+                        item.EditedType = EditType.NoChange;
+                    }
+                    RolesAdd.Clear();
+                    RolesRemove.Clear();
+                    RolesEdit.Clear();
+                    HasUpdate = false;
+                    RemoveRoleModel.Clear();
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 提交分页信息到数据库
+        /// </summary>
+        private async void SubmitPage(List<Scada.Data.Entities.Role> add, List<Scada.Data.Entities.Role> remove, List<Scada.Data.Entities.Role> updata)
+        {
+            await RoleService.SubmitPageAsync(add, remove, updata);
+            UpDataIsModified(false);
+            // Other views are told about the update, add and remove lists. The same list instances
+            // are cleared by the callers right after SubmitPage returns.
+            WeakReferenceMessenger.Default.Send(new MessageRole(updata, add, remove));
+        }
+
+        public bool JudgeRoleCited()
+        {
+            bool result = false;
+            if (RemoveRoleModel.Count > 0)
+            {
+                List<SelroTor.Models.RoleModel> interceptRemove = new List<SelroTor.Models.RoleModel>();
+                List<SelroTor.Models.RoleModel> updateList = new List<SelroTor.Models.RoleModel>();
+                List<SelroTor.Models.RoleModel> addList = new List<SelroTor.Models.RoleModel>();
+                foreach (var item in RoleModels)
+                {
+                    if (item.EditedType == EditType.Edited)
+                    {
+                        updateList.Add(item);
+                    }
+                    else if (item.EditedType == EditType.AddNew)
+                    {
+                        addList.Add(item);
+                    }
+                }
+
+                // The loop runs backwards because entries are removed from RemoveRoleModel while
+                // iterating.
+                for (int i = RemoveRoleModel.Count - 1; i >= 0; i--)
+                {
+                    // A role still assigned to users is taken out of the pending deletes and its
+                    // row is restored. The whole save is then abandoned, because callers return
+                    // when this is true.
+                    if (UserService.VerifyRoleCitedbyId(RemoveRoleModel[i].ID))
+                    {
+                        result = true;
+                        interceptRemove.Add(RemoveRoleModel[i]);
+                        RemoveRoleModel.RemoveAt(i);
+                    }
+                }
+                if (result)
+                {
+                    DialogHelper.ShowInfo(LanguageManager["UserDelectCancle"], LanguageManager["Message"], LanguageManager["Confirm"]);
+                    foreach (var item in interceptRemove)
+                    {
+                        item.EditedType = EditType.NoChange;
+                        item.IsDelete = false;
+                        item.RowEnable = true;
+                        item.IsSelect = false;
+                    }
+                    // HasUpdate is cleared only when the vetoed deletes were the only pending
+                    // change.
+                    if (RemoveRoleModel.Count == 0 && updateList.Count == 0 && addList.Count == 0)
+                    {
+                        HasUpdate = false;
+                    }
+                }
+                updateList.Clear();
+                addList.Clear();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 角色数据是否被编辑过
+        /// </summary>
+        /// <returns></returns>
+        private bool JudgeUserDataEdited()
+        {
+            RolesRemove.Clear();
+            RolesAdd.Clear();
+            RolesEdit.Clear();
+            List<Scada.Data.Entities.Role> CurrentRoles = new List<Scada.Data.Entities.Role>();
+            foreach (var item in RoleModels)
+            {
+                if (item.EditedType == EditType.Edited)
+                {
+                    RolesEdit.Add(RoleModelCloneToRole(item));
+                }
+                else if (item.EditedType == EditType.AddNew)
+                {
+                    RolesAdd.Add(RoleModelCloneToRole(item));
+                }
+                CurrentRoles.Add(RoleModelCloneToRole(item));
+            }
+            foreach (var item in RemoveRoleModel)
+            {
+                RolesRemove.Add(RoleModelCloneToRole(item));
+            }
+            // An empty change set reports "unchanged" without calling RoleService. Otherwise the
+            // service queries the page the user was on before the last page or size change, then
+            // compares it with the current rows.
+            if (RolesEdit.Count == 0 && RolesAdd.Count == 0 && RolesRemove.Count == 0)
+            {
+                return true;
+            }
+            else
+            {
+                // OldCurrentPage and OldPageSize are set by the CurrentPage and PageSize setters
+                // before the new value is stored, so this queries the page as it was before the
+                // switch being confirmed.
+                RoleService.Query(OldCurrentPage, OldPageSize);
+                var result = RoleService.Compare(CurrentRoles);
+                CurrentRoles.Clear();
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// 读取页面数据
+        /// </summary>
+        private void ReadCurrentPageUserData()
+        {
+            // Adds and deletes change the row set and keys, so the full list is reloaded. Edits
+            // alone only refresh the fields of the cached RolesAll entries.
+            if (RolesAdd.Count > 0 || RolesRemove.Count > 0)
+            {
+                var allRoles = RoleService.LoadAllAsync();
+                RoleList = allRoles.GetAwaiter().GetResult();
+                // The ordered result is discarded, so RoleList keeps the order returned by
+                // LoadAllAsync.
+                RoleList.OrderBy(r => r.ID).ToList();
+                RolesAll = new ObservableCollection<Scada.Data.Entities.Role>(RoleList);
+                #region 有删除按钮，页面数据没有问题
+                if (RolesRemove.Count > 0)
+                {
+                    RoleModels.Clear();
+                    int startIndex = (CurrentPage - 1) * PageSize;
+                    int count = RolesAll.Count - startIndex > PageSize ? PageSize : RolesAll.Count - startIndex;
+                    for (int i = 0; i < count; i++)
+                    {
+                        RoleModels.Add(RoleCloneToRoleModel(RolesAll[startIndex + i]));
+                    }
+                    TotalItems = RolesAll.Count;
+                    RoleModelsCloneList.Clear();
+                    RoleModelsCloneList = new List<SelroTor.Models.RoleModel>(RoleModels);
+                    AreAllItemsSelected = false;
+                }
+                #endregion 
+                #region 有添加按钮更新主键
+                if (RolesAdd.Count > 0)
+                {
+                    foreach (var item in RoleModels)
+                    {
+                        // New rows get their database ID by matching names. This relies on role
+                        // names being unique, which the name validation enforces without regard to
+                        // case.
+                        var roleData = RolesAll.FirstOrDefault(s => s.Name.Equals(item.NameModel));
+                        if (roleData != null)
+                            item.ID = roleData.ID;
+                    }
+                }
+                #endregion
+            }
+            else
+            {
+                var allRoles = RoleService.LoadAllAsync();
+                RoleList = allRoles.GetAwaiter().GetResult();
+                RoleList.OrderBy(r => r.ID).ToList();
+                foreach (var item in RoleList)
+                {
+                    var data = RolesAll.FirstOrDefault(s => s.ID == item.ID);
+                    if (data != null)
+                    {
+                        data.ID = item.ID;
+                        data.Enabled = item.Enabled;
+                        data.Name = item.Name;
+                        data.Descr = item.Descr;
+                    }
+                }
+            }
+            RoleList.Clear();
+
+            bool SelectIsTrue = false;
+            foreach (var roleModel in RoleModels)
+            {
+                roleModel.IsNameEditable = true;
+                if (roleModel.IsSelect) SelectIsTrue = true;
+            }
+            if (!SelectIsTrue)
+            {
+                AnyItemsSelected = false;
+            }
+        }
+
+
+        #region 资源释放
+        [XvisualCommon.AOP.LoadingAOP.Loading(10000, 500)]
+        public void Init()
+        {
+            HasErrors = false;
+            HasUpdate = false;
+            AnyItemsSelected = false;
+            InitCommand();
+            // PageSize must be set before InitRolesAll, because both the first page and the page
+            // count depend on it.
+            PageSize = 10;
+            InitRolesAll();
+            InitPagesParameter();
+            IsInit = true;
+            TotalItems = RolesAll.Count;
+            HasUpdate = false;
+        }
+
+        public void CloseClean()
+        {
+            RoleModels.Clear();
+            RolesAll.Clear();
+            IsInit = false;
+        }
+
+        public void Dispose()
+        {
+        }
+
+        private void UpDataIsModified(bool IsModified)
+        {
+            // The matching dock document is found by ContentId, so ContentId must be set before
+            // any edit marks the tab as modified.
+            var AvalonDockView = _DockManager.Documents.FirstOrDefault(s => s.ContentId.Equals(this.ContentId));
+            if (AvalonDockView != null)
+                AvalonDockView.SetIsModified_WPF(IsModified);
+        }
+
+        #endregion
+
+        #region 创建BuildTemplates
+
+        /// <summary>
+        /// 判断是否有错误
+        /// </summary>
+        /// <returns></returns>
+        private bool JudgeUserModelHasError()
+        {
+            return HasErrors;
+        }
+
+        private DataTemplate CreateCellTemplate(string propertyName)
+        {
+            DataTemplate cellTemplateTextBlock = new DataTemplate();
+            FrameworkElementFactory textBlockFactory = new FrameworkElementFactory(typeof(TextBlock));
+            textBlockFactory.SetBinding(TextBlock.TextProperty, new Binding(propertyName)
+            {
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.LostFocus
+            });
+
+            textBlockFactory.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
+            var wpfStyle = (System.Windows.Style)Application.Current.Resources["MaterialDesignDataGridTextColumnStyle"];
+            textBlockFactory.SetValue(FrameworkElement.StyleProperty, wpfStyle);
+
+            cellTemplateTextBlock.VisualTree = textBlockFactory;
+            return cellTemplateTextBlock;
+        }
+
+        private DataTemplate CreateEditingTemplate(string propertyName, string isReadOnlyProperty)
+        {
+            DataTemplate editingTemplateTextBox = new DataTemplate();
+            FrameworkElementFactory textBoxFactory = new FrameworkElementFactory(typeof(TextBox));
+            textBoxFactory.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
+            textBoxFactory.SetBinding(TextBox.TextProperty, new Binding(propertyName)
+            {
+                Mode = BindingMode.TwoWay,
+                UpdateSourceTrigger = UpdateSourceTrigger.LostFocus
+            });
+
+            // This binds IsNameEditable to IsReadOnly. New rows start with it set to false so the
+            // name can be typed, and it is set to true after a save.
+            textBoxFactory.SetBinding(TextBox.IsReadOnlyProperty, new Binding(isReadOnlyProperty));
+            var wpfStyle = (System.Windows.Style)Application.Current.Resources["MaterialDesignTextBox"];
+            textBoxFactory.SetValue(FrameworkElement.StyleProperty, wpfStyle);
+
+            editingTemplateTextBox.VisualTree = textBoxFactory;
+            return editingTemplateTextBox;
+        }
+
+        private DataTemplate CreateCellTemplateComboxColumn(string propertyName)
+        {
+            DataTemplate cellTemplate = new DataTemplate();
+            FrameworkElementFactory textBlockFactory = new FrameworkElementFactory(typeof(TextBlock));
+            textBlockFactory.SetBinding(TextBlock.TextProperty, new Binding(propertyName));
+            textBlockFactory.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
+            cellTemplate.VisualTree = textBlockFactory;
+            return cellTemplate;
+        }
+
+        private DataTemplate CreateEditingTemplateComboxColumn(string ItemSourceName, string SelectItemNames)
+        {
+            DataTemplate editingTemplateCombox = new DataTemplate();
+            FrameworkElementFactory textBoxFactory = new FrameworkElementFactory(typeof(ComboBox));
+            textBoxFactory.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
+
+            // This binds to this view model rather than the row, because each row's DataContext is
+            // a RoleModel. The converter turns view nodes into the name strings stored in
+            // DefaultPageModel.
+            textBoxFactory.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(ItemSourceName)
+            {
+                Source = this,
+                Mode = BindingMode.TwoWay,
+                Converter = new GUIDListToStringListConverter()
+            });
+            textBoxFactory.SetBinding(Selector.SelectedItemProperty, new Binding(SelectItemNames));
+
+            editingTemplateCombox.VisualTree = textBoxFactory;
+            return editingTemplateCombox;
+        }
+
+        #endregion
+    }
+}
