@@ -206,7 +206,7 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
             plcOpenType = null;
             error = null;
             // The type name must appear in KnownTypes.TypeNames before any reflection, which keeps
-            // arbitrary names out of Type.GetType.
+            // arbitrary names out of the type lookup.
             if (string.IsNullOrEmpty(dataType) || !KnownTypes.TypeNames.Any(s => s == dataType))
             {
                 error = CommPhrases.InvalidCommand;
@@ -244,7 +244,7 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
             {
                 // The class name is the upper-case PLCopen type, for example "DINT" resolves to
                 // sinsegye.acpsharp.plcopen.DINT.
-                Type acpType = Type.GetType(plcNS + "." + dataType);
+                Type acpType = typeof(IPlcOpenType).Assembly.GetType(plcNS + "." + dataType);
                 if (acpType == null)
                 {
                     error = "dataType " + dataType + " 不支持";
@@ -281,9 +281,9 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
         {
             plc = null;
             error = null;
-            // Type.GetType with a bare name looks only in the calling assembly and mscorlib unless
-            // the name is assembly-qualified.
-            Type type = Type.GetType(plcNS + "." + dataType);
+            // The name is looked up in the assembly that holds IPlcOpenType, where the plcopen
+            // types live.
+            Type type = typeof(IPlcOpenType).Assembly.GetType(plcNS + "." + dataType);
             if (type == null)
             {
                 error = "dataType " + dataType + " 不支持";
