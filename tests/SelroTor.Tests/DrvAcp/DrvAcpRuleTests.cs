@@ -46,7 +46,7 @@ namespace SelroTor.Tests.DrvAcp
         [InlineData("<OpcLineConfig><ConnectionOptions><IP>127.0.0.1</IP></ConnectionOptions></OpcLineConfig>", "127.0.0.1")]
         [InlineData("<AnyRoot><ConnectionOptions/></AnyRoot>", "")]
         [InlineData("<OpcLineConfig/>", null)]
-        public void LineConfig_LoadsTheAddressOrKeepsTheDefault(string xml, string address)
+        public void LineConfig_LoadsTheAddressOrKeepsTheDefault(string xml, string? address)
         {
             using AcpTestHost host = new();
             File.WriteAllText(Path.Combine(host.Dir, "line.xml"), xml);
