@@ -2,7 +2,6 @@ using Prism.Commands;
 using Prism.Mvvm;
 using System.Windows;
 using System.Windows.Controls;
-using XvisualCommon.AgentVariable;
 using System.Windows.Data;
 using SelroTor.Models;
 using System.Collections.ObjectModel;

@@ -1,20 +1,15 @@
 using AutoMapper;
-using AvalonDock.Layout;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using DryIoc;
 using DryIoc.ImTools;
-using Microsoft.IdentityModel.Tokens;
+using IContainer = DryIoc.IContainer;
 using Scada.Admin;
 using Scada.Admin.Messages;
 using Scada.Data.Entities;
-using ScadaAdmin;
-using ScadaAdmin.ViewModels.Tables;
 using ScadaAdminPresentation.Extension;
 using ScadaAdminPresentation.Models;
-using ScadaAdminPresentation.UserControls.Select;
-using ScadaAdminPresentation.UserControls.TableControl;
 using ScadaAdminPresentation.ViewModels.ManagerTree.Views;
 using ScadaCommon;
 using ScadaMapping.Entities;
@@ -37,13 +32,9 @@ using XvisualCommon.Services;
 using XvisualControls;
 using XvisualControls.Args;
 using SelroTor.Converters;
-using SelroTor.Events;
 using SelroTor.Messages;
 using SelroTor.Models;
 using SelroTor.Providers;
-using SelroTor.Support.Services;
-using SelroTor.Support.Windows;
-using SelroTor.ViewModels.DiagramEditor;
 using SelroTor.Views.SystemConfig;
 
 namespace SelroTor.ViewModels.SystemConfig

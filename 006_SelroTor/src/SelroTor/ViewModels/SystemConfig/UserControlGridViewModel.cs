@@ -10,7 +10,6 @@ using Microsoft.Win32;
 using Prism.DryIoc;
 using Prism.Ioc;
 using ScadaAdminPresentation.Extension;
-using ScadaAdminPresentation.General;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -28,7 +27,6 @@ using SelroTor.Converters;
 using SelroTor.Messages;
 using SelroTor.Models;
 using SelroTor.Providers;
-using SelroTor.ViewModels.Models;
 using XvisualCommon.Services;
 using Scada.Data.Entities;
 
