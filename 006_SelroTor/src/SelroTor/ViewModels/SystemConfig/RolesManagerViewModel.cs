@@ -12,7 +12,6 @@ using ScadaAdminPresentation.Extension;
 using ScadaAdminPresentation.Models;
 using ScadaAdminPresentation.ViewModels.ManagerTree.Views;
 using ScadaCommon;
-using ScadaMapping.Entities;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
