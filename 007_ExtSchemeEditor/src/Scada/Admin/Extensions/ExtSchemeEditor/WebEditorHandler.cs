@@ -17,6 +17,7 @@ using XvisualCommon.Interfaces;
 using SelroTor.ViewModels.Messages;
 using SelroTor.ViewModels.Messages.ConfigDataMessages;
 using SelroTor.ViewModels.Messages.DocumentMessage.Views;
+using WebViewMessageHandler.Models;
 
 namespace Scada.Admin.Extensions.ExtSchemeEditor
 {
