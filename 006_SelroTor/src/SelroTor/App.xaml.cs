@@ -28,21 +28,21 @@ using SelroTor.Views;
 using SelroTor.ViewModels;
 using Prism.DryIoc;
 using SelroTor.Behaviors;
-using BridavelCommon.Providers;
-using BridavelCommon.Language;
+using XvisualCommon.Providers;
+using XvisualCommon.Language;
 using SelroTor.ViewModels.ApplicationOptionNode;
 using SelroTor;
 using SelroTor.Infrastructure;
 
 using Prism.Container.DryIoc;
 
-using BridavelCommon.Misc;
+using XvisualCommon.Misc;
 
-using BridavelCommon.AOP.LoadingAOP;
+using XvisualCommon.AOP.LoadingAOP;
 
-using BridavelControls.Controls;
+using XvisualControls.Controls;
 using SelroTor.Views.ApplicationOptionNode;
-using BridavelCommon.Utils;
+using XvisualCommon.Utils;
 using SelroTor.Commands.ViewModel;
 using AutoMapper;
 
@@ -119,7 +119,7 @@ namespace SelroTor
             
             var moduleTypes = new[]
 {
-                typeof(BridavelCommon.BridavelCommonModule),
+                typeof(XvisualCommon.XvisualCommonModule),
                 typeof(SelroTorModule),
                 typeof(Scada.Admin.App.AdminModule),
                 typeof(ScadaAdminPresentationCommon.PresentationCommonModule),

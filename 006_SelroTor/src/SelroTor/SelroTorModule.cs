@@ -10,26 +10,26 @@ using ScadaAdminPresentation.Presentation;
 using ScadaAdminPresentation.Services;
 using ScadaAdminPresentation.ViewModels;
 using ScadaAdminPresentationCommon.Infrastructure;
-using BridavelCommon.AutoRegister;
+using XvisualCommon.AutoRegister;
 using CommunityToolkit.Mvvm.Messaging;
 using System.Windows.Controls;
 
-using BridavelCommon.Config;
+using XvisualCommon.Config;
 using ScadaMapping;
 using SelroTor.ViewModels;
 
-using BridavelCommon.Infrastructure;
+using XvisualCommon.Infrastructure;
 using System.Windows;
 using SelroTor.Views;
 
-using BridavelControls;
+using XvisualControls;
 
 namespace SelroTor
 {
     /// <summary>
     /// Listed in the module types registered by App.RegisterTypes.
     /// </summary>
-    public class SelroTorModule : IBridavelModule
+    public class SelroTorModule : IXvisualModule
     {
         /// <summary>
         /// Receives the DryIoc container when loaded; this module adds nothing to it.

@@ -1,7 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
-using BridavelCommon.AutoRegister.Attributes;
-using BridavelCommon.Commands;
-using BridavelCommon.Interfaces;
+using XvisualCommon.AutoRegister.Attributes;
+using XvisualCommon.Commands;
+using XvisualCommon.Interfaces;
 
 namespace SelroTor.Commands;
 

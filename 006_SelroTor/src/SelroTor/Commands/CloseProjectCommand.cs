@@ -3,10 +3,10 @@ using System.ComponentModel;
 using DryIoc;
 using PropertyChainObserver;
 using Scada.Admin.Project;
-using BridavelCommon.AutoRegister.Attributes;
-using BridavelCommon.Commands;
-using BridavelCommon.Extensions;
-using BridavelCommon.Interfaces;
+using XvisualCommon.AutoRegister.Attributes;
+using XvisualCommon.Commands;
+using XvisualCommon.Extensions;
+using XvisualCommon.Interfaces;
 
 namespace SelroTor.Commands
 {

@@ -2,9 +2,9 @@ using Scada.Admin.Interfaces;
 using Scada.CustomDataExt.Models;
 using DryIoc;
 using System.Windows;
-using BridavelCommon.AutoRegister.Attributes;
-using BridavelCommon.Extensions;
-using BridavelCommon.Interfaces;
+using XvisualCommon.AutoRegister.Attributes;
+using XvisualCommon.Extensions;
+using XvisualCommon.Interfaces;
 using Scada.Admin.Extensions.ExtSchemeEditor.Forms;
 using Scada.Admin.Extensions.ExtSchemeEditor;
 

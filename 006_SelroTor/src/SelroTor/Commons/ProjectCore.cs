@@ -10,11 +10,11 @@ using ScadaAdminPresentation.ViewModels.ManagerTree.Assets;
 using ScadaAdminPresentation.ViewModels.ManagerTree.Views;
 using System.IO;
 using System.Windows.Forms;
-using BridavelCommon.AutoRegister.Attributes;
-using BridavelCommon.Commands;
-using BridavelCommon.Extensions;
-using BridavelCommon.Interfaces;
-using BridavelCommon.Providers;
+using XvisualCommon.AutoRegister.Attributes;
+using XvisualCommon.Commands;
+using XvisualCommon.Extensions;
+using XvisualCommon.Interfaces;
+using XvisualCommon.Providers;
 using SelroTor.Commands;
 using SelroTor.ViewModels;
 

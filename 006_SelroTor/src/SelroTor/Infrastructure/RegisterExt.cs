@@ -4,9 +4,9 @@ using System.ComponentModel;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
-using BridavelCommon.AutoRegister;
-using BridavelCommon.AutoRegister.Attributes;
-using BridavelCommon.Commands;
+using XvisualCommon.AutoRegister;
+using XvisualCommon.AutoRegister.Attributes;
+using XvisualCommon.Commands;
 
 
 namespace SelroTor.Infrastructure
@@ -15,14 +15,14 @@ namespace SelroTor.Infrastructure
     {
         /// <summary>
         /// Scans the whole assembly of each module type; types that do not implement
-        /// IBridavelModule are skipped silently, and passing two modules from one assembly
+        /// IXvisualModule are skipped silently, and passing two modules from one assembly
         /// registers its types twice.
         /// </summary>
         public static void RegistModules(this IContainer container, params Type[] modules)
         {
             foreach (var moduleType in modules)
             {
-                if (typeof(IBridavelModule).IsAssignableFrom(moduleType))
+                if (typeof(IXvisualModule).IsAssignableFrom(moduleType))
                 {
                     var assembly = Assembly.GetAssembly(moduleType);
                     var types = assembly.GetTypes();
@@ -59,7 +59,7 @@ namespace SelroTor.Infrastructure
                     // The module's Loaded hook runs only after all its attributed types are
                     // registered, so it can resolve them; the module needs a parameterless
                     // constructor.
-                    var modInstance = Activator.CreateInstance(moduleType) as IBridavelModule;
+                    var modInstance = Activator.CreateInstance(moduleType) as IXvisualModule;
 
                     modInstance.Loaded(container);
                 }
@@ -97,7 +97,7 @@ namespace SelroTor.Infrastructure
         }
 
         /// <summary>
-        /// The command type is a singleton, and it is also exposed as IBridavelCommand under the
+        /// The command type is a singleton, and it is also exposed as IXvisualCommand under the
         /// attribute key, so a command can be looked up by key or by type.
         /// </summary>
         private static void RegisterCommand(this IContainer container, Type type, RegisterAsCommandAttribute attr)
@@ -106,8 +106,8 @@ namespace SelroTor.Infrastructure
             container.Register(type, reuse: reuseLifeTime);
             // The Lazy is read straight away, so it defers nothing; the delegate just resolves the
             // singleton registered above.
-            container.RegisterDelegate(typeof(IBridavelCommand), r
-                    => new Lazy<IBridavelCommand>(() => (IBridavelCommand)r.Resolve(type)).Value,
+            container.RegisterDelegate(typeof(IXvisualCommand), r
+                    => new Lazy<IXvisualCommand>(() => (IXvisualCommand)r.Resolve(type)).Value,
                     reuse: Reuse.Singleton,
                     ifAlreadyRegistered: default,
                     serviceKey: attr.Key);

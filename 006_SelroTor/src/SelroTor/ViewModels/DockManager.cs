@@ -14,10 +14,10 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using BridavelCommon.AutoRegister;
-using BridavelCommon.AutoRegister.Attributes;
-using BridavelCommon.Interfaces;
-using BridavelCommon.Language;
+using XvisualCommon.AutoRegister;
+using XvisualCommon.AutoRegister.Attributes;
+using XvisualCommon.Interfaces;
+using XvisualCommon.Language;
 using SelroTor.ViewModels.ApplicationOptionNode;
 using SelroTor.ViewModels.Messages.DocumentMessage;
 using SelroTor.ViewModels.SystemConfig;
@@ -46,13 +46,13 @@ public class DockManager : ObservableObject, IDockManager
 
     /// <inheritdoc />
     [ObservableProperty]
-    private ObservableCollection<IBridavelView> _documents;
+    private ObservableCollection<IXvisualView> _documents;
     [ObservableProperty]
-    private IBridavelView _activePane;
+    private IXvisualView _activePane;
     #endregion
     public DockManager(Scada.Admin.App.Code.AppData appData, IContainer container, IMessenger messenger, ILanguageManager languageManager)
     {
-        Documents = new ObservableCollection<IBridavelView>();
+        Documents = new ObservableCollection<IXvisualView>();
 
         _appData = appData;
         _container = container;
@@ -232,7 +232,7 @@ public class DockManager : ObservableObject, IDockManager
     /// 关闭视图
     /// </summary>
     /// <param name="view"></param>
-    private void CloseView(IBridavelView view, out bool cancel)
+    private void CloseView(IXvisualView view, out bool cancel)
     {
         // A null view, such as an unknown ContentId, returns with cancel false and nothing closed.
         cancel = false;

@@ -12,7 +12,7 @@ public class DocumentViewModel : PaneViewModel
     private DocumentViewModel(IChildForm control) : base(control)
     {
         // 绑定 IDocumentForm 的 Title 属性
-        if (control is BridavelCommon.Interfaces.IDocumentForm documentForm)
+        if (control is XvisualCommon.Interfaces.IDocumentForm documentForm)
         {
             WeakEventHelper.BindPropertyChanged(documentForm,
                 x => x.Title,

@@ -3,7 +3,7 @@ using Scada.Admin.App.Forms;
 using System;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using XvisualCommon.Aop.LoadingAOP;
+using XvisualCommon.AOP.LoadingAOP;
 using XvisualCommon.AutoRegister;
 using XvisualCommon.AutoRegister.Attributes;
 using XvisualCommon.Interfaces;

@@ -4,8 +4,8 @@ using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using AvalonDock;
 using CommunityToolkit.Mvvm.Messaging;
-using BridavelCommon.AutoRegister.Attributes;
-using BridavelCommon.Commands;
+using XvisualCommon.AutoRegister.Attributes;
+using XvisualCommon.Commands;
 using SelroTor.Commands.ViewModel;
 using SelroTor.ViewModels;
 

@@ -2,9 +2,9 @@ using Scada.Admin.App.Forms;
 using Scada.Admin.App.Tools;
 using System.Windows;
 using System.Windows.Controls;
-using BridavelCommon.AutoRegister;
-using BridavelCommon.AutoRegister.Attributes;
-using BridavelCommon.Providers;
+using XvisualCommon.AutoRegister;
+using XvisualCommon.AutoRegister.Attributes;
+using XvisualCommon.Providers;
 
 namespace SelroTor.Views
 {

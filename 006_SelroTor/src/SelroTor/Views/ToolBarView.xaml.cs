@@ -1,5 +1,5 @@
-using BridavelCommon.AutoRegister;
-using BridavelCommon.AutoRegister.Attributes;
+using XvisualCommon.AutoRegister;
+using XvisualCommon.AutoRegister.Attributes;
 using SelroTor.ViewModels;
 
 namespace SelroTor.Views

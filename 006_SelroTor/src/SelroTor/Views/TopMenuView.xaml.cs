@@ -1,4 +1,4 @@
-using BridavelCommon.AutoRegister.Attributes;
+using XvisualCommon.AutoRegister.Attributes;
 using SelroTor.ViewModels;
 
 namespace SelroTor.Views

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using BridavelCommon.AutoRegister;
-using BridavelCommon.AutoRegister.Attributes;
+using XvisualCommon.AutoRegister;
+using XvisualCommon.AutoRegister.Attributes;
 using SelroTor.ViewModels.ApplicationOptionNode;
 
 namespace SelroTor.Views.ApplicationOptionNode

@@ -2,8 +2,8 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using BridavelCommon.AutoRegister;
-using BridavelCommon.AutoRegister.Attributes;
+using XvisualCommon.AutoRegister;
+using XvisualCommon.AutoRegister.Attributes;
 using SelroTor.ViewModels.ApplicationOptionNode;
 
 namespace SelroTor.Views.ApplicationOptionNode

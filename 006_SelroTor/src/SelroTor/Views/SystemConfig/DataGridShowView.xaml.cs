@@ -1,7 +1,7 @@
 using System.Windows.Controls;
 using Xceed.Wpf.Toolkit.Primitives;
-using BridavelCommon.AutoRegister;
-using BridavelCommon.AutoRegister.Attributes;
+using XvisualCommon.AutoRegister;
+using XvisualCommon.AutoRegister.Attributes;
 using SelroTor.ViewModels.SystemConfig;
 
 namespace SelroTor.Views.SystemConfig

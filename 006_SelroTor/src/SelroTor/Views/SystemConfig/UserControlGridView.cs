@@ -3,8 +3,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Xceed.Wpf.Toolkit;
-using BridavelCommon.AutoRegister;
-using BridavelCommon.AutoRegister.Attributes;
+using XvisualCommon.AutoRegister;
+using XvisualCommon.AutoRegister.Attributes;
 using SelroTor.ViewModels.SystemConfig;
 
 namespace SelroTor.Views.SystemConfig
