@@ -58,11 +58,11 @@ namespace XvisualCommon.Services
             return Task.CompletedTask;
         }
 
-        /// <summary>Keeps the stored rows of a page, in number order, for a later comparison.</summary>
+        /// <summary>The stored rows of a page, in number order; they are kept for a later comparison.</summary>
         protected List<T> QueryPage(int skip, int take, Func<T, bool> filter)
         {
             _lastQuery = Table.Where(filter ?? (_ => true)).Skip(skip).Take(take).Select(Copy).ToList();
-            return _lastQuery;
+            return _lastQuery.Select(Copy).ToList();
         }
 
         /// <summary>True when the rows hold the same values, in the same order, as the last query.</summary>
