@@ -106,6 +106,7 @@ internal class SubscriptionManager : ISubscriptionManager, ISessionLogoutService
     public async Task OnClientUnsubscribedAsync(WebSocket socket)
     {
         await _connectionManager.RemoveSocketAsync(socket);
+        foreach (var bag in _subscriptions.Values) bag.TryRemove(socket, out _);
         TryCleanEmptyBag();
     }
     void TryCleanEmptyBag()
