@@ -16,16 +16,17 @@ namespace SelroTor.Infrastructure
         /// <summary>
         /// Scans the whole assembly of each module type; types that do not implement
         /// IBridavelModule are skipped silently, and passing two modules from one assembly
-        /// registers its types twice.
+        /// registers its types once.
         /// </summary>
         public static void RegistModules(this IContainer container, params Type[] modules)
         {
+            var scanned = new HashSet<Assembly>();
             foreach (var moduleType in modules)
             {
                 if (typeof(IBridavelModule).IsAssignableFrom(moduleType))
                 {
                     var assembly = Assembly.GetAssembly(moduleType);
-                    var types = assembly.GetTypes();
+                    var types = scanned.Add(assembly) ? assembly.GetTypes() : Type.EmptyTypes;
 
                     // Services are registered in a first pass so that commands and views
                     // registered later can depend on them, whatever order the types come back in.

@@ -30,7 +30,7 @@ namespace SelroTor.ViewModels;
 /// collection and ActivePane.
 /// </summary>
 [RegisterAsService(Lifetime.Singleton, typeof(IDockManager))]
-public class DockManager : ObservableObject, IDockManager
+public partial class DockManager : ObservableObject, IDockManager
 {
     private Scada.Admin.App.Code.AppData _appData;
 

@@ -4,7 +4,7 @@ using Scada.Admin.Interfaces;
 
 namespace SelroTor.ViewModels;
 
-public class DocumentViewModel : PaneViewModel
+public partial class DocumentViewModel : PaneViewModel
 {
     /// <summary>
     /// For IDocumentForm content, the tab title follows later changes to the form's Title.

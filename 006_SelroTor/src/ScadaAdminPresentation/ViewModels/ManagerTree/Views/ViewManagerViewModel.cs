@@ -485,7 +485,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
             return new[] { root };
         }
 
-        public (bool result, string error) ValidCanExcute(ViewNode data, ViewNode parent)
+        public (bool IsSucceed, string ErrorMessage) ValidCanExcute(ViewNode data, ViewNode parent)
         {
             // Names only have to be unique among siblings of the same type, so a folder and a view
             // may share a name. Comparison is case-sensitive. Matching on Id != data.Id lets a
@@ -523,7 +523,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
             return (true, string.Empty);
         }
 
-        public (bool result, string error) ValidCanExcute(ViewNode data)
+        public (bool IsSucceed, string ErrorMessage) ValidCanExcute(ViewNode data)
         {
             // Parent lookup falls back to Root for top-level nodes. If ParentId names no existing
             // node, parent is null and the overload above throws on parent.Children.

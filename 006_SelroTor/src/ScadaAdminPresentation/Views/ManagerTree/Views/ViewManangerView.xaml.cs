@@ -58,48 +58,48 @@ public partial class ViewManangerView : UserControl
 
         // Maps a (dragged type, target type) pair to a rule that turns the pointer's Y offset and
         // the row height into a highlight brush and a drop position. Any pair not listed is
-        // refused, so a Dir can never be dropped onto a View and nothing can be dropped beside
+        // refused, so a Folder can never be dropped onto a View and nothing can be dropped beside
         // Root.
         ViewNodeDropResult = new()
         {
             // 视图
             { (ViewMetaType.View, ViewMetaType.View), (y, h) => DragLocate(y, h, true, false) },
-            { (ViewMetaType.View, ViewMetaType.Dir), (y, h) => DragLocate(y, h, false, true) },
+            { (ViewMetaType.View, ViewMetaType.Folder), (y, h) => DragLocate(y, h, false, true) },
             { (ViewMetaType.View, ViewMetaType.Root), (y, h) => DragLocate(y, h, false, true) },
             // 目录
-            { (ViewMetaType.Dir, ViewMetaType.Dir), (y, h) => DragLocate(y, h, true, true) },
-            { (ViewMetaType.Dir, ViewMetaType.Root), (y, h) => DragLocate(y, h, false, true) },
+            { (ViewMetaType.Folder, ViewMetaType.Folder), (y, h) => DragLocate(y, h, true, true) },
+            { (ViewMetaType.Folder, ViewMetaType.Root), (y, h) => DragLocate(y, h, false, true) },
         };
     }
 
     /// <summary>
     /// HandledAround allows dropping above or below the target as a sibling, and HandledOn allows
-    /// dropping into it. With both set on a 40px row, Y below 10 gives Up, Y above 30 gives Down,
-    /// and anything between gives Over.
+    /// dropping into it. With both set on a 40px row, Y below 10 gives Above, Y above 30 gives
+    /// Below, and anything between gives Child.
     /// </summary>
     private static (Brush, DragDropPosition) DragLocate(double y, double height, bool HandledAround, bool HandledOn)
     {
-        (Brush, DragDropPosition) tupl = (DefaultBrush, DragDropPosition.Over);
+        (Brush, DragDropPosition) tupl = (DefaultBrush, DragDropPosition.Child);
 
-        // When neither flag is set, the default of DefaultBrush with Over is returned.
+        // When neither flag is set, the default of DefaultBrush with Child is returned.
         if (HandledAround && HandledOn)
         {
             // 在上面 / 在下面 / 覆盖
             if (y < height / 4)
-                tupl = (TopBrush, DragDropPosition.Up);
+                tupl = (TopBrush, DragDropPosition.Above);
             else if (y > height * 3 / 4)
-                tupl = (BottomBrush, DragDropPosition.Down);
+                tupl = (BottomBrush, DragDropPosition.Below);
             else
-                tupl = (OverBrush, DragDropPosition.Over);
+                tupl = (OverBrush, DragDropPosition.Child);
         }
         else if (HandledAround)
         {
             // 环绕
-            tupl = y < (height / 2) ? (TopBrush, DragDropPosition.Up) : (BottomBrush, DragDropPosition.Down);
+            tupl = y < (height / 2) ? (TopBrush, DragDropPosition.Above) : (BottomBrush, DragDropPosition.Below);
         }
         else if (HandledOn)
         {
-            tupl = (OverBrush, DragDropPosition.Over);
+            tupl = (OverBrush, DragDropPosition.Child);
         }
 
         return tupl;
@@ -169,10 +169,10 @@ public partial class ViewManangerView : UserControl
 
         border.Background = brush;
 
-        // Up and Down insert the node beside the target, so the new parent is the target's parent.
-        // Over puts the node inside the target itself.
+        // Above and Below insert the node beside the target, so the new parent is the target's parent.
+        // Child puts the node inside the target itself.
         var tpl = model.ValidCanExcute(dragNode,
-            position is DragDropPosition.Over ? dropNode : dropNode.Parent);
+            position is DragDropPosition.Child ? dropNode : dropNode.Parent);
 
         if (!tpl.IsSucceed)
         {
