@@ -1,7 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using DryIoc;
 using XvisualCommon.Language;
-using XvisualCommon.Utils;
+using XvisualCommon.Misc;
 
 namespace SelroTor.ViewModels;
 
