@@ -94,7 +94,7 @@ public partial class ProjectCore : ViewModelBase, IProjectCore
         }
         else
         {
-            MessageBox.Show(Locale.Get("Scada.Admin.App.Forms.FrmMain", "ProjectAlreadyOpenedMessage"),
+            System.Windows.Forms.MessageBox.Show(Locale.Get("Scada.Admin.App.Forms.FrmMain", "ProjectAlreadyOpenedMessage"),
                  Locale.Get("Scada.Admin.MessageBox", "Error"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             commandCenter.GetOrDefaultCommand<ShowStartPageCommand>().Execute();
         }
