@@ -1,0 +1,49 @@
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
+using DryIoc;
+using XvisualCommon.Language;
+using XvisualCommon.Misc;
+
+namespace SelroTor.Tests.IDE
+{
+    /// <summary>
+    /// What the IDE's start gives the classes under test: the program's container with the language
+    /// dictionaries loaded, as App.RegisterTypes does.
+    /// </summary>
+    internal static class IdeHost
+    {
+        private static readonly Lazy<Container> container = new(() =>
+        {
+            var c = new Container();
+            var languageManager = new LanguageManager(c, null);
+            languageManager.LoadAllResources();
+            c.RegisterInstance<ILanguageManager>(languageManager);
+            return c;
+        });
+
+        private static readonly Lazy<Assembly> presentationCore = new(() =>
+        {
+            var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
+            assembly.DefineDynamicModule("PresentationCore")
+                .DefineType("System.Windows.UIElement", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+            return assembly;
+        });
+
+        public static Container Start()
+        {
+            IOCHelper.Container = container.Value;
+            return container.Value;
+        }
+
+        /// <summary>
+        /// The IDE's contracts constrain a type parameter to the desktop runtime's UIElement, so loading
+        /// them asks for PresentationCore, which this runtime lacks: the test run lends it an assembly
+        /// holding that empty class alone. No desktop code runs.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void LendPresentationCore() =>
+            AppDomain.CurrentDomain.AssemblyResolve += (_, e) =>
+                new AssemblyName(e.Name).Name == "PresentationCore" ? presentationCore.Value : null;
+    }
+}
