@@ -8,7 +8,6 @@ global using CommunityToolkit.Mvvm.ComponentModel;
 global using CommunityToolkit.Mvvm.Input;
 global using CommunityToolkit.Mvvm.Messaging;
 global using DryIoc;
-global using IContainer = DryIoc.IContainer;
 global using Scada.Admin.App.Code;
 global using Scada.Admin.Interfaces;
 global using Scada.CustomDataExt.Models;

@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
 using System.ComponentModel;
 using DryIoc;
+using IContainer = DryIoc.IContainer;
 using PropertyChainObserver;
 using Scada.Admin.Project;
 using XvisualCommon.AutoRegister.Attributes;

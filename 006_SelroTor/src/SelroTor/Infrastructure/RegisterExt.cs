@@ -1,5 +1,6 @@
 using AutoMapper;
 using DryIoc;
+using IContainer = DryIoc.IContainer;
 using System.ComponentModel;
 using System.Reflection;
 using System.Windows;
