@@ -1,5 +1,6 @@
 using AutoMapper;
 using DryIoc;
+using IContainer = DryIoc.IContainer;
 using System.ComponentModel;
 using System.Reflection;
 using System.Windows;
@@ -16,16 +17,17 @@ namespace SelroTor.Infrastructure
         /// <summary>
         /// Scans the whole assembly of each module type; types that do not implement
         /// IXvisualModule are skipped silently, and passing two modules from one assembly
-        /// registers its types twice.
+        /// registers its types once.
         /// </summary>
         public static void RegistModules(this IContainer container, params Type[] modules)
         {
+            var scanned = new HashSet<Assembly>();
             foreach (var moduleType in modules)
             {
                 if (typeof(IXvisualModule).IsAssignableFrom(moduleType))
                 {
                     var assembly = Assembly.GetAssembly(moduleType);
-                    var types = assembly.GetTypes();
+                    var types = scanned.Add(assembly) ? assembly.GetTypes() : Type.EmptyTypes;
 
                     // Services are registered in a first pass so that commands and views
                     // registered later can depend on them, whatever order the types come back in.
