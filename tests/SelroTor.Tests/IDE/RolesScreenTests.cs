@@ -1,0 +1,101 @@
+using CommunityToolkit.Mvvm.Messaging;
+using Scada.Data.Entities;
+using ScadaAdminPresentation.Models;
+using SelroTor.Messages;
+using SelroTor.Models;
+using SelroTor.ViewModels.SystemConfig;
+using Xunit;
+using static SelroTor.Tests.IDE.UsersRolesScreens;
+
+namespace SelroTor.Tests.IDE
+{
+    /// <summary>The roles screen (job 22) over the configuration tables, through RoleService and UserService.</summary>
+    public sealed class RolesScreenTests : IDisposable
+    {
+        private readonly UsersRolesScreens host = new();
+        private readonly ViewNode main = new() { Name = "Main" };
+        private readonly ViewNode alarms = new() { Name = "Alarms" };
+
+        public RolesScreenTests()
+        {
+            host.Seed(
+                [Role(1, "Administrator", "/" + main.Id), Role(2, "Guest", ""), Role(3, "Operator", "/" + main.Id),
+                 Role(4, "Unused", "/" + alarms.Id, "spare"), Role(5, "Viewer", alarms.Id.ToString())],
+                [new User { ID = 1, Name = "admin", Roles = [1] }, new User { ID = 2, Name = "op", Roles = [3] }]);
+        }
+
+        public void Dispose() => host.Dispose();
+
+        private static Role Role(int id, string name, string defaultPage, string descr = null) =>
+            new() { ID = id, Name = name, Enabled = true, DefaultPage = defaultPage, Descr = descr };
+
+        // Init without its WPF command step
+        private RolesManagerViewModel Open() => Open<RolesManagerViewModel>(vm =>
+        {
+            vm.RoleService = host.Roles;
+            vm.UserService = host.Users;
+            Set(vm, "_DockManager", host.Docks);
+            vm.LanguageManager = host.Texts;
+            vm.ViewNodes = new([main, alarms]);
+            vm.PageSize = 10;
+        }, "InitRolesAll", "InitPagesParameter");
+
+        [Fact]
+        public void Job22_Roles_LoadAddEditRemoveSubmit_AReloadShowsThemAndTheUsersScreenIsTold()
+        {
+            var vm = Open();
+            Assert.Equal(["Main", "", "Main", "Alarms", "Alarms"], vm.RoleModels.Select(r => r.DefaultPageModel));
+            Assert.Equal([false, false, true, true, true], vm.RoleModels.Select(r => r.IsDefult));
+
+            Call(vm, "AddLineBtnExecute");
+            var added = vm.RoleModels[^1];
+            Assert.Equal((100, EditType.AddNew, "Main"), (added.ID, added.EditedType, added.DefaultPageModel));
+            (added.NameModel, added.DefaultPageModel, added.DescrModel) = ("Maintainer", "Alarms", "night shift");
+            var edited = vm.RoleModels[2];
+            edited.EnabledModel = false;
+            edited.EditedType = EditType.Edited; // as the enabled box's change marks it
+            var removed = vm.RoleModels[3];
+            removed.EditedType = EditType.Remove; // as the confirmed delete leaves it
+            Get<List<RoleModel>>(vm, "RemoveRoleModel").Add(removed);
+            List<string> told = null;
+            object usersScreen = new();
+            WeakReferenceMessenger.Default.Register<MessageRole>(usersScreen, (_, m) => told = m.RemoveRoles.Select(r => r.Name).ToList());
+
+            try
+            {
+                Assert.False(vm.SubmitUserData(false));
+            }
+            finally
+            {
+                WeakReferenceMessenger.Default.UnregisterAll(usersScreen);
+            }
+
+            var roles = host.Reload().Role;
+            Assert.Null(roles.GetItem(4));
+            Assert.False(roles.GetItem(3).Enabled);
+            var stored = roles.Single(r => r.Name == "Maintainer");
+            Assert.True(stored.ID >= 100);
+            Assert.Equal(("/" + alarms.Id, "night shift"), (stored.DefaultPage, stored.Descr));
+            Assert.Equal(["Unused"], told);
+            Assert.Equal(["Administrator", "Guest", "Operator", "Viewer", "Maintainer"], vm.RoleModels.Select(r => r.NameModel));
+            Assert.Equal(stored.ID, vm.RoleModels[^1].ID);
+            Assert.False(vm.HasUpdate);
+        }
+
+        [Theory]
+        [InlineData("3", new[] { "Operator" })]          // an ID alone
+        [InlineData("Alarm", new[] { "Unused" })]        // the view that the role opens
+        [InlineData("spare", new[] { "Unused" })]        // description
+        [InlineData("er", new[] { "Operator", "Viewer" })] // name
+        [InlineData("op", new string[0])]                // names are matched with their case
+        public void Search_FindsRolesByIdNameDescriptionOrDefaultView(string text, string[] names)
+        {
+            var vm = Open();
+
+            vm.SearchText = text;
+            Call(vm, "SearchExecute");
+
+            Assert.Equal(names, vm.RoleModels.Select(r => r.NameModel));
+        }
+    }
+}
