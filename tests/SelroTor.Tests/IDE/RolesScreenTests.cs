@@ -58,8 +58,10 @@ namespace SelroTor.Tests.IDE
             removed.EditedType = EditType.Remove; // as the confirmed delete leaves it
             Get<List<RoleModel>>(vm, "RemoveRoleModel").Add(removed);
             List<string> told = null;
+            string editorTold = null;
             object usersScreen = new();
             WeakReferenceMessenger.Default.Register<MessageRole>(usersScreen, (_, m) => told = m.RemoveRoles.Select(r => r.Name).ToList());
+            WeakReferenceMessenger.Default.Register<SelroTor.ViewModels.Messages.ConfigDataMessages.ConfigDatabaseUpdateMessage>(usersScreen, (_, m) => editorTold = m.TableName);
 
             try
             {
@@ -77,6 +79,7 @@ namespace SelroTor.Tests.IDE
             Assert.True(stored.ID >= 100);
             Assert.Equal(("/" + alarms.Id, "night shift"), (stored.DefaultPage, stored.Descr));
             Assert.Equal(["Unused"], told);
+            Assert.Equal("Role", editorTold); // the scheme editor pushes the roles again
             Assert.Equal(["Administrator", "Guest", "Operator", "Viewer", "Maintainer"], vm.RoleModels.Select(r => r.NameModel));
             Assert.Equal(stored.ID, vm.RoleModels[^1].ID);
             Assert.False(vm.HasUpdate);

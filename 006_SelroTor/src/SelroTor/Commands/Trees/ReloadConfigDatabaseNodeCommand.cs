@@ -26,6 +26,7 @@ namespace SelroTor.Commands.Trees
             // The reload is delegated to the main form's menu handler, which is passed null sender
             // and arguments.
             container.Resolve<FrmMain>().miBaseReload_Click(null, null);
+            WeakReferenceMessenger.Default.Send(new SelroTor.ViewModels.Messages.ConfigDataMessages.ConfigDatabaseUpdateMessage("Cnl"));
         }
     }
 }

@@ -1123,6 +1123,7 @@ namespace SelroTor.ViewModels.SystemConfig
             // Other views are told about the update, add and remove lists. The same list instances
             // are cleared by the callers right after SubmitPage returns.
             WeakReferenceMessenger.Default.Send(new MessageRole(updata, add, remove));
+            WeakReferenceMessenger.Default.Send(new SelroTor.ViewModels.Messages.ConfigDataMessages.ConfigDatabaseUpdateMessage("Role"));
         }
 
         public bool JudgeRoleCited()
