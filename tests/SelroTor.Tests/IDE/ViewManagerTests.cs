@@ -10,6 +10,7 @@ using ScadaAdminPresentation.ViewModels.ManagerTree.Views;
 using ScadaMapping;
 using Scada.Web;
 using SelroTor.ViewModels.ApplicationOptionNode;
+using XvisualCommon.Interfaces;
 using XvisualCommon.Language;
 using Xunit;
 
@@ -163,6 +164,19 @@ namespace SelroTor.Tests.IDE
             Assert.Equal(view2.Id.ToString(), web._WebSetting.DefaultView);
             var reopened = new WebConfigViewModel(appData, manager);
             Assert.Equal((false, "Two", false), (reopened.IsLogin, reopened.DefaultView?.Name, reopened.IsModified));
+        }
+
+        [Fact]
+        public void FolderIsNotRemovedWhileTheWebStartPageIsAViewInside()
+        {
+            var options = new WebConfigViewModel(new AppData { CurrentProject = project }, manager) { IsLogin = false, DefaultView = Node(view3) };
+            options.SaveCommand.Execute(null);
+            manager.SelectedNode = Node(folder);
+
+            // The refusal's message box needs the desktop runtime, which this run lacks: the run stops in it.
+            Exception refused = Record.Exception(() => manager.RemoveCommand.Execute(null));
+            Assert.Equal(nameof(DialogHelper.ShowInfo), refused?.TargetSite?.Name);
+            Assert.Equal(["Three"], Names(Reload().Children.Single(x => x.Name == "Folder")));
         }
 
         [Fact]

@@ -184,13 +184,13 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
             //视图元数据Id
             var Metaids = models.Select(x => x.Id);
             //视图元数据Id中是否有视图在使用
-            if (this.container.Resolve<RoleService>().VerifyViewNodeCitedbyId(models[0].Id.ToString()))
+            if (Metaids.Any(x => this.container.Resolve<RoleService>().VerifyViewNodeCitedbyId(x.ToString())))
             {
                 DialogHelper.ShowInfo(this["DeleteFailedRoleUse"], this["DeleteFailed_Title"], this["ReturnButton"]);
                 return;
             }
             //识图元数据是否被web设置使用
-            if (VerifyViewNodeCitedForWeb(models[0].Id.ToString()))
+            if (Metaids.Any(x => VerifyViewNodeCitedForWeb(x.ToString())))
             {
                 DialogHelper.ShowInfo(this["DeleteFailedWebUse"], this["DeleteFailed_Title"], this["ReturnButton"]);
                 return;
