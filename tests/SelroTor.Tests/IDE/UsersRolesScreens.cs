@@ -23,8 +23,9 @@ namespace SelroTor.Tests.IDE
         private static readonly Lazy<Assembly> presentationFramework = new(() =>
         {
             var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
-            assembly.DefineDynamicModule("PresentationFramework")
-                .DefineType("System.Windows.FrameworkElement", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+            var module = assembly.DefineDynamicModule("PresentationFramework");
+            module.DefineType("System.Windows.FrameworkElement", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+            module.DefineType("System.Windows.Data.IValueConverter", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract).CreateType();
             return assembly;
         });
 
@@ -50,7 +51,7 @@ namespace SelroTor.Tests.IDE
         /// <summary>
         /// The dock manager constrains a type parameter to the desktop runtime's FrameworkElement, so
         /// loading it asks for PresentationFramework: the test run lends an assembly holding that
-        /// empty class alone. No desktop code runs.
+        /// empty class and an empty converter interface alone. No desktop code runs.
         /// </summary>
         [ModuleInitializer]
         internal static void LendPresentationFramework() =>

@@ -34,13 +34,13 @@ public class PageSizeIntToStrConverter : IValueConverter
     }
 
     /// <summary>
-    /// Only a List&lt;string&gt; is converted; an ObservableCollection&lt;int&gt; is passed back
-    /// unchanged, and entries that are not integers are dropped.
+    /// A list or array of strings, such as Convert's own output, is converted; an
+    /// ObservableCollection&lt;int&gt; is passed back unchanged, and entries that are not integers are dropped.
     /// </summary>
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
     {
         ObservableCollection<int> intcollect = value as ObservableCollection<int>;
-        List<string> strCollect = value as List<string>;
+        IEnumerable<string> strCollect = value as IEnumerable<string>;
         if (strCollect != null)
         {
             intcollect = new ObservableCollection<int>();
