@@ -17,9 +17,12 @@ namespace SelroTor.Commands.ViewModel
         [RelayCommand]
         public override void Execute(object paramter = null)
         {
-            // The project is closed through its command before the WPF application shuts down.
-            cmc.GetCommand<CloseProjectCommand>().Execute();
-            System.Windows.Application.Current.Shutdown();
+            // The project is closed through its command before the WPF application shuts down; a
+            // project still open means the close prompt was cancelled, and the application stays.
+            var closeProject = cmc.GetCommand<CloseProjectCommand>();
+            closeProject.Execute();
+            if (!closeProject.CanCloseProject)
+                System.Windows.Application.Current.Shutdown();
         }
     }
 }
