@@ -62,7 +62,11 @@ namespace SelroTor.Commands
 
             // The database path depends on CurrentProject, so the project must be opened before
             // the reload.
+            var previous = projectCore.CurrentProject;
             projectCore.OpenProject(projectPath);
+            // No new project: the close was cancelled or another instance holds the file.
+            if (projectCore.CurrentProject == null || projectCore.CurrentProject == previous)
+                return;
             // The configuration database is read from the default instance's server Config folder
             // under the project directory.
             DataContext.ReloadDB(Path.Combine(projectCore.CurrentProject.ProjectDir, "Instances", "Default", "XvisualServer", "Config"));
