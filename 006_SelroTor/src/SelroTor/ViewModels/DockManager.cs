@@ -104,7 +104,7 @@ public partial class DockManager : ObservableObject, IDockManager
     public event Action<Scada.Admin.Interfaces.IChildForm> ModifyChange;
 
     /// <inheritdoc />
-    public Scada.Admin.Interfaces.IChildForm ActiveForm => _activePane.View;
+    public Scada.Admin.Interfaces.IChildForm ActiveForm => _activePane?.View;
 
     /// <inheritdoc />
     public IEnumerable<Scada.Admin.Interfaces.IChildForm> ChildForms => Documents.Select(x => x.View);
