@@ -36,7 +36,7 @@ namespace SelroTor.Commands.File
             _dockManager.SaveAll();
 
             // 保存后清除修改标识
-            _dockManager.Documents.Where(x => x.IsModified).ForEach(x => x.SetIsModified_WPF(false));
+            _dockManager.Documents.Where(x => x.IsModified).ForEach(x => x.Save());
         }
     }
 }
