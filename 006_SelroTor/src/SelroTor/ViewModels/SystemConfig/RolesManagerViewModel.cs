@@ -445,9 +445,7 @@ namespace SelroTor.ViewModels.SystemConfig
         {
             Task<List<Scada.Data.Entities.Role>> rolelist = RoleService.LoadAllAsync();
             RoleList = rolelist.GetAwaiter().GetResult();
-            // The ordered result is discarded, so RolesAll keeps the order returned by
-            // LoadAllAsync.
-            RoleList.OrderBy(r => r.ID).ToList();
+            RoleList = RoleList.OrderBy(r => r.ID).ToList();
             RolesAll = new ObservableCollection<Scada.Data.Entities.Role>(RoleList);
             // Only the first page (PageSize rows) is turned into RoleModels, and the snapshot is
             // taken from that page.
@@ -1239,9 +1237,7 @@ namespace SelroTor.ViewModels.SystemConfig
             {
                 var allRoles = RoleService.LoadAllAsync();
                 RoleList = allRoles.GetAwaiter().GetResult();
-                // The ordered result is discarded, so RoleList keeps the order returned by
-                // LoadAllAsync.
-                RoleList.OrderBy(r => r.ID).ToList();
+                RoleList = RoleList.OrderBy(r => r.ID).ToList();
                 RolesAll = new ObservableCollection<Scada.Data.Entities.Role>(RoleList);
                 #region 有删除按钮，页面数据没有问题
                 if (RolesRemove.Count > 0)
@@ -1278,7 +1274,7 @@ namespace SelroTor.ViewModels.SystemConfig
             {
                 var allRoles = RoleService.LoadAllAsync();
                 RoleList = allRoles.GetAwaiter().GetResult();
-                RoleList.OrderBy(r => r.ID).ToList();
+                RoleList = RoleList.OrderBy(r => r.ID).ToList();
                 foreach (var item in RoleList)
                 {
                     var data = RolesAll.FirstOrDefault(s => s.ID == item.ID);
