@@ -873,10 +873,9 @@ namespace SelroTor.ViewModels.SystemConfig
                     var roleNameTextBox = TemplatesProvider.Instance.FindVisualChild<TextBox>(args.EditingElement);
                     if (roleNameTextBox != null)
                     {
-                        // The name is looked up in RolesAll by the edited value itself, so when a
-                        // match is found the second test always fails and the method returns here.
-                        var roleData = RolesAll.FirstOrDefault(s => s.Name.Equals(editedItem.NameModel));
-                        if (roleData != null && !roleData.Name.Equals(editedItem.NameModel))
+                        // A stored role whose name differs from its saved one is marked edited.
+                        var roleData = RolesAll.FirstOrDefault(s => s.ID == editedItem.ID);
+                        if (roleData != null && !roleData.Name.Equals(roleNameTextBox.Text))
                         {
                             if (editedItem.EditedType == EditType.NoChange)
                             {
