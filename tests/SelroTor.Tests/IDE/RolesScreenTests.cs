@@ -15,11 +15,12 @@ namespace SelroTor.Tests.IDE
         private readonly UsersRolesScreens host = new();
         private readonly ViewNode main = new() { Name = "Main" };
         private readonly ViewNode alarms = new() { Name = "Alarms" };
+        private readonly string gone = "/" + Guid.NewGuid(); // a view since removed
 
         public RolesScreenTests()
         {
             host.Seed(
-                [Role(1, "Administrator", "/" + main.Id), Role(2, "Guest", ""), Role(3, "Operator", "/" + main.Id),
+                [Role(1, "Administrator", "/" + main.Id), Role(2, "Guest", ""), Role(3, "Operator", gone),
                  Role(4, "Unused", "/" + alarms.Id, "spare"), Role(5, "Viewer", alarms.Id.ToString())],
                 [new User { ID = 1, Name = "admin", Roles = [1] }, new User { ID = 2, Name = "op", Roles = [3] }]);
         }
@@ -44,7 +45,7 @@ namespace SelroTor.Tests.IDE
         public void Job22_Roles_LoadAddEditRemoveSubmit_AReloadShowsThemAndTheUsersScreenIsTold()
         {
             var vm = Open();
-            Assert.Equal(["Main", "", "Main", "Alarms", "Alarms"], vm.RoleModels.Select(r => r.DefaultPageModel));
+            Assert.Equal(["Main", "", "", "Alarms", "Alarms"], vm.RoleModels.Select(r => r.DefaultPageModel));
             Assert.Equal([false, false, true, true, true], vm.RoleModels.Select(r => r.IsDefult));
 
             Call(vm, "AddLineBtnExecute");
@@ -74,7 +75,7 @@ namespace SelroTor.Tests.IDE
 
             var roles = host.Reload().Role;
             Assert.Null(roles.GetItem(4));
-            Assert.False(roles.GetItem(3).Enabled);
+            Assert.Equal((false, gone), (roles.GetItem(3).Enabled, roles.GetItem(3).DefaultPage));
             var stored = roles.Single(r => r.Name == "Maintainer");
             Assert.True(stored.ID >= 100);
             Assert.Equal(("/" + alarms.Id, "night shift"), (stored.DefaultPage, stored.Descr));
@@ -83,6 +84,12 @@ namespace SelroTor.Tests.IDE
             Assert.Equal(["Administrator", "Guest", "Operator", "Viewer", "Maintainer"], vm.RoleModels.Select(r => r.NameModel));
             Assert.Equal(stored.ID, vm.RoleModels[^1].ID);
             Assert.False(vm.HasUpdate);
+
+            // An edit alone refreshes the cached roles, and coming back to the page shows it.
+            (vm.RoleModels[2].DefaultPageModel, vm.RoleModels[2].EditedType) = ("Alarms", EditType.Edited);
+            Assert.False(vm.SubmitUserData(false));
+            Call(vm, "PageChangedExeuute");
+            Assert.Equal("Alarms", vm.RoleModels[2].DefaultPageModel);
         }
 
         [Theory]

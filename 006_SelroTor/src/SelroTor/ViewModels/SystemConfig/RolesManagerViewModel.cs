@@ -1024,13 +1024,15 @@ namespace SelroTor.ViewModels.SystemConfig
         private Scada.Data.Entities.Role RoleModelCloneToRole(SelroTor.Models.RoleModel roleModel)
         {
             // AddNew rows are sent with ID 0. The ID shown in the grid (100 and up) is only a
-            // placeholder, and the real key is read back by name in ReadCurrentPageUserData.
+            // placeholder, and the real key is read back by name in ReadCurrentPageUserData. A
+            // stored role whose page names no known view keeps its stored page.
             var roleData = new Scada.Data.Entities.Role
             {
                 ID = roleModel.EditedType == EditType.AddNew ? 0 : roleModel.ID,
                 Name = roleModel.NameModel,
                 Enabled = roleModel.EnabledModel,
-                DefaultPage = "/" + ViewNodes.FirstOrDefault(s => s.Name.Equals(roleModel.DefaultPageModel))?.Id.ToString(),
+                DefaultPage = ViewNodes.FirstOrDefault(s => s.Name.Equals(roleModel.DefaultPageModel)) is ViewNode view ? "/" + view.Id.ToString()
+                    : roleModel.EditedType == EditType.AddNew ? "/" : RolesAll.FirstOrDefault(s => s.ID == roleModel.ID)?.DefaultPage,
                 Descr = roleModel.DescrModel
             };
             return roleData;
@@ -1283,6 +1285,7 @@ namespace SelroTor.ViewModels.SystemConfig
                         data.Enabled = item.Enabled;
                         data.Name = item.Name;
                         data.Descr = item.Descr;
+                        data.DefaultPage = item.DefaultPage;
                     }
                 }
             }
