@@ -31,14 +31,14 @@ namespace SelroTor.Tests.IDE
             new() { ID = id, Name = name, Enabled = true, DefaultPage = defaultPage, Descr = descr };
 
         // Init without its WPF command step
-        private RolesManagerViewModel Open() => Open<RolesManagerViewModel>(vm =>
+        private RolesManagerViewModel Open(int pageSize = 10) => Open<RolesManagerViewModel>(vm =>
         {
             vm.RoleService = host.Roles;
             vm.UserService = host.Users;
             Set(vm, "_DockManager", host.Docks);
             vm.LanguageManager = host.Texts;
             vm.ViewNodes = new([main, alarms]);
-            vm.PageSize = 10;
+            vm.PageSize = pageSize;
         }, "InitRolesAll", "InitPagesParameter");
 
         [Fact]
@@ -96,16 +96,23 @@ namespace SelroTor.Tests.IDE
         [InlineData("3", new[] { "Operator" })]          // an ID alone
         [InlineData("Alarm", new[] { "Unused" })]        // the view that the role opens
         [InlineData("spare", new[] { "Unused" })]        // description
-        [InlineData("er", new[] { "Operator", "Viewer" })] // name
+        [InlineData("e", new[] { "Guest", "Operator", "Unused", "Viewer" })] // name, over two pages
         [InlineData("op", new string[0])]                // names are matched with their case
-        public void Search_FindsRolesByIdNameDescriptionOrDefaultView(string text, string[] names)
+        public void Search_FindsRolesByIdNameDescriptionOrDefaultView_AndPagesThem(string text, string[] names)
         {
-            var vm = Open();
+            var vm = Open(2);
 
             vm.SearchText = text;
             Call(vm, "SearchExecute");
+            var found = vm.RoleModels.Select(r => r.NameModel).ToList();
+            for (vm.CurrentPage = 2; vm.CurrentPage <= vm.TotalPages; vm.CurrentPage++)
+            {
+                Call(vm, "PageChangedExeuute");
+                found.AddRange(vm.RoleModels.Select(r => r.NameModel));
+            }
 
-            Assert.Equal(names, vm.RoleModels.Select(r => r.NameModel));
+            Assert.Equal(names, found);
+            Assert.Equal((names.Length, Math.Max(1, (names.Length + 1) / 2)), (vm.TotalItems, vm.TotalPages));
         }
     }
 }

@@ -99,7 +99,7 @@ namespace SelroTor.Tests.IDE
             }
 
             Assert.Equal(logins, found);
-            Assert.Equal(Math.Max(1, (logins.Length + 4) / 5), vm.TotalPages);
+            Assert.Equal((logins.Length, Math.Max(1, (logins.Length + 4) / 5)), (vm.TotalItems, vm.TotalPages));
 
             vm.SearchText = "";
             Call(vm, "SearchExecute");

@@ -769,17 +769,14 @@ namespace SelroTor.ViewModels.SystemConfig
             var allRolesList = new List<Scada.Data.Entities.Role>(RolesAll);
 
             int ID = -1;
-            // A numeric search that matches an ID exactly shows only that role and skips fuzzy
-            // matching.
+            // A numeric search that matches an ID exactly finds only that role, which is then
+            // paged and counted as any search result.
             if (int.TryParse(SearchText, out ID))
             {
                 var searchRole = allRolesList.FindFirst(s => s.ID == ID);
                 if (searchRole != null)
                 {
-                    RoleModels.Clear();
-                    RoleModels.Add(RoleCloneToRoleModel(searchRole));
-                    IsRecover = false;
-                    return;
+                    allRolesList = new List<Scada.Data.Entities.Role> { searchRole };
                 }
             }
             string GuiD = string.Empty;
@@ -809,14 +806,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 else
                     TotalPages = 1;
                 CurrentPage = 1;
-                // PageChangedExeuute already fills the first page, but RoleModels is then refilled
-                // with every match, so all matches show on a single page.
                 PageChangedExeuute();
-                RoleModels.Clear();
-                foreach (var roleData in searchRolesList)
-                {
-                    RoleModels.Add(RoleCloneToRoleModel(roleData));
-                }
                 IsRecover = false;
                 HasUpdate = false;
             }
@@ -824,7 +814,7 @@ namespace SelroTor.ViewModels.SystemConfig
             {
                 RoleModels.Clear();
                 SearchFlag = true;
-                TotalItems = 1;
+                TotalItems = 0;
                 TotalPages = 1;
                 CurrentPage = 1;
                 IsRecover = false;

@@ -978,9 +978,9 @@ namespace SelroTor.ViewModels.SystemConfig
                 {
                     SearchFlag = true;
                     UserModels.Clear();
-                    // When nothing matches, the grid is emptied, but the counters still report 1
-                    // item on 1 page.
-                    TotalItems = 1;
+                    // When nothing matches, the grid is emptied and the counters report no items
+                    // on 1 page.
+                    TotalItems = 0;
                     TotalPages = 1;
                     CurrentPage = 1;
                     IsRecover = false;
