@@ -92,6 +92,17 @@ namespace SelroTor.Tests.IDE
             Assert.Equal("Alarms", vm.RoleModels[2].DefaultPageModel);
         }
 
+        [Fact]
+        public void SelectAll_ShowsCheckedThoughTheBuiltInRolesStayUnselected()
+        {
+            var vm = Open();
+            vm.AreAllItemsSelected = true;
+            Call(vm, "SelectItemAllCheck");
+            Call(vm, "RefreshAllSeletctedState"); // as a row's IsSelect change runs it
+            Assert.Equal([false, false, true, true, true], vm.RoleModels.Select(r => r.IsSelect));
+            Assert.Equal((true, true), (vm.AreAllItemsSelected, vm.AnyItemsSelected));
+        }
+
         [Theory]
         [InlineData("3", new[] { "Operator" })]          // an ID alone
         [InlineData("Alarm", new[] { "Unused" })]        // the view that the role opens

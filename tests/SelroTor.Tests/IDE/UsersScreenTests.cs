@@ -106,6 +106,17 @@ namespace SelroTor.Tests.IDE
             Assert.Equal((12, 3, "admin"), (vm.TotalItems, vm.TotalPages, vm.UserModels[0].NameModel));
         }
 
+        [Fact]
+        public void SelectAll_ShowsCheckedThoughTheBuiltInUsersStayUnselected()
+        {
+            var vm = Open(5);
+            vm.AreAllItemsSelected = true;
+            Call(vm, "SelectItemAllCheck");
+            Call(vm, "RefreshAllSeletctedState"); // as a row's IsSelect change runs it
+            Assert.Equal([false, false, true, true, true], vm.UserModels.Select(u => u.IsSelect));
+            Assert.Equal((true, true), (vm.AreAllItemsSelected, vm.AnyItemsSelected));
+        }
+
         [Theory]
         [InlineData("Newcomer", " ADMIN ", "pw", true)]   // login taken, trimmed and ignoring case
         [InlineData("admin", "new", "pw", true)]          // display name taken

@@ -414,10 +414,11 @@ namespace SelroTor.ViewModels.SystemConfig
         /// </summary>
         private void RefreshAllSeletctedState()
         {
-            // Rows pending deletion are left out. The header checkbox is false when none are
-            // selected, true when all are, and null (indeterminate) when only some are.
+            // Rows pending deletion are left out, and so are the built-in rows (their boxes are
+            // disabled) when telling whether all are selected. The header checkbox is false when
+            // none are selected, true when all are, and null (indeterminate) when only some are.
             AnyItemsSelected = RoleModels.Where(x => x.EditedType != EditType.Remove).Any(x => x.IsSelect);
-            var IsTrue = RoleModels.Where(x => x.EditedType != EditType.Remove).All(x => x.IsSelect);
+            var IsTrue = RoleModels.Where(x => x.EditedType != EditType.Remove && x.IsDefult).All(x => x.IsSelect);
             var IsFalse = RoleModels.Where(x => x.EditedType != EditType.Remove).All(x => !x.IsSelect);
             AreAllItemsSelected = IsFalse ? false : IsTrue ? true : null;
         }
@@ -663,8 +664,9 @@ namespace SelroTor.ViewModels.SystemConfig
                 // visited yet.
                 for (int i = RoleModels.Count - 1; i >= 0; i--)
                 {
-                    // Roles 1 and 2 are built in and are never deleted, even when selected.
-                    if (RoleModels[i].IsSelect && RoleModels[i].ID != 1 && RoleModels[i].ID != 2)
+                    // Roles 1 and 2 are built in and are never deleted, even when selected, and a
+                    // row already marked Remove is not added to the deletes again.
+                    if (RoleModels[i].IsSelect && RoleModels[i].ID != 1 && RoleModels[i].ID != 2 && RoleModels[i].EditedType != EditType.Remove)
                     {
                         // A row added but never saved is simply dropped. A saved row is marked
                         // Remove and greyed out, and is deleted only on submit.
@@ -682,6 +684,7 @@ namespace SelroTor.ViewModels.SystemConfig
                         }
                     }
                 }
+                HasErrors = RoleModels.Any(x => x.EditedType != EditType.Remove && x.HasErrors);
                 AnyItemsSelected = false;
             }
         }

@@ -461,9 +461,10 @@ namespace SelroTor.ViewModels.SystemConfig
             AnyItemsSelected = UserModels.Where(x => x.EditedType != EditType.Remove)
                .Any(x => x.IsSelect);
 
-            var result = UserModels.Where(x => x.EditedType != EditType.Remove).All(x => x.IsSelect);
+            var result = UserModels.Where(x => x.EditedType != EditType.Remove && x.IsDefult).All(x => x.IsSelect);
             // The header box is three-state: false when none are selected, true when all are, and
-            // null when only some are. With no visible rows it shows false.
+            // null when only some are. With no visible rows it shows false. The built-in rows,
+            // whose boxes are disabled, do not keep it from showing true.
             if (UserModels.Where(x => x.EditedType != EditType.Remove).All(x => !x.IsSelect))
             {
                 AreAllItemsSelected = false;
@@ -810,7 +811,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 {
                     // IDs 1 and 2 are skipped even if they are somehow selected, so the built-in
                     // accounts cannot be deleted.
-                    if (UserModels[i].IsSelect && UserModels[i].ID != 1 && UserModels[i].ID != 2)//ID为1的不能删除
+                    if (UserModels[i].IsSelect && UserModels[i].ID != 1 && UserModels[i].ID != 2 && UserModels[i].EditedType != EditType.Remove)//ID为1的不能删除
                     {
                         //新建的行直接删掉
                         if (UserModels[i].EditedType == EditType.AddNew)
@@ -832,6 +833,7 @@ namespace SelroTor.ViewModels.SystemConfig
                         }
                     }
                 }
+                HasErrors = UserModels.Any(x => x.EditedType != EditType.Remove && x.HasErrors);
                 AnyItemsSelected = false;
             }
         }
@@ -1166,10 +1168,11 @@ namespace SelroTor.ViewModels.SystemConfig
                         var originalUser = UserAll.FirstOrDefault(s => s.ID == editedItem.ID);
                         if (originalUser != null)
                         {
-                            // A stored user who holds a single role, such as Guest, and whose
-                            // selection is empty is treated as unchanged. Without this, reopening
-                            // the role box on a Guest user would mark the row as edited.
-                            if (roleIds.Count == 0 && originalUser.Roles.Count == 1)
+                            // A stored user who holds only the Guest role and whose selection is
+                            // empty is treated as unchanged, since an empty selection is saved as
+                            // Guest. Without this, reopening the role box on a Guest user would
+                            // mark the row as edited.
+                            if (roleIds.Count == 0 && originalUser.Roles.Count == 1 && originalUser.Roles[0] == GuestRole?.ID)
                             {
                                 return;
                             }
