@@ -15,11 +15,12 @@ namespace SelroTor.Tests.IDE
         private readonly UsersRolesScreens host = new();
         private readonly ViewNode main = new() { Name = "Main" };
         private readonly ViewNode alarms = new() { Name = "Alarms" };
+        private readonly string gone = "/" + Guid.NewGuid(); // a view since removed
 
         public RolesScreenTests()
         {
             host.Seed(
-                [Role(1, "Administrator", "/" + main.Id), Role(2, "Guest", ""), Role(3, "Operator", "/" + main.Id),
+                [Role(1, "Administrator", "/" + main.Id), Role(2, "Guest", ""), Role(3, "Operator", gone),
                  Role(4, "Unused", "/" + alarms.Id, "spare"), Role(5, "Viewer", alarms.Id.ToString())],
                 [new User { ID = 1, Name = "admin", Roles = [1] }, new User { ID = 2, Name = "op", Roles = [3] }]);
         }
@@ -30,21 +31,21 @@ namespace SelroTor.Tests.IDE
             new() { ID = id, Name = name, Enabled = true, DefaultPage = defaultPage, Descr = descr };
 
         // Init without its WPF command step
-        private RolesManagerViewModel Open() => Open<RolesManagerViewModel>(vm =>
+        private RolesManagerViewModel Open(int pageSize = 10) => Open<RolesManagerViewModel>(vm =>
         {
             vm.RoleService = host.Roles;
             vm.UserService = host.Users;
             Set(vm, "_DockManager", host.Docks);
             vm.LanguageManager = host.Texts;
             vm.ViewNodes = new([main, alarms]);
-            vm.PageSize = 10;
+            vm.PageSize = pageSize;
         }, "InitRolesAll", "InitPagesParameter");
 
         [Fact]
         public void Job22_Roles_LoadAddEditRemoveSubmit_AReloadShowsThemAndTheUsersScreenIsTold()
         {
             var vm = Open();
-            Assert.Equal(["Main", "", "Main", "Alarms", "Alarms"], vm.RoleModels.Select(r => r.DefaultPageModel));
+            Assert.Equal(["Main", "", "", "Alarms", "Alarms"], vm.RoleModels.Select(r => r.DefaultPageModel));
             Assert.Equal([false, false, true, true, true], vm.RoleModels.Select(r => r.IsDefult));
 
             Call(vm, "AddLineBtnExecute");
@@ -74,7 +75,7 @@ namespace SelroTor.Tests.IDE
 
             var roles = host.Reload().Role;
             Assert.Null(roles.GetItem(4));
-            Assert.False(roles.GetItem(3).Enabled);
+            Assert.Equal((false, gone), (roles.GetItem(3).Enabled, roles.GetItem(3).DefaultPage));
             var stored = roles.Single(r => r.Name == "Maintainer");
             Assert.True(stored.ID >= 100);
             Assert.Equal(("/" + alarms.Id, "night shift"), (stored.DefaultPage, stored.Descr));
@@ -83,22 +84,46 @@ namespace SelroTor.Tests.IDE
             Assert.Equal(["Administrator", "Guest", "Operator", "Viewer", "Maintainer"], vm.RoleModels.Select(r => r.NameModel));
             Assert.Equal(stored.ID, vm.RoleModels[^1].ID);
             Assert.False(vm.HasUpdate);
+
+            // An edit alone refreshes the cached roles, and coming back to the page shows it.
+            (vm.RoleModels[2].DefaultPageModel, vm.RoleModels[2].EditedType) = ("Alarms", EditType.Edited);
+            Assert.False(vm.SubmitUserData(false));
+            Call(vm, "PageChangedExeuute");
+            Assert.Equal("Alarms", vm.RoleModels[2].DefaultPageModel);
+        }
+
+        [Fact]
+        public void SelectAll_ShowsCheckedThoughTheBuiltInRolesStayUnselected()
+        {
+            var vm = Open();
+            vm.AreAllItemsSelected = true;
+            Call(vm, "SelectItemAllCheck");
+            Call(vm, "RefreshAllSeletctedState"); // as a row's IsSelect change runs it
+            Assert.Equal([false, false, true, true, true], vm.RoleModels.Select(r => r.IsSelect));
+            Assert.Equal((true, true), (vm.AreAllItemsSelected, vm.AnyItemsSelected));
         }
 
         [Theory]
         [InlineData("3", new[] { "Operator" })]          // an ID alone
         [InlineData("Alarm", new[] { "Unused" })]        // the view that the role opens
         [InlineData("spare", new[] { "Unused" })]        // description
-        [InlineData("er", new[] { "Operator", "Viewer" })] // name
+        [InlineData("e", new[] { "Guest", "Operator", "Unused", "Viewer" })] // name, over two pages
         [InlineData("op", new string[0])]                // names are matched with their case
-        public void Search_FindsRolesByIdNameDescriptionOrDefaultView(string text, string[] names)
+        public void Search_FindsRolesByIdNameDescriptionOrDefaultView_AndPagesThem(string text, string[] names)
         {
-            var vm = Open();
+            var vm = Open(2);
 
             vm.SearchText = text;
             Call(vm, "SearchExecute");
+            var found = vm.RoleModels.Select(r => r.NameModel).ToList();
+            for (vm.CurrentPage = 2; vm.CurrentPage <= vm.TotalPages; vm.CurrentPage++)
+            {
+                Call(vm, "PageChangedExeuute");
+                found.AddRange(vm.RoleModels.Select(r => r.NameModel));
+            }
 
-            Assert.Equal(names, vm.RoleModels.Select(r => r.NameModel));
+            Assert.Equal(names, found);
+            Assert.Equal((names.Length, Math.Max(1, (names.Length + 1) / 2)), (vm.TotalItems, vm.TotalPages));
         }
     }
 }

@@ -99,11 +99,22 @@ namespace SelroTor.Tests.IDE
             }
 
             Assert.Equal(logins, found);
-            Assert.Equal(Math.Max(1, (logins.Length + 4) / 5), vm.TotalPages);
+            Assert.Equal((logins.Length, Math.Max(1, (logins.Length + 4) / 5)), (vm.TotalItems, vm.TotalPages));
 
             vm.SearchText = "";
             Call(vm, "SearchExecute");
             Assert.Equal((12, 3, "admin"), (vm.TotalItems, vm.TotalPages, vm.UserModels[0].NameModel));
+        }
+
+        [Fact]
+        public void SelectAll_ShowsCheckedThoughTheBuiltInUsersStayUnselected()
+        {
+            var vm = Open(5);
+            vm.AreAllItemsSelected = true;
+            Call(vm, "SelectItemAllCheck");
+            Call(vm, "RefreshAllSeletctedState"); // as a row's IsSelect change runs it
+            Assert.Equal([false, false, true, true, true], vm.UserModels.Select(u => u.IsSelect));
+            Assert.Equal((true, true), (vm.AreAllItemsSelected, vm.AnyItemsSelected));
         }
 
         [Theory]

@@ -414,10 +414,11 @@ namespace SelroTor.ViewModels.SystemConfig
         /// </summary>
         private void RefreshAllSeletctedState()
         {
-            // Rows pending deletion are left out. The header checkbox is false when none are
-            // selected, true when all are, and null (indeterminate) when only some are.
+            // Rows pending deletion are left out, and so are the built-in rows (their boxes are
+            // disabled) when telling whether all are selected. The header checkbox is false when
+            // none are selected, true when all are, and null (indeterminate) when only some are.
             AnyItemsSelected = RoleModels.Where(x => x.EditedType != EditType.Remove).Any(x => x.IsSelect);
-            var IsTrue = RoleModels.Where(x => x.EditedType != EditType.Remove).All(x => x.IsSelect);
+            var IsTrue = RoleModels.Where(x => x.EditedType != EditType.Remove && x.IsDefult).All(x => x.IsSelect);
             var IsFalse = RoleModels.Where(x => x.EditedType != EditType.Remove).All(x => !x.IsSelect);
             AreAllItemsSelected = IsFalse ? false : IsTrue ? true : null;
         }
@@ -445,9 +446,7 @@ namespace SelroTor.ViewModels.SystemConfig
         {
             Task<List<Scada.Data.Entities.Role>> rolelist = RoleService.LoadAllAsync();
             RoleList = rolelist.GetAwaiter().GetResult();
-            // The ordered result is discarded, so RolesAll keeps the order returned by
-            // LoadAllAsync.
-            RoleList.OrderBy(r => r.ID).ToList();
+            RoleList = RoleList.OrderBy(r => r.ID).ToList();
             RolesAll = new ObservableCollection<Scada.Data.Entities.Role>(RoleList);
             // Only the first page (PageSize rows) is turned into RoleModels, and the snapshot is
             // taken from that page.
@@ -665,8 +664,9 @@ namespace SelroTor.ViewModels.SystemConfig
                 // visited yet.
                 for (int i = RoleModels.Count - 1; i >= 0; i--)
                 {
-                    // Roles 1 and 2 are built in and are never deleted, even when selected.
-                    if (RoleModels[i].IsSelect && RoleModels[i].ID != 1 && RoleModels[i].ID != 2)
+                    // Roles 1 and 2 are built in and are never deleted, even when selected, and a
+                    // row already marked Remove is not added to the deletes again.
+                    if (RoleModels[i].IsSelect && RoleModels[i].ID != 1 && RoleModels[i].ID != 2 && RoleModels[i].EditedType != EditType.Remove)
                     {
                         // A row added but never saved is simply dropped. A saved row is marked
                         // Remove and greyed out, and is deleted only on submit.
@@ -684,6 +684,7 @@ namespace SelroTor.ViewModels.SystemConfig
                         }
                     }
                 }
+                HasErrors = RoleModels.Any(x => x.EditedType != EditType.Remove && x.HasErrors);
                 AnyItemsSelected = false;
             }
         }
@@ -771,17 +772,14 @@ namespace SelroTor.ViewModels.SystemConfig
             var allRolesList = new List<Scada.Data.Entities.Role>(RolesAll);
 
             int ID = -1;
-            // A numeric search that matches an ID exactly shows only that role and skips fuzzy
-            // matching.
+            // A numeric search that matches an ID exactly finds only that role, which is then
+            // paged and counted as any search result.
             if (int.TryParse(SearchText, out ID))
             {
                 var searchRole = allRolesList.FindFirst(s => s.ID == ID);
                 if (searchRole != null)
                 {
-                    RoleModels.Clear();
-                    RoleModels.Add(RoleCloneToRoleModel(searchRole));
-                    IsRecover = false;
-                    return;
+                    allRolesList = new List<Scada.Data.Entities.Role> { searchRole };
                 }
             }
             string GuiD = string.Empty;
@@ -811,14 +809,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 else
                     TotalPages = 1;
                 CurrentPage = 1;
-                // PageChangedExeuute already fills the first page, but RoleModels is then refilled
-                // with every match, so all matches show on a single page.
                 PageChangedExeuute();
-                RoleModels.Clear();
-                foreach (var roleData in searchRolesList)
-                {
-                    RoleModels.Add(RoleCloneToRoleModel(roleData));
-                }
                 IsRecover = false;
                 HasUpdate = false;
             }
@@ -826,7 +817,7 @@ namespace SelroTor.ViewModels.SystemConfig
             {
                 RoleModels.Clear();
                 SearchFlag = true;
-                TotalItems = 1;
+                TotalItems = 0;
                 TotalPages = 1;
                 CurrentPage = 1;
                 IsRecover = false;
@@ -875,10 +866,9 @@ namespace SelroTor.ViewModels.SystemConfig
                     var roleNameTextBox = TemplatesProvider.Instance.FindVisualChild<TextBox>(args.EditingElement);
                     if (roleNameTextBox != null)
                     {
-                        // The name is looked up in RolesAll by the edited value itself, so when a
-                        // match is found the second test always fails and the method returns here.
-                        var roleData = RolesAll.FirstOrDefault(s => s.Name.Equals(editedItem.NameModel));
-                        if (roleData != null && !roleData.Name.Equals(editedItem.NameModel))
+                        // A stored role whose name differs from its saved one is marked edited.
+                        var roleData = RolesAll.FirstOrDefault(s => s.ID == editedItem.ID);
+                        if (roleData != null && !roleData.Name.Equals(roleNameTextBox.Text))
                         {
                             if (editedItem.EditedType == EditType.NoChange)
                             {
@@ -1027,13 +1017,15 @@ namespace SelroTor.ViewModels.SystemConfig
         private Scada.Data.Entities.Role RoleModelCloneToRole(SelroTor.Models.RoleModel roleModel)
         {
             // AddNew rows are sent with ID 0. The ID shown in the grid (100 and up) is only a
-            // placeholder, and the real key is read back by name in ReadCurrentPageUserData.
+            // placeholder, and the real key is read back by name in ReadCurrentPageUserData. A
+            // stored role whose page names no known view keeps its stored page.
             var roleData = new Scada.Data.Entities.Role
             {
                 ID = roleModel.EditedType == EditType.AddNew ? 0 : roleModel.ID,
                 Name = roleModel.NameModel,
                 Enabled = roleModel.EnabledModel,
-                DefaultPage = "/" + ViewNodes.FirstOrDefault(s => s.Name.Equals(roleModel.DefaultPageModel))?.Id.ToString(),
+                DefaultPage = ViewNodes.FirstOrDefault(s => s.Name.Equals(roleModel.DefaultPageModel)) is ViewNode view ? "/" + view.Id.ToString()
+                    : roleModel.EditedType == EditType.AddNew ? "/" : RolesAll.FirstOrDefault(s => s.ID == roleModel.ID)?.DefaultPage,
                 Descr = roleModel.DescrModel
             };
             return roleData;
@@ -1239,9 +1231,7 @@ namespace SelroTor.ViewModels.SystemConfig
             {
                 var allRoles = RoleService.LoadAllAsync();
                 RoleList = allRoles.GetAwaiter().GetResult();
-                // The ordered result is discarded, so RoleList keeps the order returned by
-                // LoadAllAsync.
-                RoleList.OrderBy(r => r.ID).ToList();
+                RoleList = RoleList.OrderBy(r => r.ID).ToList();
                 RolesAll = new ObservableCollection<Scada.Data.Entities.Role>(RoleList);
                 #region 有删除按钮，页面数据没有问题
                 if (RolesRemove.Count > 0)
@@ -1278,7 +1268,7 @@ namespace SelroTor.ViewModels.SystemConfig
             {
                 var allRoles = RoleService.LoadAllAsync();
                 RoleList = allRoles.GetAwaiter().GetResult();
-                RoleList.OrderBy(r => r.ID).ToList();
+                RoleList = RoleList.OrderBy(r => r.ID).ToList();
                 foreach (var item in RoleList)
                 {
                     var data = RolesAll.FirstOrDefault(s => s.ID == item.ID);
@@ -1288,6 +1278,7 @@ namespace SelroTor.ViewModels.SystemConfig
                         data.Enabled = item.Enabled;
                         data.Name = item.Name;
                         data.Descr = item.Descr;
+                        data.DefaultPage = item.DefaultPage;
                     }
                 }
             }
