@@ -158,10 +158,11 @@ public class DockingManager : FrameworkElement
         foreach (var item in documents.Items.Cast<LayoutItem>().Concat(anchorables.Items.Cast<LayoutItem>()))
         {
             bool active = ActiveContent != null && Equals(item.Model, ActiveContent);
-            item.IsActive = active;
+            // SetCurrentValue keeps the item style's two-way bindings to the model.
+            item.SetCurrentValue(LayoutItem.IsActiveProperty, active);
             if (active)
             {
-                item.IsSelected = true;
+                item.SetCurrentValue(TabItem.IsSelectedProperty, true);
             }
         }
     }

@@ -68,7 +68,7 @@ public class LayoutItem : TabItem
     {
         if (isActive)
         {
-            IsSelected = true;
+            SetCurrentValue(IsSelectedProperty, true);
             if (LayoutElement is LayoutDocument)
             {
                 manager.ActiveContent = Model;
