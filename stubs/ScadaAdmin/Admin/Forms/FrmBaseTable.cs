@@ -24,6 +24,8 @@ namespace Scada.Admin.App.Forms.Tables
             editList = baseTable.CreateEditList();
             editList.ListChanged += (_, _) => SetModified(true);
             dataGridView = new DataGridView { Dock = DockStyle.Fill, DataSource = editList };
+            // The table entities raise no property change, so a cell edit is caught on the grid.
+            dataGridView.CellValueChanged += (_, _) => SetModified(true);
             Controls.Add(dataGridView);
         }
 
