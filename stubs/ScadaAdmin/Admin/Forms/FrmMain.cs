@@ -9,6 +9,7 @@ using Scada.Admin.Project;
 using Scada.Data.Tables;
 using Scada.Forms;
 using Scada.Lang;
+using XvisualCommon.Config;
 
 namespace Scada.Admin.App.Forms
 {
@@ -131,6 +132,14 @@ namespace Scada.Admin.App.Forms
                 foreach (string fileName in Directory.EnumerateFiles(appData.LangDir, "ScadaAdmin.*.xml"))
                 {
                     comboBox.Items.Add(Path.GetFileNameWithoutExtension(fileName).Substring("ScadaAdmin.".Length));
+                }
+            }
+            // The IDE's own dictionaries are one folder a language under Languages.
+            if (Directory.Exists(LanguageConfig.LanguagesDir))
+            {
+                foreach (string dir in Directory.EnumerateDirectories(LanguageConfig.LanguagesDir))
+                {
+                    comboBox.Items.Add(Path.GetFileName(dir));
                 }
             }
 
