@@ -22,13 +22,17 @@ namespace SelroTor.Tests.IDE
             return c;
         });
 
-        private static readonly Lazy<Assembly> presentationCore = new(() =>
+        private static readonly Lazy<Assembly> presentationCore = new(() => Lend("PresentationCore", "System.Windows.UIElement"));
+
+        private static readonly Lazy<Assembly> windowsForms = new(() => Lend("System.Windows.Forms", "System.Windows.Forms.Control"));
+
+        private static Assembly Lend(string assemblyName, string typeName)
         {
-            var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
-            assembly.DefineDynamicModule("PresentationCore")
-                .DefineType("System.Windows.UIElement", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+            var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName(assemblyName), AssemblyBuilderAccess.Run);
+            assembly.DefineDynamicModule(assemblyName)
+                .DefineType(typeName, TypeAttributes.Public | TypeAttributes.Class).CreateType();
             return assembly;
-        });
+        }
 
         public static Container Start()
         {
@@ -37,13 +41,18 @@ namespace SelroTor.Tests.IDE
         }
 
         /// <summary>
-        /// The IDE's contracts constrain a type parameter to the desktop runtime's UIElement, so loading
-        /// them asks for PresentationCore, which this runtime lacks: the test run lends it an assembly
-        /// holding that empty class alone. No desktop code runs.
+        /// The IDE's contracts constrain a type parameter to the desktop runtime's UIElement, and the scheme
+        /// editor's handler takes a WinForms Control, so loading them asks for PresentationCore and
+        /// System.Windows.Forms, which this runtime lacks: the test run lends each an assembly holding that
+        /// empty class alone. No desktop code runs.
         /// </summary>
         [ModuleInitializer]
-        internal static void LendPresentationCore() =>
-            AppDomain.CurrentDomain.AssemblyResolve += (_, e) =>
-                new AssemblyName(e.Name).Name == "PresentationCore" ? presentationCore.Value : null;
+        internal static void LendDesktopAssemblies() =>
+            AppDomain.CurrentDomain.AssemblyResolve += (_, e) => new AssemblyName(e.Name).Name switch
+            {
+                "PresentationCore" => presentationCore.Value,
+                "System.Windows.Forms" => windowsForms.Value,
+                _ => null
+            };
     }
 }
