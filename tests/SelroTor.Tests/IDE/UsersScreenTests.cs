@@ -1,3 +1,5 @@
+using DataBaseStorage;
+using Scada.Admin.Project;
 using Scada.Data.Entities;
 using SelroTor.Models;
 using SelroTor.ViewModels.SystemConfig;
@@ -75,6 +77,32 @@ namespace SelroTor.Tests.IDE
             Assert.Equal((stored.ID, true, EditType.NoChange), (row.ID, row.IsNameEditable, row.EditedType));
             Assert.DoesNotContain(vm.UserModels, u => u.NameModel == "op04");
             Assert.False(vm.HasUpdate);
+        }
+
+        [Fact]
+        public void NewProject_FromTheShippedTemplate_GivesARolelessUserGuestAndLocksTheBuiltInRoles()
+        {
+            // The template that the new-project dialog selects, created as NewProjectCommand does and read as OpenProjectCommand does
+            string template = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Templates"), "*" + ScadaProject.FileExtension, SearchOption.AllDirectories)[0];
+            Assert.True(ScadaProject.Create("Plant", host.Dir, template, out ScadaProject project, out string errMsg), errMsg);
+            string configDir = Path.Combine(project.ProjectDir, "Instances", "Default", "XvisualServer", "Config");
+            host.Data.ReloadDB(configDir);
+
+            var vm = Open(20);
+            Assert.Equal([false, false], vm.UserModels.Select(u => u.IsDefult));
+            Call(vm, "AddLineBtnExecute");
+            (vm.UserModels[^1].DisplayNameModel, vm.UserModels[^1].NameModel, vm.UserModels[^1].PasswordModel) = ("Operator", "op", "pw");
+            Assert.False(vm.SubmitUserData(false));
+
+            var data = new StaticDataContext();
+            data.ReloadDB(configDir);
+            Assert.Equal([data.Role.Single(r => r.Name == "Guest").ID], data.User.Single(u => u.Name == "op").Roles);
+            var roles = Open<RolesManagerViewModel>(r =>
+            {
+                (r.RoleService, r.UserService, r.LanguageManager, r.ViewNodes, r.PageSize) = (host.Roles, host.Users, host.Texts, new(), 10);
+                Set(r, "_DockManager", host.Docks);
+            }, "InitRolesAll", "InitPagesParameter");
+            Assert.Equal([(1, false), (2, false)], roles.RoleModels.Select(r => (r.ID, r.IsDefult)));
         }
 
         [Theory]
