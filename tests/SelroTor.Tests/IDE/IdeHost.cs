@@ -22,15 +22,21 @@ namespace SelroTor.Tests.IDE
             return c;
         });
 
-        private static readonly Lazy<Assembly> presentationCore = new(() => Lend("PresentationCore", "System.Windows.UIElement"));
+        private static readonly Lazy<Assembly> presentationCore = new(() => Lend("PresentationCore", ["System.Windows.UIElement"]));
 
-        private static readonly Lazy<Assembly> windowsForms = new(() => Lend("System.Windows.Forms", "System.Windows.Forms.Control"));
+        private static readonly Lazy<Assembly> presentationFramework =
+            new(() => Lend("PresentationFramework", ["System.Windows.FrameworkElement"], "System.Windows.Data.IValueConverter"));
 
-        private static Assembly Lend(string assemblyName, string typeName)
+        private static readonly Lazy<Assembly> windowsForms = new(() => Lend("System.Windows.Forms", ["System.Windows.Forms.Control"]));
+
+        private static Assembly Lend(string assemblyName, string[] classNames, params string[] interfaceNames)
         {
             var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName(assemblyName), AssemblyBuilderAccess.Run);
-            assembly.DefineDynamicModule(assemblyName)
-                .DefineType(typeName, TypeAttributes.Public | TypeAttributes.Class).CreateType();
+            var module = assembly.DefineDynamicModule(assemblyName);
+            foreach (string name in classNames)
+                module.DefineType(name, TypeAttributes.Public | TypeAttributes.Class).CreateType();
+            foreach (string name in interfaceNames)
+                module.DefineType(name, TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract).CreateType();
             return assembly;
         }
 
@@ -41,16 +47,18 @@ namespace SelroTor.Tests.IDE
         }
 
         /// <summary>
-        /// The IDE's contracts constrain a type parameter to the desktop runtime's UIElement, and the scheme
-        /// editor's handler takes a WinForms Control, so loading them asks for PresentationCore and
-        /// System.Windows.Forms, which this runtime lacks: the test run lends each an assembly holding that
-        /// empty class alone. No desktop code runs.
+        /// The IDE's contracts constrain a type parameter to the desktop runtime's UIElement, the dock manager
+        /// one to its FrameworkElement, and the scheme editor's handler takes a WinForms Control, so loading
+        /// them asks for PresentationCore, PresentationFramework and System.Windows.Forms, which this runtime
+        /// lacks: the test run lends each an assembly holding those empty types alone (and an empty converter
+        /// interface). No desktop code runs.
         /// </summary>
         [ModuleInitializer]
         internal static void LendDesktopAssemblies() =>
             AppDomain.CurrentDomain.AssemblyResolve += (_, e) => new AssemblyName(e.Name).Name switch
             {
                 "PresentationCore" => presentationCore.Value,
+                "PresentationFramework" => presentationFramework.Value,
                 "System.Windows.Forms" => windowsForms.Value,
                 _ => null
             };

@@ -1,5 +1,4 @@
 using System.Reflection;
-using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 using DataBaseStorage;
 using DryIoc;
@@ -20,15 +19,6 @@ namespace SelroTor.Tests.IDE
     {
         private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        private static readonly Lazy<Assembly> presentationFramework = new(() =>
-        {
-            var assembly = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
-            var module = assembly.DefineDynamicModule("PresentationFramework");
-            module.DefineType("System.Windows.FrameworkElement", TypeAttributes.Public | TypeAttributes.Class).CreateType();
-            module.DefineType("System.Windows.Data.IValueConverter", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract).CreateType();
-            return assembly;
-        });
-
         public UsersRolesScreens()
         {
             Container = IdeHost.Start();
@@ -47,16 +37,6 @@ namespace SelroTor.Tests.IDE
         public RoleService Roles { get; }
         public DockManager Docks { get; }
         public ILanguageDictionary Texts => Container.Resolve<ILanguageManager>()["SelroTor"];
-
-        /// <summary>
-        /// The dock manager constrains a type parameter to the desktop runtime's FrameworkElement, so
-        /// loading it asks for PresentationFramework: the test run lends an assembly holding that
-        /// empty class and an empty converter interface alone. No desktop code runs.
-        /// </summary>
-        [ModuleInitializer]
-        internal static void LendPresentationFramework() =>
-            AppDomain.CurrentDomain.AssemblyResolve += (_, e) =>
-                new AssemblyName(e.Name).Name == "PresentationFramework" ? presentationFramework.Value : null;
 
         public void Seed(IEnumerable<Role> roles, IEnumerable<User> users)
         {
