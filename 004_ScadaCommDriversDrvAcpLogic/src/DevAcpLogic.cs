@@ -86,9 +86,14 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
                 if (CreateInstance(rConfig.DataType, out varType, out error))
                 {
                     // ReadVar fills varType in place, so the value is taken from the same instance
-                    // right after the call; a read error only lands in errorMsgSend and is not
-                    // checked here.
-                    helper.Client.ReadVar(rConfig.VarName, varType, ref errorMsgSend);
+                    // right after the call; on a read error the tag is left as it was and the error
+                    // is logged.
+                    if (!helper.Client.ReadVar(rConfig.VarName, varType, ref errorMsgSend))
+                    {
+                        Log.WriteLine(errorMsgSend);
+                        continue;
+                    }
+
                     if (rConfig.DataType == "STRING")
                     {
                         // The as-cast yields null if the created type is not STRING, so DataType

@@ -86,15 +86,17 @@ namespace SelroTor.Tests.DrvAcp
         [InlineData("BYTE")]    // a plcopen type with no numeric conversion
         [InlineData("FOO")]     // no such type
         [InlineData("")]
-        public void Session_LeavesTagsOfUnsupportedTypesWithoutValue(string type)
+        [InlineData("DINT", "x")]   // the read fails: logged, and no value is set
+        public void Session_LeavesTagsOfUnsupportedTypesAndFailedReadsWithoutValue(string type, string text = "5")
         {
-            using AcpTestHost host = new($"V {type} 5");
+            using AcpTestHost host = new($"V {type} {text}");
             host.SaveDevice(1, [Read("V", type)]);
             var device = host.Start();
 
             device.Session();
 
             Assert.Null(device.DeviceData.Get("V"));
+            Assert.Equal(text == "x", host.Messages.Any(m => m.StartsWith("Value of V is not a DINT")));
         }
 
         [Theory]
