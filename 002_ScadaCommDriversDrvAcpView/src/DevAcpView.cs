@@ -78,8 +78,6 @@ internal class DevAcpView : DeviceView
                 TagCode = r.TagCode,
                 EventMask = readMask
             };
-            // Advanced twice per item, so read tag numbers run 1, 3, 5 and so on.
-            startNum++;
             readPrototype.DataTypeID = DataTypeID.Double;
             cnlPrototypes.Add(readPrototype);
             startNum++;

@@ -77,9 +77,10 @@ namespace Scada.Comm.Drivers.DrvAcp.View.Services
         public void SetLineOptions(ACPConnectionOptions opt)
         {
             LineConfig.ConnectionOptions = opt;
-            // The save result is discarded here, so a failed write of line options goes unnoticed
-            // by the caller.
-            _ = LineConfig.Save(LineConfigFileName, out var errMsg);
+            if (!LineConfig.Save(LineConfigFileName, out var errMsg))
+            {
+                throw new InvalidOperationException($"Failed to save line options. Error: {errMsg}");
+            }
         }
     }
 }

@@ -13,14 +13,18 @@ namespace Scada.Comm.Drivers.DrvAcp.View.Services
 
             // The whole tree walk runs on a worker thread so the UI stays responsive during the
             // blocking controller calls.
-            await Task.Run(() =>
+            try
             {
-                LoadNode(temp, ref client);
-            });
-
-            // The client is disposed only after the walk completes normally; an exception inside
-            // LoadNode skips this call.
-            client.Client.Dispose();
+                await Task.Run(() =>
+                {
+                    LoadNode(temp, ref client);
+                });
+            }
+            finally
+            {
+                // The client is disposed whether the walk completes or throws.
+                client.Client.Dispose();
+            }
 
             return temp;
         }

@@ -38,8 +38,8 @@ namespace SelroTor.Tests.AcpView
             Assert.Equal(["Main.Speed name", "Count name", "Count name", "SetOn", ""], cnls.Select(c => c.Name));
             Assert.Equal([CnlTypeID.InputOutput, CnlTypeID.InputOutput, CnlTypeID.InputOutput, CnlTypeID.Output, CnlTypeID.Output],
                 cnls.Select(c => c.CnlTypeID));
-            // a code wins over a number; reads without code are numbered 1, 3, 5 (meant), writes by CmdNum
-            Assert.Equal([null, 3, 5, null, 7], cnls.Select(c => c.TagNum));
+            // a code wins over a number; reads are numbered 1, 2, 3 in order, writes by CmdNum
+            Assert.Equal([null, 2, 3, null, 7], cnls.Select(c => c.TagNum));
             Assert.Equal(["Main.Speed", "", "", "SetOn", ""], cnls.Select(c => c.TagCode));
             Assert.All(cnls.Take(3), c => Assert.Equal(DataTypeID.Double, c.DataTypeID));
             Assert.NotEqual(cnls[0].EventMask, cnls[3].EventMask);
