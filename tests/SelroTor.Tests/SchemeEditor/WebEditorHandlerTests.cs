@@ -37,6 +37,7 @@ public sealed class WebEditorHandlerTests : IDisposable
     private readonly ScadaProject project;
     private readonly PageProbe handler;
     private readonly List<bool> modifiedEvents = new();
+    private readonly ImageAssetsManager imageAssets = new();
 
     public WebEditorHandlerTests()
     {
@@ -54,7 +55,7 @@ public sealed class WebEditorHandlerTests : IDisposable
         dataContext.Role.AddItem(new Role { ID = 100, Name = "Operator" });
 
         container.RegisterInstance<IAdminContext>(new AppData { CurrentProject = project });
-        container.RegisterInstance<IImageAssetsManager>(new ImageAssetsManager());
+        container.RegisterInstance<IImageAssetsManager>(imageAssets);
         container.RegisterInstance(dataContext);
         container.RegisterInstance(messenger);
 
@@ -103,11 +104,15 @@ public sealed class WebEditorHandlerTests : IDisposable
         Assert.Equal([differs], modifiedEvents);
     }
 
-    [Fact]
-    public async Task Saving_WritesTheFileAndClearsTheMark()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]  // a null post is dropped: it neither empties the file nor breaks the save
+    public async Task Saving_WritesTheFileAndClearsTheMark(bool thenNull)
     {
         string edited = File.ReadAllText(FilePath).Replace("Pumps", "Pumps and valves");
         PagePosts("OnPostSchemeConfig", edited);
+        if (thenNull)
+            PagePosts("OnPostSchemeConfig");
 
         await handler.SaveChangesAsync();
 
@@ -125,6 +130,16 @@ public sealed class WebEditorHandlerTests : IDisposable
         messenger.Send(new ConfigDatabaseUpdateMessage(tableName));
 
         Assert.Equal(expected, handler.Posted.Select(m => (string)m["actionType"]));
+    }
+
+    [Fact]
+    public void ChangedImages_AreSentAgain()
+    {
+        File.WriteAllBytes(Path.Combine(dir, "pump.png"), []);
+
+        imageAssets.StartWatch(dir);
+
+        Assert.Equal(["images/pump.png"], handler.Payload("PostImageList").AsArray().Select(n => (string)n));
     }
 
     [Fact]
@@ -157,6 +172,7 @@ public sealed class WebEditorHandlerTests : IDisposable
     public void Dispose()
     {
         handler.Dispose();
+        imageAssets.StopWatch();
         Directory.Delete(dir, true);
     }
 }

@@ -94,6 +94,10 @@ namespace Scada.Admin.Extensions.ExtSchemeEditor
                     PostImageList(e.Images);
                 });
             }
+            else
+            {
+                PostImageList(e.Images);
+            }
         }
 
         /// <summary>
@@ -118,13 +122,14 @@ namespace Scada.Admin.Extensions.ExtSchemeEditor
         [WebMessageMethod]
         internal void OnPostSchemeConfig(string? schemeConfig)
         {
-            // Content that is null or shorter than 20 characters is still stored and compared; it
-            // is only logged.
-            CurrentConfig = schemeConfig;
+            // Content shorter than 20 characters is still stored and compared; it is only logged.
+            // Null content is logged and dropped, so it neither marks the view modified nor is saved.
             if (schemeConfig is null || schemeConfig.Length < 20)
             {
                 Context.ErrLog.WriteError("Error OnPostSchemeConfig:" + schemeConfig);
+                if (schemeConfig is null) return;
             }
+            CurrentConfig = schemeConfig;
             CheckConfigModified();
         }
 
@@ -233,7 +238,7 @@ namespace Scada.Admin.Extensions.ExtSchemeEditor
         {
             // 读取内容
             SavedConfig = File.ReadAllText(_filePath);
-            var doc = JsonDocument.Parse(SavedConfig);
+            using var doc = JsonDocument.Parse(SavedConfig);
             var root = doc.RootElement;
             // The file must be JSON with a string "id" at the root, otherwise the constructor
             // throws.

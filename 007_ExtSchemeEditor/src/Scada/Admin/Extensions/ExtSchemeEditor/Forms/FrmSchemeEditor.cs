@@ -416,11 +416,12 @@ namespace Scada.Admin.Extensions.ExtSchemeEditor.Forms
 
         /// <summary>
         /// async void means callers cannot await the save. ViewContentChangedMessage is sent only
-        /// after SaveChangesAsync completes.
+        /// after SaveChangesAsync completes; before the handler exists there is nothing to save.
         /// </summary>
         public async void Save()
         {
-            await handler?.SaveChangesAsync();
+            if (handler == null) return;
+            await handler.SaveChangesAsync();
             // 通知变更
             WeakReferenceMessenger.Default.Send(new ViewContentChangedMessage(Meta));
         }
