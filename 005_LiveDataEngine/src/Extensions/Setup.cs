@@ -16,11 +16,10 @@ public static class Setup
 
         services.AddSingleton<IConnectionManager, ConnectionManager>();
         services.AddSingleton<IDataProvider, DataProvider>();
-        // Both interfaces are registered as separate singletons, so ISubscriptionManager and
-        // ISessionLogoutService each resolve their own SubscriptionManager instance, each
-        // subscribed to the data provider.
+        // ISessionLogoutService resolves the same SubscriptionManager as ISubscriptionManager, so a
+        // logout acts on the real subscriptions and only one manager handles each update.
         services.AddSingleton<ISubscriptionManager, SubscriptionManager>();
-        services.AddSingleton<ISessionLogoutService, SubscriptionManager>();
+        services.AddSingleton<ISessionLogoutService>(sp => (SubscriptionManager)sp.GetRequiredService<ISubscriptionManager>());
         return services;
     }
 

@@ -131,11 +131,12 @@ internal class SubscriptionManager : ISubscriptionManager, ISessionLogoutService
 
 
     /// <summary>
-    /// On logout, every socket of the session is removed, then views nobody watches stop polling.
+    /// On logout, every socket of the session is closed and removed, then views nobody watches stop polling.
     /// </summary>
     async Task ISessionLogoutService.LogoutAsync(string sessionId)
     {
         await _connectionManager.RemoveSocketAsync(sessionId);
+        foreach (var bag in _subscriptions.Values) foreach (var socket in bag.Keys) if (socket.State != WebSocketState.Open) bag.TryRemove(socket, out _);
         TryCleanEmptyBag();
     }
 

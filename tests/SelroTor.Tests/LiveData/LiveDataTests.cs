@@ -1,6 +1,7 @@
 using System.Net.WebSockets;
 using System.Text;
 using System.Text.Json;
+using LiveData.Engine;
 using LiveData.Engine.Interfaces;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
@@ -134,7 +135,9 @@ public class LiveDataTests
         await ReceiveAsync(a);
         await ReceiveAsync(b);
 
-        var logout = host.App.Services.GetRequiredService<ISessionLogoutService>().LogoutAsync("s1");
+        var logoutService = host.App.Services.GetRequiredService<ISessionLogoutService>();
+        Assert.Same(host.App.Services.GetRequiredService<ISubscriptionManager>(), logoutService); // the manager holding the subscriptions
+        var logout = logoutService.LogoutAsync("s1");
 
         Assert.Null(await ReceiveAsync(a)); // the server's close waits for this client's answer
         await logout;
