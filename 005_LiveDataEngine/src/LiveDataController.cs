@@ -55,13 +55,13 @@ namespace LiveData.Engine
                         var clientMessage = JsonSerializer.Deserialize<ClientMessage>(message);
                         if (!_scadaService.IsAllowed(clientMessage.Token, ref sessionId, ref userId))
                         {
-                            HttpContext.Response.StatusCode = StatusCodes.Status401Unauthorized;
+                            await webSocket.CloseAsync(WebSocketCloseStatus.PolicyViolation, "Unauthorized", CancellationToken.None);
                             return;
                         }
 
                         if (!int.TryParse(userId, out var id))
                         {
-                            HttpContext.Response.StatusCode = StatusCodes.Status401Unauthorized;
+                            await webSocket.CloseAsync(WebSocketCloseStatus.PolicyViolation, "Unauthorized", CancellationToken.None);
                             return;
                         }
 

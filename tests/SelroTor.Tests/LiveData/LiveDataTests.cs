@@ -97,6 +97,7 @@ public class LiveDataTests
 
         Assert.Equal(served, data != null);
         Assert.Equal(served ? WebSocketState.Open : WebSocketState.Closed, ws.State);
+        Assert.Equal(served ? null : WebSocketCloseStatus.PolicyViolation, ws.CloseStatus); // refused, not torn down by an error
     }
 
     [Fact]
