@@ -29,8 +29,8 @@ public class DataItem
 
 
     /// <summary>
-    /// JsonElement values are returned as their own text, and collections are returned as JSON. Any
-    /// other value uses its own ToString, and a null value gives null.
+    /// JsonElement values are returned as their own text, and collections other than a string are
+    /// returned as JSON. Any other value uses its own ToString, and a null value gives null.
     /// </summary>
     public override string ToString()
     {
@@ -40,7 +40,7 @@ public class DataItem
             jsonElement = (JsonElement)Value;
             return jsonElement.ToString();
         }
-        else if (Value is System.Collections.IEnumerable)
+        else if (Value is System.Collections.IEnumerable and not string)
         {
             return System.Text.Json.JsonSerializer.Serialize(Value);
         }

@@ -111,6 +111,7 @@ public class LiveDataTests
         Assert.Equal("101,102,103", Keys(full));
         var cnl = full.GetProperty("101");
         Assert.Equal(("1.5", 1.5, 1), (cnl.GetProperty("DV").GetString(), cnl.GetProperty("V").GetDouble(), cnl.GetProperty("S").GetInt32()));
+        Assert.Equal("on", full.GetProperty("103").GetProperty("DV").GetString()); // a text shows as itself
 
         host.Write(Data.Replace("102 2 1", "102 3 1"));
         var diff = await ReceiveAsync(ws);
