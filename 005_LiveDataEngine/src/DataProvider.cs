@@ -230,12 +230,10 @@ namespace LiveData.Engine
         /// <see cref="IDataProvider.Start(string)"/>
         public void Start(string viewId)
         {
-            if (_activeTasks.ContainsKey(viewId))
+            if (!_activeTasks.TryAdd(viewId, true))
             {
                 return; // Already running
             }
-
-            _activeTasks[viewId] = true;
 
             JobManager.AddJob(
                 () =>

@@ -94,9 +94,8 @@ internal class SubscriptionManager : ISubscriptionManager, ISessionLogoutService
     public async Task OnClientSubscribedAsync(string viewId, WebSocket socket, string sessionId)
     {
         // The first subscriber for a view starts polling for that view.
-        if (!_subscriptions.ContainsKey(viewId))
+        if (_subscriptions.TryAdd(viewId, []))
         {
-            _subscriptions[viewId] = [];
             _dataProvider.Start(viewId);
         }
         _subscriptions[viewId].TryAdd(socket, socket);
@@ -147,6 +146,7 @@ internal class SubscriptionManager : ISubscriptionManager, ISessionLogoutService
     public async void Dispose()
     {
         await _connectionManager.ClearSocketAsync();
+        foreach (var bag in _subscriptions.Values) bag.Clear();
         TryCleanEmptyBag();
     }
 }
