@@ -93,6 +93,19 @@ namespace SelroTor.Tests.IDE
         }
 
         [Fact]
+        public void Submit_ASaveThatFails_ReachesTheCallerAndTheEditStaysPending()
+        {
+            var vm = Open();
+            (vm.RoleModels[2].EnabledModel, vm.RoleModels[2].EditedType) = (false, EditType.Edited);
+            string table = Path.Combine(host.Dir, "Role.xml");
+            File.Delete(table);
+            Directory.CreateDirectory(table); // the table file can't be written
+
+            Assert.Throws<UnauthorizedAccessException>(() => vm.SubmitUserData(false));
+            Assert.Equal(EditType.Edited, vm.RoleModels[2].EditedType);
+        }
+
+        [Fact]
         public void SelectAll_ShowsCheckedThoughTheBuiltInRolesStayUnselected()
         {
             var vm = Open();

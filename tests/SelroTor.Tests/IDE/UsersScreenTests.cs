@@ -80,6 +80,19 @@ namespace SelroTor.Tests.IDE
         }
 
         [Fact]
+        public void Submit_ASaveThatFails_ReachesTheCallerAndTheEditStaysPending()
+        {
+            var vm = Open(20);
+            (vm.UserModels[2].DisplayNameModel, vm.UserModels[2].EditedType) = ("Shift lead", EditType.Edited);
+            string table = Path.Combine(host.Dir, "User.xml");
+            File.Delete(table);
+            Directory.CreateDirectory(table); // the table file can't be written
+
+            Assert.Throws<UnauthorizedAccessException>(() => vm.SubmitUserData(false));
+            Assert.Equal(EditType.Edited, vm.UserModels[2].EditedType);
+        }
+
+        [Fact]
         public void NewProject_FromTheShippedTemplate_GivesARolelessUserGuestAndLocksTheBuiltInRoles()
         {
             // The template that the new-project dialog selects, created as NewProjectCommand does and read as OpenProjectCommand does

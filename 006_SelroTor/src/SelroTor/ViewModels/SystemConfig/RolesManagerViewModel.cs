@@ -717,7 +717,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     {
                         return;
                     }
-                    SubmitPage(RolesAdd, RolesRemove, RolesEdit);
+                    SubmitPage(RolesAdd, RolesRemove, RolesEdit).GetAwaiter().GetResult();
                     ReadCurrentPageUserData();    
                     foreach (var item in RoleModels)
                     {
@@ -961,7 +961,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     {
                         return result = false;
                     }
-                    SubmitPage(RolesAdd, RolesRemove, RolesEdit);
+                    await SubmitPage(RolesAdd, RolesRemove, RolesEdit);
                     ReadCurrentPageUserData();
                     foreach (var item in RoleModels)
                     {
@@ -1002,7 +1002,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// </summary>
         public (bool OK, string message) CanClose()
         {
-            // This blocks synchronously. The awaited method contains no real await, so it
+            // This blocks synchronously. The save that the method awaits completes at once, so it
             // completes on the calling thread and cannot deadlock here.
             var Data = this.ConfirmProceedWithUnsavedChangesAsync();
 
@@ -1089,7 +1089,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     {
                         return true;
                     }
-                    SubmitPage(RolesAdd, RolesRemove, RolesEdit);
+                    SubmitPage(RolesAdd, RolesRemove, RolesEdit).GetAwaiter().GetResult();
                     ReadCurrentPageUserData();
                     foreach (var item in RoleModels)
                     {
@@ -1108,7 +1108,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// <summary>
         /// 提交分页信息到数据库
         /// </summary>
-        private async void SubmitPage(List<Scada.Data.Entities.Role> add, List<Scada.Data.Entities.Role> remove, List<Scada.Data.Entities.Role> updata)
+        private async Task SubmitPage(List<Scada.Data.Entities.Role> add, List<Scada.Data.Entities.Role> remove, List<Scada.Data.Entities.Role> updata)
         {
             await RoleService.SubmitPageAsync(add, remove, updata);
             UpDataIsModified(false);

@@ -864,7 +864,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     {
                         return;
                     }
-                    SubmitPage(UsersAdd, UsersRemove, UsersEdit);
+                    SubmitPage(UsersAdd, UsersRemove, UsersEdit).GetAwaiter().GetResult();
                     ReadCurrentPageUserData();
                     //重新读取当前页供
                     foreach (var item in UserModels)
@@ -992,7 +992,7 @@ namespace SelroTor.ViewModels.SystemConfig
         }
 
         /// <summary>
-        /// The method contains no await and runs synchronously. It returns true when it is fine to
+        /// The save it awaits completes at once, so it runs synchronously. It returns true when it is fine to
         /// leave the current page, and false when the user cancelled or the data has errors.
         /// </summary>
         private async Task<bool> ConfirmProceedWithUnsavedChangesAsync()
@@ -1008,7 +1008,7 @@ namespace SelroTor.ViewModels.SystemConfig
                         flag = false;
                         return flag;
                     }
-                    SubmitPage(UsersAdd, UsersRemove, UsersEdit);
+                    await SubmitPage(UsersAdd, UsersRemove, UsersEdit);
                     ReadCurrentPageUserData();
                     UsersAdd.Clear();
                     UsersRemove.Clear();
@@ -1235,7 +1235,7 @@ namespace SelroTor.ViewModels.SystemConfig
             {
                 // UsersAdd, UsersRemove and UsersEdit were just rebuilt by JudgeUserDataEdited, so
                 // they match the current rows.
-                SubmitPage(UsersAdd, UsersRemove, UsersEdit);
+                SubmitPage(UsersAdd, UsersRemove, UsersEdit).GetAwaiter().GetResult();
                 ReadCurrentPageUserData();
                 //重新读取当前页供
                 foreach (var item in UserModels)
@@ -1256,7 +1256,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// <param name="add">新增数据</param>
         /// <param name="remove">删除数据</param>
         /// <param name="updata">更新数据</param>
-        private async void SubmitPage(List<User> add, List<User> remove, List<User> updata)
+        private async Task SubmitPage(List<User> add, List<User> remove, List<User> updata)
         {
             await UserService.SubmitPageAsync(add, remove, updata);
             UpDataIsModified(false);
