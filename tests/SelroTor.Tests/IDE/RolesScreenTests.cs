@@ -106,6 +106,24 @@ namespace SelroTor.Tests.IDE
         }
 
         [Fact]
+        public void Validation_CorrectingOneOfTwoDuplicateNamesClearsBothRows()
+        {
+            var vm = Open();
+            Call(vm, "AddLineBtnExecute");
+            Call(vm, "AddLineBtnExecute");
+            var (first, second) = (vm.RoleModels[^2], vm.RoleModels[^1]);
+            (first.NameModel, second.NameModel) = ("Twin", "Twin");
+            Call(vm, "ValidCurrentPage", first, nameof(RoleModel.NameModel));
+            Call(vm, "ValidCurrentPage", second, nameof(RoleModel.NameModel));
+            Assert.True(first.HasErrors);
+
+            second.NameModel = "Other";
+            Call(vm, "ValidCurrentPage", second, nameof(RoleModel.NameModel));
+
+            Assert.Equal((false, false, false), (first.HasErrors, second.HasErrors, vm.HasErrors));
+        }
+
+        [Fact]
         public void SelectAll_ShowsCheckedThoughTheBuiltInRolesStayUnselected()
         {
             var vm = Open();

@@ -158,6 +158,27 @@ namespace SelroTor.Tests.IDE
             Assert.Equal((true, true), (vm.AreAllItemsSelected, vm.AnyItemsSelected));
         }
 
+        [Fact]
+        public void Validation_CorrectingOneOfTwoDuplicatesClearsBothRows()
+        {
+            var vm = Open(20);
+            Call(vm, "AddLineBtnExecute");
+            Call(vm, "AddLineBtnExecute");
+            var (first, second) = (vm.UserModels[^2], vm.UserModels[^1]);
+            (first.DisplayNameModel, first.NameModel, first.PasswordModel) = ("Twin", "twin", "pw");
+            (second.DisplayNameModel, second.NameModel, second.PasswordModel) = ("Twin", "twin", "pw");
+            foreach (var row in new[] { first, second })
+                foreach (var property in new[] { nameof(UserModel.DisplayNameModel), nameof(UserModel.NameModel), nameof(UserModel.PasswordModel) })
+                    Call(vm, "ValidCurrentPage", row, property);
+            Assert.True(first.HasErrors);
+
+            (second.DisplayNameModel, second.NameModel) = ("Other", "other");
+            Call(vm, "ValidCurrentPage", second, nameof(UserModel.DisplayNameModel));
+            Call(vm, "ValidCurrentPage", second, nameof(UserModel.NameModel));
+
+            Assert.Equal((false, false, false), (first.HasErrors, second.HasErrors, vm.HasErrors));
+        }
+
         [Theory]
         [InlineData("Newcomer", " ADMIN ", "pw", true)]   // login taken, trimmed and ignoring case
         [InlineData("admin", "new", "pw", true)]          // display name taken

@@ -386,8 +386,8 @@ namespace SelroTor.ViewModels.SystemConfig
                 .Where(x => x.ID != roleModel.ID)
                 .Count(x => x?.Name?.Trim()?.ToLower() == normalizedName);
 
-                // Every clashing row on the page is marked along with the edited row. The errors
-                // on those other rows are not cleared here when the clash goes away.
+                // Every clashing row on the page is marked along with the edited row. When the
+                // clash goes away, those other rows are validated again and lose their errors.
                 if (sameNamesInCur.Count() + sameNamesInAllPage > 0)
                 {
                     foreach (var item in sameNamesInCur)
@@ -402,6 +402,8 @@ namespace SelroTor.ViewModels.SystemConfig
                 else
                 {
                     roleModel.ClearErrors(nameof(SelroTor.Models.RoleModel.NameModel));
+                    foreach (var other in RoleModels.Where(x => x != roleModel && x.GetErrors(nameof(SelroTor.Models.RoleModel.NameModel)).Cast<string>().Any()).ToList())
+                        ValidCurrentPage(other, nameof(SelroTor.Models.RoleModel.NameModel));
                 }
             }
 

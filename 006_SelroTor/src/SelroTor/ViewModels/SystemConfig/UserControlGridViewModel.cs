@@ -395,9 +395,11 @@ namespace SelroTor.ViewModels.SystemConfig
                 }
                 else
                 {
-                    // Only this row's error is cleared. A row flagged earlier as the other side of
-                    // a duplicate keeps its error until that row's own value is validated again.
+                    // This row's error is cleared, and a row flagged earlier as the other side of
+                    // a duplicate is validated again, so its error goes with the clash.
                     userModel.ClearErrors(nameof(UserModel.DisplayNameModel));
+                    foreach (var other in UserModels.Where(x => x != userModel && x.GetErrors(nameof(UserModel.DisplayNameModel)).Cast<string>().Any()).ToList())
+                        ValidCurrentPage(other, nameof(UserModel.DisplayNameModel));
                 }
 
             }
@@ -429,6 +431,8 @@ namespace SelroTor.ViewModels.SystemConfig
                 else
                 {
                     userModel.ClearErrors(nameof(UserModel.NameModel));
+                    foreach (var other in UserModels.Where(x => x != userModel && x.GetErrors(nameof(UserModel.NameModel)).Cast<string>().Any()).ToList())
+                        ValidCurrentPage(other, nameof(UserModel.NameModel));
                 }
 
             }
