@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Windows;
@@ -29,11 +30,20 @@ namespace SelroTor.Behaviors {
             obj.SetValue(BindableColumnsProperty, value);
         }
 
+        // The grid's handler of its bound collection's changes, unhooked when another collection is set.
+        private static readonly DependencyProperty ColumnsChangedHandlerProperty =
+            DependencyProperty.RegisterAttached("ColumnsChangedHandler", typeof(NotifyCollectionChangedEventHandler), typeof(DataGridColumnsBehavior));
+
         // 当依赖属性值发生变化时，处理列替换和增加的逻辑
         private static void OnBindableColumnsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
             // Any element other than a DataGrid is ignored.
             if (d is not DataGrid dataGrid) {
                 return;
+            }
+
+            // The replaced collection no longer changes this grid.
+            if (e.OldValue is ObservableCollection<DataGridColumn> oldColumns) {
+                oldColumns.CollectionChanged -= (NotifyCollectionChangedEventHandler)dataGrid.GetValue(ColumnsChangedHandlerProperty);
             }
 
             // 清除现有列  # 如果依赖属性发生变化，清除 DataGrid 中的所有现有列
@@ -42,14 +52,17 @@ namespace SelroTor.Behaviors {
             // 处理新的 BindableColumns 列集合
             if (e.NewValue is ObservableCollection<DataGridColumn> bindableColumns) {
                 // A DataGridColumn can belong to only one DataGrid, so the grid gets copies and
-                // the template instances stay unowned.
+                // the template instances stay unowned. Each copy is kept by its template, so
+                // removing the template removes the copy.
+                var copies = new Dictionary<DataGridColumn, DataGridColumn>();
                 foreach (var column in bindableColumns) {
                     DataGridColumn newColumn = CreateColumnFromTemplate(column);
                     dataGrid.Columns.Add(newColumn);
+                    copies[column] = newColumn;
                 }
 
                 // 监听列集合的变更
-                bindableColumns.CollectionChanged += (sender, args) => {
+                NotifyCollectionChangedEventHandler handler = (sender, args) => {
                     // Only Add, Remove and Reset change the grid; Replace and Move are not handled
                     // here.
                     if (args.Action == NotifyCollectionChangedAction.Add) //如果是添加操作
@@ -60,7 +73,7 @@ namespace SelroTor.Behaviors {
                     }
                     else if (args.Action == NotifyCollectionChangedAction.Remove) {
                         foreach (DataGridColumn column in args.OldItems) {
-                            dataGrid.Columns.Remove(column);
+                            dataGrid.Columns.Remove(copies.TryGetValue(column, out var copy) ? copy : column);
                         }
                     }
                     else if (args.Action == NotifyCollectionChangedAction.Reset) {
@@ -69,6 +82,8 @@ namespace SelroTor.Behaviors {
                         dataGrid.Columns.Clear();
                     }
                 };
+                bindableColumns.CollectionChanged += handler;
+                dataGrid.SetValue(ColumnsChangedHandlerProperty, handler);
             }
         }
 
