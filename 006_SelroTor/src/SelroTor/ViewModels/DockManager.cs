@@ -390,11 +390,18 @@ public partial class DockManager : ObservableObject, IDockManager
     /// <inheritdoc />
     public void CloseViewAllButActive()
     {
-        // Snapshot so that removing documents does not alter the sequence being enumerated.
-        foreach (var document in Documents.Where(x => x.ContentId != ActivePane.ContentId).ToList())
+        var active = ActivePane;
+        // Snapshot so that removing documents does not alter the sequence being enumerated. Each
+        // document is closed as CloseAllViews closes it, with its save prompt, and a cancelled
+        // close stops here with the remaining documents open.
+        foreach (var document in Documents.Where(x => x.ContentId != active.ContentId).ToList())
         {
-            Documents.Remove(document);
+            CloseView(document, out bool cancel);
+            if (cancel)
+                return;
         }
+        // CloseView brings each document to the front; the one kept open is active again.
+        ActivePane = active;
     }
     #endregion
 
