@@ -889,9 +889,11 @@ namespace SelroTor.ViewModels.SystemConfig
                     var defaultPageComboBox = TemplatesProvider.Instance.FindVisualChild<ComboBox>(args.EditingElement);
                     if (defaultPageComboBox != null)
                     {
-                        // A combobox with no string selection, or with the same page as before, is
-                        // not a change.
-                        if (!(defaultPageComboBox.SelectedItem is string DefaultPage) || DefaultPage.Equals(editedItem.DefaultPageModel))
+                        // A combobox with no string selection, or with the stored role's page, is
+                        // not a change. The two-way selection binding has already copied the pick
+                        // into DefaultPageModel, so the stored role is compared.
+                        var roleData = RolesAll.FirstOrDefault(s => s.ID == editedItem.ID);
+                        if (!(defaultPageComboBox.SelectedItem is string DefaultPage) || roleData != null && DefaultPage.Equals(RoleCloneToRoleModel(roleData).DefaultPageModel))
                         {
                             return;
                         }
