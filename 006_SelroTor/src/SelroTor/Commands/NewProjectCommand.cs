@@ -31,7 +31,7 @@ namespace SelroTor.Commands
         [RelayCommand]
         public override void Execute(object paramter = null)
         {
-            var frmProjectNew = new FrmProjectNew(appData);
+            using var frmProjectNew = new FrmProjectNew(appData);
 
             // Closing the current project comes first, so a cancelled close leaves the open
             // project untouched and skips the new-project dialog.

@@ -44,7 +44,7 @@ namespace SelroTor.Commands
             string projectPath = paramter as string;
             if (string.IsNullOrEmpty(projectPath))
             {
-                var fileDialog = new OpenFileDialog();
+                using var fileDialog = new OpenFileDialog();
                 fileDialog.InitialDirectory = appData.State.ProjectDir;
                 fileDialog.Filter = "XvisualProjects|*.xvproj";
                 fileDialog.FileName = "";

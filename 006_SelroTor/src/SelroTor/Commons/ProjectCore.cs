@@ -59,7 +59,7 @@ public partial class ProjectCore : ViewModelBase, IProjectCore
         if (cancel)
             return;
 
-        OpenFileDialog dialog = new OpenFileDialog();
+        using OpenFileDialog dialog = new OpenFileDialog();
 
         // This check runs after the old project is closed, so an empty name leaves no project
         // open.
