@@ -796,7 +796,8 @@ namespace SelroTor.ViewModels.SystemConfig
             var maxModel = UserModels.Count > 0 ? UserModels.Aggregate((s1, s2) => s1.ID > s2.ID ? s1 : s2) : null;
             UserModels.Add(new UserModel
             {
-                ID = maxModel == null || maxModel.ID < 100 ? 100 : maxModel.ID + 1,
+                // One above the stored users' IDs too, so a new row shares no stored user's ID.
+                ID = Math.Max(maxModel == null || maxModel.ID < 100 ? 100 : maxModel.ID + 1, UserAll.Count > 0 ? UserAll.Max(x => x.ID) + 1 : 0),
                 isAddNew = true,
                 EditedType = EditType.AddNew,
                 IsNameEditable = false,
