@@ -997,8 +997,9 @@ namespace SelroTor.ViewModels.SystemConfig
         }
 
         /// <summary>
-        /// The save it awaits completes at once, so it runs synchronously. It returns true when it is fine to
-        /// leave the current page, and false when the user cancelled or the data has errors.
+        /// The save it awaits completes at once, so it runs synchronously. It returns true when it
+        /// is fine to leave the current page, and false when the user cancelled or the data has
+        /// errors.
         /// </summary>
         private async Task<bool> ConfirmProceedWithUnsavedChangesAsync()
         {
