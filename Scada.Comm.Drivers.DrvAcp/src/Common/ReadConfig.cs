@@ -23,9 +23,9 @@ namespace Scada.Comm.Drivers.DrvAcp.Common
             // failing.
             Active = ScadaUtils.GetAttrAsBool(xmlElem, "active");
             DisplayName = ScadaUtils.GetAttrAsString(xmlElem, "displayName", "");
-            TagCode = (string)ScadaUtils.GetAttrAsString(xmlElem, "tagCode", "");
-            VarName = (string)ScadaUtils.GetAttrAsString(xmlElem, "varName", "");
-            DataType = (string)ScadaUtils.GetAttrAsString(xmlElem, "dataType", "");
+            TagCode = ScadaUtils.GetAttrAsString(xmlElem, "tagCode", "");
+            VarName = ScadaUtils.GetAttrAsString(xmlElem, "varName", "");
+            DataType = ScadaUtils.GetAttrAsString(xmlElem, "dataType", "");
             IsArray = ScadaUtils.GetAttrAsBool(xmlElem, "isArray");
         }
 

@@ -17,7 +17,7 @@ namespace Scada.Comm.Drivers.DrvAcp.Common
 
         public void LoadFromXml(XmlElement xmlElem)
         {
-            DisplayName = (string)ScadaUtils.GetAttrAsString(xmlElem, "displayName", "");
+            DisplayName = ScadaUtils.GetAttrAsString(xmlElem, "displayName", "");
             // Defaults to 0 when the attribute is missing or not a number, so an entry without a
             // number still loads.
             CmdNum = ScadaUtils.GetAttrAsInt(xmlElem, "cmdNum", 0);
