@@ -46,29 +46,29 @@ namespace Scada.Comm.Drivers.DrvAcp.Common
             XmlElement rootElem = xmlDoc.DocumentElement;
 
             // reads
-            XmlNode readsNodeNodes = rootElem.SelectSingleNode("Reads");
+            XmlNode readsNode = rootElem.SelectSingleNode("Reads");
             // A missing "Reads" section is allowed and leaves the read list empty.
-            if (readsNodeNodes != null)
+            if (readsNode != null)
             {
                 // Each "Read" element becomes one ReadConfig in file order; duplicates are kept as
                 // they are.
-                foreach (XmlElement readsNodeElem in readsNodeNodes.SelectNodes("Read"))
+                foreach (XmlElement readElem in readsNode.SelectNodes("Read"))
                 {
                     ReadConfig readConfig = new ReadConfig();
-                    readConfig.LoadFromXml(readsNodeElem);
+                    readConfig.LoadFromXml(readElem);
                     ReadConfigs.Add(readConfig);
                 }
             }
 
             // writes
-            XmlNode cmdNodes = rootElem.SelectSingleNode("Writes");
+            XmlNode writesNode = rootElem.SelectSingleNode("Writes");
             // A missing "Writes" section is allowed and leaves the command list empty.
-            if (cmdNodes != null)
+            if (writesNode != null)
             {
-                foreach (XmlElement cmdElem in cmdNodes.SelectNodes("Write"))
+                foreach (XmlElement writeElem in writesNode.SelectNodes("Write"))
                 {
                     WriteConfig writeConfig = new WriteConfig();
-                    writeConfig.LoadFromXml(cmdElem);
+                    writeConfig.LoadFromXml(writeElem);
                     this.WriteConfig.Add(writeConfig);
                 }
             }
@@ -92,19 +92,19 @@ namespace Scada.Comm.Drivers.DrvAcp.Common
             XmlElement readsElem = ScadaUtils.AppendElem(rootElem, "Reads");
             // Both section elements are created before the loops, so a saved file always has
             // "Reads" and "Writes", even when empty, and reloads to empty lists.
-            XmlElement cmdsElem = ScadaUtils.AppendElem(rootElem, "Writes");
+            XmlElement writesElem = ScadaUtils.AppendElem(rootElem, "Writes");
 
             foreach (var item in ReadConfigs)
             {
-                XmlElement readsElem2 = ScadaUtils.AppendElem(readsElem, "Read");
-                item.SaveToXml(readsElem2);
+                XmlElement readElem = ScadaUtils.AppendElem(readsElem, "Read");
+                item.SaveToXml(readElem);
             }
 
             // writes
             foreach (WriteConfig item in this.WriteConfig)
             {
-                XmlElement cmdsElem2 = ScadaUtils.AppendElem(cmdsElem, "Write");
-                item.SaveToXml(cmdsElem2);
+                XmlElement writeElem = ScadaUtils.AppendElem(writesElem, "Write");
+                item.SaveToXml(writeElem);
             }
 
             // сохранение файла
