@@ -370,7 +370,7 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
         {
             cmdByCode = new Dictionary<string, WriteConfig>();
             cmdByNum = new Dictionary<int, WriteConfig>();
-            foreach (WriteConfig cmdItem in config.WriteConfig)
+            foreach (WriteConfig cmdItem in config.WriteConfigs)
             {
                 // Zero or negative numbers are skipped, and on a duplicate number or code the
                 // first entry wins.

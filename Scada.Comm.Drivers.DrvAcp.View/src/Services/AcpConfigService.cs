@@ -37,7 +37,7 @@ namespace Scada.Comm.Drivers.DrvAcp.View.Services
 
             var mapper = AutoMapperService.GetMapper();
             List<ReadItem> reads = mapper.Map<List<ReadItem>>(DeviceConfig.ReadConfigs);
-            List<WriteItem> writes = mapper.Map<List<WriteItem>>(DeviceConfig.WriteConfig);
+            List<WriteItem> writes = mapper.Map<List<WriteItem>>(DeviceConfig.WriteConfigs);
 
             return (reads, writes);
         }
@@ -53,7 +53,7 @@ namespace Scada.Comm.Drivers.DrvAcp.View.Services
             var w = mapper.Map<List<WriteConfig>>(writes);
 
             DeviceConfig.ReadConfigs = r;
-            DeviceConfig.WriteConfig = w;
+            DeviceConfig.WriteConfigs = w;
             if (!DeviceConfig.Save(DeviceConfigFileName, out var errMsg))
             {
                 throw new InvalidOperationException($"Failed to save device configuration. Error: {errMsg}");

@@ -15,7 +15,7 @@ namespace Scada.Comm.Drivers.DrvAcp.Common
         /// </summary>
         public List<ReadConfig> ReadConfigs { get; set; }
 
-        public List<WriteConfig> WriteConfig { get; set; }
+        public List<WriteConfig> WriteConfigs { get; set; }
 
         /// <summary>
         /// 获取设备配置的文件名
@@ -33,7 +33,7 @@ namespace Scada.Comm.Drivers.DrvAcp.Common
             // Both lists must exist before Load runs, because Load appends to them rather than
             // creating them.
             ReadConfigs = new List<ReadConfig>();
-            this.WriteConfig = new List<WriteConfig>();
+            this.WriteConfigs = new List<WriteConfig>();
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace Scada.Comm.Drivers.DrvAcp.Common
                 {
                     WriteConfig writeConfig = new WriteConfig();
                     writeConfig.LoadFromXml(writeElem);
-                    this.WriteConfig.Add(writeConfig);
+                    this.WriteConfigs.Add(writeConfig);
                 }
             }
         }
@@ -101,7 +101,7 @@ namespace Scada.Comm.Drivers.DrvAcp.Common
             }
 
             // writes
-            foreach (WriteConfig item in this.WriteConfig)
+            foreach (WriteConfig item in this.WriteConfigs)
             {
                 XmlElement writeElem = ScadaUtils.AppendElem(writesElem, "Write");
                 item.SaveToXml(writeElem);

@@ -41,7 +41,7 @@ namespace SelroTor.Tests.DrvAcp
 
         public void SaveDevice(int deviceNum, ReadConfig[] reads, params WriteConfig[] writes)
         {
-            AcpDeviceConfig config = new() { ReadConfigs = [.. reads], WriteConfig = [.. writes] };
+            AcpDeviceConfig config = new() { ReadConfigs = [.. reads], WriteConfigs = [.. writes] };
             Assert.True(config.Save(Storage, AcpDeviceConfig.GetFileName(deviceNum), out string errMsg), errMsg);
         }
 

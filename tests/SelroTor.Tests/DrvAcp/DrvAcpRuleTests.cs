@@ -22,7 +22,7 @@ namespace SelroTor.Tests.DrvAcp
             Assert.True(config.Load(host.Storage, AcpDeviceConfig.GetFileName(3), out _));
 
             Assert.Equivalent(read, Assert.Single(config.ReadConfigs), true);
-            Assert.Equivalent(write, Assert.Single(config.WriteConfig), true);
+            Assert.Equivalent(write, Assert.Single(config.WriteConfigs), true);
         }
 
         [Theory]
@@ -37,9 +37,9 @@ namespace SelroTor.Tests.DrvAcp
             Assert.True(config.Load(host.Storage, "DrvAcp_001.xml", out _));
 
             Assert.Equal(reads, config.ReadConfigs.Count);
-            Assert.Equal(writes, config.WriteConfig.Count);
+            Assert.Equal(writes, config.WriteConfigs.Count);
             Assert.All(config.ReadConfigs, r => Assert.Equal((false, "", "A", ""), (r.Active, r.DisplayName, r.TagCode, r.DataType)));
-            Assert.All(config.WriteConfig, w => Assert.Equal((0, ""), (w.CmdNum, w.CmdCode)));
+            Assert.All(config.WriteConfigs, w => Assert.Equal((0, ""), (w.CmdNum, w.CmdCode)));
         }
 
         [Theory]

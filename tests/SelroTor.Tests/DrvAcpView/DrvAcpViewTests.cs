@@ -152,7 +152,7 @@ namespace SelroTor.Tests.AcpView
             Assert.True(config.Load(Path.Combine(host.Dir, AcpDeviceConfig.GetFileName(1)), out string errMsg), errMsg);
             ReadConfig read = Assert.Single(config.ReadConfigs);
             Assert.Equal(("Count", "DINT", false), (read.VarName, read.DataType, read.Active));
-            WriteConfig write = Assert.Single(config.WriteConfig);
+            WriteConfig write = Assert.Single(config.WriteConfigs);
             Assert.Equal(("Main.On", "Main.On", "BOOL", 4), (write.CmdCode, write.VarName, write.DataType, write.CmdNum));
             Assert.Equal(1, closed);
         }
