@@ -33,7 +33,7 @@ namespace Scada.Comm.Drivers.DrvAcp.Common
         /// <summary>
         /// 获取或设置是否自动重连
         /// </summary>
-        public bool IsReConnction { get; set; } = true;
+        public bool IsReconnection { get; set; } = true;
 
         /// <summary>
         /// Only DeviceId is read, from the "IP" element, and it falls back to an empty string;
