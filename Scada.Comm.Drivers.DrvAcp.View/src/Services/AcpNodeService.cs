@@ -9,7 +9,7 @@ namespace Scada.Comm.Drivers.DrvAcp.View.Services
         public async Task<AcpNode> LoadAcpTreeAsync(string deviceId)
         {
             AcpClientHelper client = new(new ACPConnectionOptions { DeviceId = deviceId });
-            AcpNode temp = AcpNode.AsRoot();
+            AcpNode root = AcpNode.AsRoot();
 
             // The whole tree walk runs on a worker thread so the UI stays responsive during the
             // blocking controller calls.
@@ -17,7 +17,7 @@ namespace Scada.Comm.Drivers.DrvAcp.View.Services
             {
                 await Task.Run(() =>
                 {
-                    LoadNode(temp, ref client);
+                    LoadNode(root, ref client);
                 });
             }
             finally
@@ -26,7 +26,7 @@ namespace Scada.Comm.Drivers.DrvAcp.View.Services
                 client.Client.Dispose();
             }
 
-            return temp;
+            return root;
         }
 
         private void LoadNode(AcpNode node, ref AcpClientHelper client)
