@@ -49,11 +49,8 @@ namespace Scada.Comm.Drivers.DrvAcp.View.Services
         public void SetDeviceConfig(IEnumerable<ReadItem> reads, IEnumerable<WriteItem> writes)
         {
             var mapper = AutoMapperService.GetMapper();
-            var r = mapper.Map<List<ReadConfig>>(reads);
-            var w = mapper.Map<List<WriteConfig>>(writes);
-
-            DeviceConfig.ReadConfigs = r;
-            DeviceConfig.WriteConfigs = w;
+            DeviceConfig.ReadConfigs = mapper.Map<List<ReadConfig>>(reads);
+            DeviceConfig.WriteConfigs = mapper.Map<List<WriteConfig>>(writes);
             if (!DeviceConfig.Save(DeviceConfigFileName, out var errMsg))
             {
                 throw new InvalidOperationException($"Failed to save device configuration. Error: {errMsg}");
