@@ -45,10 +45,10 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
         {
             // The line config is read once per device instance, so connection options changed
             // later take effect only when the device logic is recreated.
-            AcpLineConfig driverLinConfig = new AcpLineConfig();
-            driverLinConfig.Load(Storage, AcpLineConfig.GetFileName(LineContext.CommLineNum), out _);
+            AcpLineConfig lineConfig = new AcpLineConfig();
+            lineConfig.Load(Storage, AcpLineConfig.GetFileName(LineContext.CommLineNum), out _);
             config = new AcpDeviceConfig();
-            helper = new AcpClientHelper(driverLinConfig.ConnectionOptions);
+            helper = new AcpClientHelper(lineConfig.ConnectionOptions);
 
             // ConnectionRequired is false because the helper owns the client connection rather
             // than the line channel.
@@ -80,7 +80,7 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
             base.Session();          
             IPlcOpenType varType;
             string error;
-            string errorMsgSend = null;
+            string errorMsg = null;
             foreach (ReadConfig rConfig in config.ReadConfigs)
             {
                 if (CreateInstance(rConfig.DataType, out varType, out error))
@@ -88,9 +88,9 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
                     // ReadVar fills varType in place, so the value is taken from the same instance
                     // right after the call; on a read error the tag is left as it was and the error
                     // is logged.
-                    if (!helper.Client.ReadVar(rConfig.VarName, varType, ref errorMsgSend))
+                    if (!helper.Client.ReadVar(rConfig.VarName, varType, ref errorMsg))
                     {
-                        Log.WriteLine(errorMsgSend);
+                        Log.WriteLine(errorMsg);
                         continue;
                     }
 
@@ -113,7 +113,7 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
                     {
                         // Types outside the switch in PLCConvertDataType return false and leave
                         // the tag untouched for this session.
-                        if (PLCConvertDataType(varType, rConfig.IsArray, out double result, out string error2))
+                        if (PLCConvertDataType(varType, rConfig.IsArray, out double result, out _))
                         {
                             DeviceData.Set(rConfig.TagCode, result);
                         }
@@ -134,10 +134,10 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
         /// </summary>
         public override void InitDeviceTags()
         {
-            foreach (ReadConfig daPoint in config.ReadConfigs)
+            foreach (ReadConfig readConfig in config.ReadConfigs)
             {
-                TagGroup tagGroup = new TagGroup(daPoint.DisplayName);
-                tagGroup.AddTag(daPoint.TagCode, daPoint.DisplayName);
+                TagGroup tagGroup = new TagGroup(readConfig.DisplayName);
+                tagGroup.AddTag(readConfig.TagCode, readConfig.DisplayName);
                 DeviceTags.AddGroup(tagGroup);
             }
         }
@@ -168,9 +168,9 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
                     string dataType = commandItem.DataType;
                     // The command value goes in as a double, except STRING, which uses the command
                     // data string instead.
-                    if (DoubleConvertDataType(dataType, cmd.CmdVal, cmd.GetCmdDataString(), commandItem.IsArray, out IPlcOpenType varType2, out string error2))
+                    if (DoubleConvertDataType(dataType, cmd.CmdVal, cmd.GetCmdDataString(), commandItem.IsArray, out IPlcOpenType varType, out string error))
                     {
-                        helper.Client.WriteVar(commandItem.VarName, varType2, out string errorMessage);
+                        helper.Client.WriteVar(commandItem.VarName, varType, out string errorMessage);
                         if (errorMessage != null)
                         {
                             Log.WriteLine(errorMessage);
@@ -178,7 +178,7 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
                     }
                     else
                     {
-                        Log.WriteLine("Acp WriteVar Error {0}:{1}", commandItem.VarName, error2);
+                        Log.WriteLine("Acp WriteVar Error {0}:{1}", commandItem.VarName, error);
                     }
                 }
             }
