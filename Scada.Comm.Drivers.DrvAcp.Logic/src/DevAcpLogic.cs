@@ -259,11 +259,11 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
                 // The command value is cast to the parameter type of the one-double-argument
                 // constructor, for example 3.7 becomes a float for that call. A cast that
                 // overflows or cannot convert throws, and the catch below reports it.
-                object obj = Activator.CreateInstance(acpType, Convert.ChangeType(val,
+                object instance = Activator.CreateInstance(acpType, Convert.ChangeType(val,
                     acpType.GetConstructor(new Type[] { typeof(double) })
                     ?.GetParameters()[0].ParameterType));
 
-                plcOpenType = obj as sinsegye.acpsharp.plcopen.IPlcOpenType;
+                plcOpenType = instance as sinsegye.acpsharp.plcopen.IPlcOpenType;
 
                 if (plcOpenType == null)
                 {
@@ -296,10 +296,10 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
             }
             // This requires a public parameterless constructor. If the object is not IPlcOpenType,
             // plc stays null yet true is returned, and ReadVar then gets null.
-            object obj = Activator.CreateInstance(type);
-            if (obj is IPlcOpenType)
+            object instance = Activator.CreateInstance(type);
+            if (instance is IPlcOpenType)
             {
-                plc = obj as IPlcOpenType;
+                plc = instance as IPlcOpenType;
             }
 
             return true;
@@ -316,44 +316,44 @@ namespace Scada.Comm.Drivers.DrvAcp.Logic
             result = 0d;
             switch (plc)
             {
-                case sinsegye.acpsharp.plcopen.USINT uSINT:
-                    result = uSINT.Value;
+                case sinsegye.acpsharp.plcopen.USINT value:
+                    result = value.Value;
                     break;
-                case sinsegye.acpsharp.plcopen.UINT uINT:
-                    result = uINT.Value;
+                case sinsegye.acpsharp.plcopen.UINT value:
+                    result = value.Value;
                     break;
-                case sinsegye.acpsharp.plcopen.UDINT uDINT:
-                    result = uDINT.Value;
+                case sinsegye.acpsharp.plcopen.UDINT value:
+                    result = value.Value;
                     break;
-                case sinsegye.acpsharp.plcopen.ULINT uLINT:
-                    result = uLINT.Value;
+                case sinsegye.acpsharp.plcopen.ULINT value:
+                    result = value.Value;
                     break;
-                case sinsegye.acpsharp.plcopen.SINT sINT:
-                    result = sINT.Value;
+                case sinsegye.acpsharp.plcopen.SINT value:
+                    result = value.Value;
                     break;
-                case sinsegye.acpsharp.plcopen.INT iNT:
-                    result = iNT.Value;
+                case sinsegye.acpsharp.plcopen.INT value:
+                    result = value.Value;
                     break;
-                case sinsegye.acpsharp.plcopen.DINT dINT:
-                    result = dINT.Value;
+                case sinsegye.acpsharp.plcopen.DINT value:
+                    result = value.Value;
                     break;
-                case sinsegye.acpsharp.plcopen.LINT lINT:
-                    result = lINT.Value;
+                case sinsegye.acpsharp.plcopen.LINT value:
+                    result = value.Value;
                     break;
-                case sinsegye.acpsharp.plcopen.WORD wORD:
-                    result = wORD.Value;
+                case sinsegye.acpsharp.plcopen.WORD value:
+                    result = value.Value;
                     break;
-                case sinsegye.acpsharp.plcopen.DWORD dWORD:
-                    result = dWORD.Value;
+                case sinsegye.acpsharp.plcopen.DWORD value:
+                    result = value.Value;
                     break;
-                case sinsegye.acpsharp.plcopen.LWORD lWORD:
-                    result = lWORD.Value;
+                case sinsegye.acpsharp.plcopen.LWORD value:
+                    result = value.Value;
                     break;
-                case sinsegye.acpsharp.plcopen.REAL rEAL:
-                    result = rEAL.Value;
+                case sinsegye.acpsharp.plcopen.REAL value:
+                    result = value.Value;
                     break;
-                case sinsegye.acpsharp.plcopen.LREAL lREAL:
-                    result = lREAL.Value;
+                case sinsegye.acpsharp.plcopen.LREAL value:
+                    result = value.Value;
                     break;
                 default:
                     error = "Unsupported data type";
