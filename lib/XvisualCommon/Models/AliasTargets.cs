@@ -1,4 +1,4 @@
-// Types that the IDE names by alias (006 Alias.cs) or by namespace import only; no code uses their members.
+// Types that the IDE names by alias (SelroTor/src/Alias.cs) or by namespace import only; no code uses their members.
 namespace XvisualCommon.Models
 {
     public class BllUserNode { }
