@@ -120,7 +120,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
         /// <summary>
         /// 选中类型为根节点或文件夹
         /// </summary>
-        private bool IsSelectedFloderOrRoot
+        private bool IsSelectedFolderOrRoot
         {
             get
             {
@@ -131,7 +131,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
         /// <summary>
         /// 选中类型为文件夹或视图
         /// </summary>
-        private bool IsSelectedFloderOrView
+        private bool IsSelectedFolderOrView
         {
             get
             {
@@ -146,7 +146,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
         /// <summary>
         /// 添加视图
         /// </summary>
-        [RelayCommand(CanExecute = nameof(IsSelectedFloderOrRoot))]
+        [RelayCommand(CanExecute = nameof(IsSelectedFolderOrRoot))]
         private async void AddView()
         {
             if (SelectedNode != null)
@@ -161,7 +161,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
         /// <summary>
         /// 添加文件夹
         /// </summary>
-        [RelayCommand(CanExecute = nameof(IsSelectedFloderOrRoot))]
+        [RelayCommand(CanExecute = nameof(IsSelectedFolderOrRoot))]
         private void AddFolder()
         {
             if (SelectedNode == null)
@@ -172,7 +172,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
         /// <summary>
         /// 删除
         /// </summary>
-        [RelayCommand(CanExecute = nameof(IsSelectedFloderOrView))]
+        [RelayCommand(CanExecute = nameof(IsSelectedFolderOrView))]
         private void Remove()
         {
             if (SelectedNode == null)
@@ -218,7 +218,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
         /// <summary>
         /// 视图设置
         /// </summary>
-        [RelayCommand(CanExecute = nameof(IsSelectedFloderOrView))]
+        [RelayCommand(CanExecute = nameof(IsSelectedFolderOrView))]
         private void Setting()
         {
             if (SelectedNode != null)
