@@ -89,7 +89,7 @@ namespace SelroTor.Tests.IDE
         [InlineData("Three", ViewMetaType.View, true)]
         public void NewNodeNeedsANameNoSiblingOfItsTypeHas(string name, ViewMetaType type, bool valid)
         {
-            var dialog = new ViewConfigViewModel(new ViewNode { Name = name, Type = type }, true, manager.ValidCanExcute);
+            var dialog = new ViewConfigViewModel(new ViewNode { Name = name, Type = type }, true, manager.ValidCanExecute);
 
             Assert.Equal(valid, dialog.CanSave);
             Assert.Equal(valid, dialog.ErrorInfo == "");
@@ -99,7 +99,7 @@ namespace SelroTor.Tests.IDE
         public void SettingsDialogRechecksEachEditAndKeepsTheNodesOwnName()
         {
             ViewNode copy = AutoMapperService.GetMapper().Map<ViewNode>(Node(view1));
-            var dialog = new ViewConfigViewModel(copy, false, manager.ValidCanExcute);
+            var dialog = new ViewConfigViewModel(copy, false, manager.ValidCanExecute);
             Assert.True(dialog.CanSave);
 
             copy.Name = "Two";

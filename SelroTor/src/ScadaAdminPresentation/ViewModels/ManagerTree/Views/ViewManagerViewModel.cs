@@ -226,7 +226,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
                 // The dialog edits a mapped copy, so cancelling leaves SelectedNode untouched.
                 var nodeData = _mapper.Map<ViewNode>(SelectedNode);
 
-                var vm = new ViewConfigViewModel(nodeData, false, ValidCanExcute);
+                var vm = new ViewConfigViewModel(nodeData, false, ValidCanExecute);
                 new ViewConfigView() { DataContext = vm }.ShowDialog();
 
                 if (vm.Result == true)
@@ -408,7 +408,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
                 ParentId = SelectedNode?.Type == ViewMetaType.Folder ? SelectedNode.Id : null
             };
 
-            var vm = new ViewConfigViewModel(newData, true, ValidCanExcute);
+            var vm = new ViewConfigViewModel(newData, true, ValidCanExecute);
             new ViewConfigView() { DataContext = vm }.ShowDialog();
 
             if (vm.Result == true)
@@ -485,7 +485,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
             return new[] { root };
         }
 
-        public (bool IsSucceed, string ErrorMessage) ValidCanExcute(ViewNode data, ViewNode parent)
+        public (bool IsSucceed, string ErrorMessage) ValidCanExecute(ViewNode data, ViewNode parent)
         {
             // Names only have to be unique among siblings of the same type, so a folder and a view
             // may share a name. Comparison is case-sensitive. Matching on Id != data.Id lets a
@@ -523,14 +523,14 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
             return (true, string.Empty);
         }
 
-        public (bool IsSucceed, string ErrorMessage) ValidCanExcute(ViewNode data)
+        public (bool IsSucceed, string ErrorMessage) ValidCanExecute(ViewNode data)
         {
             // Parent lookup falls back to Root for top-level nodes. If ParentId names no existing
             // node, parent is null and the overload above throws on parent.Children.
             var parent = data.ParentId != null
                 ? RootNodes.TraverseTree().FirstOrDefault(x => x.Id == data.ParentId)
                 : RootNodes.FirstOrDefault();
-            return ValidCanExcute(data, parent);
+            return ValidCanExecute(data, parent);
         }
 
         /// <summary>

@@ -171,7 +171,7 @@ public partial class ViewManangerView : UserControl
 
         // Above and Below insert the node beside the target, so the new parent is the target's parent.
         // Child puts the node inside the target itself.
-        var tpl = model.ValidCanExcute(dragNode,
+        var tpl = model.ValidCanExecute(dragNode,
             position is DragDropPosition.Child ? dropNode : dropNode.Parent);
 
         if (!tpl.IsSucceed)
@@ -221,7 +221,7 @@ public partial class ViewManangerView : UserControl
         border.Background = DefaultBrush;
 
         // The same self, descendant and type checks run again here, because a drop can still
-        // arrive after DragOver has set Effects to None. ValidCanExcute is not run again, so the
+        // arrive after DragOver has set Effects to None. ValidCanExecute is not run again, so the
         // move still goes out when that check had failed.
         if (dragNode == dropNode || dropNode.IsAncestorOf(dragNode))
             return;
