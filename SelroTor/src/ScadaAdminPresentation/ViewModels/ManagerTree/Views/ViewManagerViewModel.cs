@@ -75,7 +75,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
             _messenger = messenger;
             this.container = container;
             webConfig = new WebConfig();
-            messenger.Register<ViewNodeDropMessage>(this, OnViewNodeDroped);
+            messenger.Register<ViewNodeDropMessage>(this, OnViewNodeDropped);
         }
 
         public ILanguageDictionary Lang { get; }
@@ -347,10 +347,10 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
 
         #region 事件
 
-        private void OnViewNodeDroped(object recipient, ViewNodeDropMessage message)
+        private void OnViewNodeDropped(object recipient, ViewNodeDropMessage message)
         {
             var position = message.Position;
-            var dragingNode = message.DragingNode;
+            var draggingNode = message.DragingNode;
             var droppedNode = message.DropedNode;
 
             switch (position)
@@ -359,32 +359,32 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
                 case DragDropPosition.Below:
                     // A node without a parent is either the Root or detached, and it cannot be
                     // reordered as a sibling. The drop is ignored in that case.
-                    if (dragingNode.Parent != null && droppedNode.Parent != null)
+                    if (draggingNode.Parent != null && droppedNode.Parent != null)
                     {
-                        dragingNode.Parent.RemoveNode(dragingNode);
+                        draggingNode.Parent.RemoveNode(draggingNode);
                         // Appending first and then calling SetChildrenOrder renumbers the siblings
                         // around the drop target. Only the returned changed metas are saved.
-                        droppedNode.Parent.AppendNode(dragingNode);
+                        droppedNode.Parent.AppendNode(draggingNode);
                         // ParentId must match the new parent before mapping, or the saved meta
                         // keeps the old folder.
-                        dragingNode.ParentId = droppedNode.ParentId;
+                        draggingNode.ParentId = droppedNode.ParentId;
 
-                        var viewMetas = droppedNode.Parent.SetChildrenOrder(dragingNode, position, droppedNode);
+                        var viewMetas = droppedNode.Parent.SetChildrenOrder(draggingNode, position, droppedNode);
                         _projectViews.Edit(_mapper.Map<ViewMeta[]>(viewMetas));
                     }
 
                     break;
 
                 case DragDropPosition.Child:
-                    if (dragingNode.Parent != null)
+                    if (draggingNode.Parent != null)
                     {
-                        dragingNode.Parent.RemoveNode(dragingNode);
-                        droppedNode.AppendNode(dragingNode);
+                        draggingNode.Parent.RemoveNode(draggingNode);
+                        droppedNode.AppendNode(draggingNode);
                         // droppedNode.Id is null when the drop target is Root, so the node becomes
                         // top level in the saved data.
-                        dragingNode.ParentId = droppedNode.Id;
+                        draggingNode.ParentId = droppedNode.Id;
 
-                        var viewMetas = droppedNode.SetChildrenOrder(dragingNode, DragDropPosition.Child, null);
+                        var viewMetas = droppedNode.SetChildrenOrder(draggingNode, DragDropPosition.Child, null);
                         _projectViews.Edit(_mapper.Map<ViewMeta[]>(viewMetas));
                     }
 
@@ -393,9 +393,9 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
 
             // A visible view moved under a hidden folder makes that folder chain visible. Hidden
             // views leave ancestors unchanged.
-            if (dragingNode != null && dragingNode.Type == ViewMetaType.View && dragingNode.IsVisible)
+            if (draggingNode != null && draggingNode.Type == ViewMetaType.View && draggingNode.IsVisible)
             {
-                SetAncestorsVisible(dragingNode, true);
+                SetAncestorsVisible(draggingNode, true);
             }
         }
 
