@@ -490,7 +490,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
             // Names only have to be unique among siblings of the same type, so a folder and a view
             // may share a name. Comparison is case-sensitive. Matching on Id != data.Id lets a
             // renamed node keep its own name.
-            var parentNodes = parent.Children.Where(x => x.Type == data.Type);
+            var siblings = parent.Children.Where(x => x.Type == data.Type);
             switch (data.Type)
             {
                 case ViewMetaType.Folder:
@@ -499,7 +499,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
                         return (false, this["FolderNameCannotBeBlank"]);
                     }
 
-                    if (parentNodes.Any(x => x.Id != data.Id && x.Name == data.Name))
+                    if (siblings.Any(x => x.Id != data.Id && x.Name == data.Name))
                     {
                         return (false, this["FolderNameCannotRepeat"]);
                     }
@@ -512,7 +512,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
                         return (false, this["ViewNameCannotBeBlank"]);
                     }
 
-                    if (parentNodes.Any(x => x.Id != data.Id && x.Name == data.Name))
+                    if (siblings.Any(x => x.Id != data.Id && x.Name == data.Name))
                     {
                         return (false, this["ViewNameCannotRepeat"]);
                     }
