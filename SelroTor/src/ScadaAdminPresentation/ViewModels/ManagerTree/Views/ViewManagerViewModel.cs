@@ -556,7 +556,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
         /// 视图是否在WEB功能设置中使用
         /// </summary>
         /// <returns>若使用则返回true</returns>
-        private bool VerifyViewNodeCitedForWeb(string Id)
+        private bool VerifyViewNodeCitedForWeb(string viewId)
         {
             var isCited = false;
             //Project文件夹下的路径
@@ -568,17 +568,17 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
             // always returns false.
             if (!this.webConfig._WebSetting.IsLogin)
             {
-                if (Id.Equals(webConfig._WebSetting.DefaultView))
+                if (viewId.Equals(webConfig._WebSetting.DefaultView))
                 {
                     isCited = true;
                 }
                 else
                 {
-                    var id = webConfig._WebSetting.DefaultView;
+                    var defaultView = webConfig._WebSetting.DefaultView;
                     // Second form of the start-page check: the stored value minus its first
                     // character is compared with the id. An empty value is skipped before Remove,
                     // which would throw on an empty string.
-                    if (!string.IsNullOrEmpty(id) && Id.Equals(id.Remove(0, 1)))
+                    if (!string.IsNullOrEmpty(defaultView) && viewId.Equals(defaultView.Remove(0, 1)))
                     {
                         isCited = true;
                     }
