@@ -232,8 +232,6 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
                 if (vm.Result == true)
                 {
                     var viewMeta = this._mapper.Map<ViewMeta>(vm.Data);
-                    var meta = new List<ViewMeta>();
-                    meta.Add(viewMeta);
                     // The action is chosen while SelectedNode still holds the old visibility and
                     // runs after the copy-back below. Example: a view going from hidden to visible
                     // makes every hidden ancestor visible. A folder going from visible to hidden
