@@ -541,8 +541,8 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
             // is the meta Id string, the same key that Remove checks with HasView.
             if (!DockManager.HasView(Meta.Id.ToString()))
             {
-                var res = EditorFactory.CreatEditor(Meta);
-                DockManager.SwitchOrActiveWinform<IChildForm>(Meta.Id.ToString(), () => { return res; }, Meta.Name);
+                var editor = EditorFactory.CreatEditor(Meta);
+                DockManager.SwitchOrActiveWinform<IChildForm>(Meta.Id.ToString(), () => { return editor; }, Meta.Name);
             }
             else
             {
