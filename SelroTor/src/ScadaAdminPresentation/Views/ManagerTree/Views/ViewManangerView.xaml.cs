@@ -79,30 +79,30 @@ public partial class ViewManangerView : UserControl
     /// </summary>
     private static (Brush, DragDropPosition) DragLocate(double y, double height, bool HandledAround, bool HandledOn)
     {
-        (Brush, DragDropPosition) tupl = (DefaultBrush, DragDropPosition.Child);
+        (Brush, DragDropPosition) result = (DefaultBrush, DragDropPosition.Child);
 
         // When neither flag is set, the default of DefaultBrush with Child is returned.
         if (HandledAround && HandledOn)
         {
             // 在上面 / 在下面 / 覆盖
             if (y < height / 4)
-                tupl = (TopBrush, DragDropPosition.Above);
+                result = (TopBrush, DragDropPosition.Above);
             else if (y > height * 3 / 4)
-                tupl = (BottomBrush, DragDropPosition.Below);
+                result = (BottomBrush, DragDropPosition.Below);
             else
-                tupl = (OverBrush, DragDropPosition.Child);
+                result = (OverBrush, DragDropPosition.Child);
         }
         else if (HandledAround)
         {
             // 环绕
-            tupl = y < (height / 2) ? (TopBrush, DragDropPosition.Above) : (BottomBrush, DragDropPosition.Below);
+            result = y < (height / 2) ? (TopBrush, DragDropPosition.Above) : (BottomBrush, DragDropPosition.Below);
         }
         else if (HandledOn)
         {
-            tupl = (OverBrush, DragDropPosition.Child);
+            result = (OverBrush, DragDropPosition.Child);
         }
 
-        return tupl;
+        return result;
     }
     #endregion
 
