@@ -171,15 +171,15 @@ public partial class ViewManangerView : UserControl
 
         // Above and Below insert the node beside the target, so the new parent is the target's parent.
         // Child puts the node inside the target itself.
-        var tpl = model.ValidCanExecute(dragNode,
+        var validation = model.ValidCanExecute(dragNode,
             position is DragDropPosition.Child ? dropNode : dropNode.Parent);
 
-        if (!tpl.IsSucceed)
+        if (!validation.IsSucceed)
         {
             e.Effects = DragDropEffects.None;
             // The validation message is shown as the mouse tip and explains why the move is
             // blocked. It is cleared again on leave, on drop, and on the next valid hover.
-            MouseTips = tpl.ErrorMessage;
+            MouseTips = validation.ErrorMessage;
             return;
         }
 
