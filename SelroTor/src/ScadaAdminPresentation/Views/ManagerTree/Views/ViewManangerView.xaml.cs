@@ -245,9 +245,9 @@ public partial class ViewManangerView : UserControl
     private void tv_PreviewMouseRightButtonDown(object sender, MouseButtonEventArgs e)
     {
         (sender as TreeView).Focus();
-        var t = FindAncestor<TreeViewItem>(e.OriginalSource as DependencyObject);
-        if (t != null)
-            t.IsSelected = true;
+        var item = FindAncestor<TreeViewItem>(e.OriginalSource as DependencyObject);
+        if (item != null)
+            item.IsSelected = true;
     }
 
     /// <summary>
@@ -257,9 +257,9 @@ public partial class ViewManangerView : UserControl
     {
         while (current != null)
         {
-            var tmp = current as T;
-            if (tmp != null)
-                return tmp;
+            var match = current as T;
+            if (match != null)
+                return match;
             current = VisualTreeHelper.GetParent(current);
         }
 
