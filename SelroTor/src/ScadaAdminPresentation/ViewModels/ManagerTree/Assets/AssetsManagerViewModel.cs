@@ -59,7 +59,7 @@ public partial class AssetsManagerViewModel : ViewModelBase
 
     #region
     [RelayCommand]
-    private void OpenImagesWindow(object t)
+    private void OpenImagesWindow(object parameter)
     {
         // A new dialog is resolved from the container on every call. The dialog title comes from
         // the localized IconNodeName entry.
