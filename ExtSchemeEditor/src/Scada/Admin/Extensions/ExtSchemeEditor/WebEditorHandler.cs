@@ -60,11 +60,11 @@ namespace Scada.Admin.Extensions.ExtSchemeEditor
             });
             Messenger.Register<ViewContentChangedMessage>(this, (_, msg) =>
             {
-                ContentUpdateHanlder(msg);
+                ContentUpdateHandler(msg);
             });
             ImageAssets.ImagesChanged += ImageAssets_ImagesChanged;
         }
-        private void ContentUpdateHanlder(ViewContentChangedMessage message)
+        private void ContentUpdateHandler(ViewContentChangedMessage message)
         {
             PostViewContentChanged(message.Meta);
         }
