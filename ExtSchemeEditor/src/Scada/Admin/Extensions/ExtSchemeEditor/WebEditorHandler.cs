@@ -251,10 +251,10 @@ namespace Scada.Admin.Extensions.ExtSchemeEditor
         public async Task<string> LoadPassageAsync()
         {
            // The page stores its last state in sessionStorage under the view's id.
-           return await LoadSessionStroage(ID);           
+           return await LoadSessionStorage(ID);           
         }
         //读取Web localSession存储的指定键的值
-        private async Task<string?> LoadSessionStroage(string key)
+        private async Task<string?> LoadSessionStorage(string key)
         {
             // Serializing the key makes it a JS string literal, so quotes or backslashes in the id
             // cannot break the script.
