@@ -248,7 +248,7 @@ namespace Scada.Admin.Extensions.ExtSchemeEditor
         /// <summary>
         /// 加载上次界面状态
         /// </summary>
-        public async Task<string> LoadPassageAsync()
+        public async Task<string> LoadPageStateAsync()
         {
            // The page stores its last state in sessionStorage under the view's id.
            return await LoadSessionStorage(ID);           
