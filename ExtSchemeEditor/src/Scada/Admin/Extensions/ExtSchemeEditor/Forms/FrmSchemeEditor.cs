@@ -181,11 +181,11 @@ namespace Scada.Admin.Extensions.ExtSchemeEditor.Forms
 
             // The filter, event and handler are all attached before Navigate, so the very first
             // index.html request already goes through WebView_WebResourceRequested.
-            handler.IsConfigModifiedEvent += (ss, ee) =>
+            handler.IsConfigModifiedEvent += (_, modified) =>
             {
                 // A modified notification is dropped when no tab tag has been assigned yet.
                 if (ChildFormTag != null)
-                    ChildFormTag.Modified = ee;
+                    ChildFormTag.Modified = modified;
             };
 
             // 注册交互式处理器
