@@ -171,7 +171,7 @@ namespace Scada.Admin.Extensions.ExtSchemeEditor.Forms
             // 初始化交互式处理器
             handler = new WebEditorHandler(fileName, this, _container);
             // 导航到目标 URL
-            string rootPath = $"https://{HostName}/index.html#/project?id={handler.ID}&lang={Locale.Culture}&t={DateTime.Now.Ticks}";
+            string editorUrl = $"https://{HostName}/index.html#/project?id={handler.ID}&lang={Locale.Culture}&t={DateTime.Now.Ticks}";
             // 禁用右键菜单
             webView.CoreWebView2.DisableContextMenu().DisableSpecificKeys();
             // 注册WebResouce过滤器
@@ -191,7 +191,7 @@ namespace Scada.Admin.Extensions.ExtSchemeEditor.Forms
             // 注册交互式处理器
             core.RegisterHandler(handler);
             // 导航
-            core.Navigate(rootPath);
+            core.Navigate(editorUrl);
         }
 
 
