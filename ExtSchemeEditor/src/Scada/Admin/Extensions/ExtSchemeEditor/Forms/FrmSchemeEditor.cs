@@ -330,9 +330,7 @@ namespace Scada.Admin.Extensions.ExtSchemeEditor.Forms
             // The whole file is read into memory, so no file handle stays open while WebView2
             // consumes the response.
             var fileStream = new MemoryStream(File.ReadAllBytes(path));
-            var fileResponse = core.Environment.CreateWebResourceResponse(fileStream, 200, "OK", "Content-Type: " + GetContentType(path));
-
-            return fileResponse;
+            return core.Environment.CreateWebResourceResponse(fileStream, 200, "OK", "Content-Type: " + GetContentType(path));
         }
 
         /// <summary>
