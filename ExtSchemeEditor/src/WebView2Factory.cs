@@ -76,25 +76,25 @@ public class WebView2Factory
     /// <exception cref="FileNotFoundException"></exception>
     public static void SetWebView2LoaderPath(string runTimePath)
     {
-        string? origin = null;
+        string? dllDirectory = null;
 
         switch (RuntimeInformation.ProcessArchitecture)
         {
             case Architecture.X64:
-                origin = Path.Combine(runTimePath, "win-x64", "native");
+                dllDirectory = Path.Combine(runTimePath, "win-x64", "native");
                 break;
             case Architecture.X86:
-                origin = Path.Combine(runTimePath, "win-x86", "native");
+                dllDirectory = Path.Combine(runTimePath, "win-x86", "native");
                 break;
             case Architecture.Arm64:
-                origin = Path.Combine(runTimePath, "win-arm64", "native");
+                dllDirectory = Path.Combine(runTimePath, "win-arm64", "native");
                 break;
         }
-        // On any other architecture origin stays null, Directory.Exists returns false, and this
+        // On any other architecture dllDirectory stays null, Directory.Exists returns false, and this
         // throws.
-        if (Directory.Exists(origin))
+        if (Directory.Exists(dllDirectory))
         {
-            ExtWebView2.Common.WebView2Ext.SetDllDirectory(origin);
+            ExtWebView2.Common.WebView2Ext.SetDllDirectory(dllDirectory);
         }
         else
         {
