@@ -238,8 +238,7 @@ namespace LiveData.Engine
             JobManager.AddJob(
                 () =>
                 {
-                    var _viewId = viewId;
-                    RefreshData(_viewId);
+                    RefreshData(viewId);
                 },
                 (s) => s.WithName("Refresh_" + viewId).ToRunNow().AndEvery(_settings.RefreshIntervalMs).Milliseconds()
             );
