@@ -174,13 +174,13 @@ namespace LiveData.Engine
                 // Если данные с таким ключом есть в предыдущих данных
                 if (lastData.Data.ContainsKey(kvp.Key))
                 {
-                    var lastData1 = lastData.Data[kvp.Key];
+                    var lastItem = lastData.Data[kvp.Key];
                     var currentValue = kvp.Value.Value;
-                    var lastValue = lastData1.Value;
+                    var lastValue = lastItem.Value;
 
                     // Сравниваем значения и статусы
                     var valuesEqual = AreValuesEqual(currentValue, lastValue);
-                    var statesEqual = kvp.Value.State == lastData1.State;
+                    var statesEqual = kvp.Value.State == lastItem.State;
 
                     // Если либо значения, либо статусы отличаются, добавляем в DiffMessage
                     if (!valuesEqual || !statesEqual)
