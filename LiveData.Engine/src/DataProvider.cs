@@ -97,8 +97,8 @@ namespace LiveData.Engine
                 using var scope = ctx._serviceProvider.CreateScope();
                 var channelsInView = ctx._viewService.GetView(Guid.Parse(s)).BindingList.ToArray().SelectMany(x=> ctx._cnlCache.Channels.Values.Where(c => c.Number == x || c.StartNumber == x)).OrderBy(x => x.Number).DistinctBy(x=> x.Number).ToList().AsReadOnly();
                 var dataCnls = channelsInView.Select(x => x.Number).ToArray();
-                var dict = channelsInView.Where(x => x.IsSubChannelInString == false).DistinctBy(x => x.Number).ToDictionary(x => x.Number, x => x).AsReadOnly();
-                return new ViewInfoCacheModel(dataCnls, dict);
+                var cnls = channelsInView.Where(x => x.IsSubChannelInString == false).DistinctBy(x => x.Number).ToDictionary(x => x.Number, x => x).AsReadOnly();
+                return new ViewInfoCacheModel(dataCnls, cnls);
             }, this);
         }
         private Dictionary<string, DataItem> GetCurrentData(string viewId)
