@@ -119,11 +119,11 @@ namespace LiveData.Engine
             {
                 // если List токенов еще не был создан, то получим данные как список значений
                 // и запросим и запомним List токенов, чтобы в дальнейшем использовать его, как КЭШ
-                dataSource = clientAccessor.ScadaClient.GetCurrentData(viewInfoCacheModel.DataPoint, true, out var cnlsIdNew);
+                dataSource = clientAccessor.ScadaClient.GetCurrentData(viewInfoCacheModel.DataPoints, true, out var cnlsIdNew);
                 viewInfoCacheModel.CnlsId = cnlsIdNew;
             }
 
-            return MergeData(viewInfoCacheModel.DataPoint, dataSource, viewInfoCacheModel.Cnls);
+            return MergeData(viewInfoCacheModel.DataPoints, dataSource, viewInfoCacheModel.Cnls);
         }
 
         private Dictionary<string, DataItem> MergeData(int[] query, CnlData[] data, IReadOnlyDictionary<int, ChannelInfo> cnls)

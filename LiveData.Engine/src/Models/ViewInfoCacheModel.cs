@@ -6,15 +6,15 @@ namespace LiveData.Engine.Models;
 /// </summary>
 public class ViewInfoCacheModel
 {
-    int[] dataPoint;
+    int[] dataPoints;
     IReadOnlyDictionary<int, ChannelInfo> cnls;
-    public ViewInfoCacheModel(int[] dataPoint, IReadOnlyDictionary<int, ChannelInfo> cnls)
+    public ViewInfoCacheModel(int[] dataPoints, IReadOnlyDictionary<int, ChannelInfo> cnls)
     {
-        this.dataPoint = dataPoint;
+        this.dataPoints = dataPoints;
         this.cnls = cnls;
     }
 
-    public int[] DataPoint => dataPoint;
+    public int[] DataPoints => dataPoints;
     public IReadOnlyDictionary<int, ChannelInfo> Cnls => cnls;
     /// <summary>
     /// Set by callers after construction; it is not part of the constructor.
