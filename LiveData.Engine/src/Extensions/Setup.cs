@@ -28,9 +28,9 @@ public static class Setup
     {
         // The scheduler is initialised here, before any view starts polling.
         FluentScheduler.JobManager.Initialize();
-        var _liveDataSettings = builder.ApplicationServices.GetRequiredService<LiveDataSettings>();
+        var liveDataSettings = builder.ApplicationServices.GetRequiredService<LiveDataSettings>();
         // Call this before mapping WebSocket endpoints, or upgrade requests will not be accepted.
-        builder.UseWebSockets(new WebSocketOptions { KeepAliveInterval = TimeSpan.FromMilliseconds(_liveDataSettings.TimeoutMs) });
+        builder.UseWebSockets(new WebSocketOptions { KeepAliveInterval = TimeSpan.FromMilliseconds(liveDataSettings.TimeoutMs) });
         return builder;
     }
 }
