@@ -18,7 +18,7 @@ namespace LiveData.Engine
         /// <summary>
         /// Сервис SCADA авторизации
         /// </summary>
-        private readonly IJwtTokenService _scadaService;
+        private readonly IJwtTokenService _jwtTokenService;
         private readonly ISubscriptionManager _subscriptionManager;
         /// <summary>
         /// Конструктор контроллера, для создания экземпляра контроллера
@@ -29,7 +29,7 @@ namespace LiveData.Engine
         /// <param name="accessRightsControl">Контроль прав доступа</param>
         public LiveDataController(IServiceProvider serviceProvider, IJwtTokenService jwtTokenService, ISubscriptionManager subscriptionManager, IAccessRightsControl accessRightsControl)
         {
-            _scadaService = jwtTokenService;
+            _jwtTokenService = jwtTokenService;
             _subscriptionManager = subscriptionManager;
         }
 
@@ -53,7 +53,7 @@ namespace LiveData.Engine
                     async (message) =>
                     {
                         var clientMessage = JsonSerializer.Deserialize<ClientMessage>(message);
-                        if (!_scadaService.IsAllowed(clientMessage.Token, ref sessionId, ref userId))
+                        if (!_jwtTokenService.IsAllowed(clientMessage.Token, ref sessionId, ref userId))
                         {
                             await webSocket.CloseAsync(WebSocketCloseStatus.PolicyViolation, "Unauthorized", CancellationToken.None);
                             return;
