@@ -18,8 +18,8 @@ namespace LiveData.Engine.Services
             subscribers.Add(socket);
 
             // Добавление WebSocket в сессии sessionId
-            var sessions = _sessions.GetOrAdd(sessionId, _ => new ConcurrentHashSet<WebSocket>());
-            sessions.Add(socket);
+            var sessionSockets = _sessions.GetOrAdd(sessionId, _ => new ConcurrentHashSet<WebSocket>());
+            sessionSockets.Add(socket);
         }
 
         public async Task RemoveSocketAsync(WebSocket socket)
@@ -41,10 +41,10 @@ namespace LiveData.Engine.Services
             foreach (var kvp in _sessions)
             {
                 var sessionId = kvp.Key;
-                var sessions = kvp.Value;
-                sessions.Remove(socket);
+                var sessionSockets = kvp.Value;
+                sessionSockets.Remove(socket);
 
-                if (sessions.IsEmpty)
+                if (sessionSockets.IsEmpty)
                 {
                     _sessions.TryRemove(sessionId, out _);
                 }
@@ -61,9 +61,9 @@ namespace LiveData.Engine.Services
         public async Task RemoveSocketAsync(string sessionId)
         {
             // Удаление WebSocket из сессий
-            if (_sessions.TryRemove(sessionId, out var sessions))
+            if (_sessions.TryRemove(sessionId, out var sessionSockets))
             {
-                foreach (var socket in sessions)
+                foreach (var socket in sessionSockets)
                 {
                     // Удаление WebSocket из подписок
                     foreach (var kvp in _subscriptions)
