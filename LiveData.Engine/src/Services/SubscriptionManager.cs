@@ -38,9 +38,9 @@ internal class SubscriptionManager : ISubscriptionManager, ISessionLogoutService
     }
     private async void OnDataUpdated(object? sender, DataUpdatedEventArgs e)
     {
-        if (_subscriptions.TryGetValue(e.ViewId, out var values))
+        if (_subscriptions.TryGetValue(e.ViewId, out var sockets))
         {
-            foreach (var item in values)
+            foreach (var item in sockets)
             {
                 var socket = item.Key;
                 try
@@ -78,14 +78,14 @@ internal class SubscriptionManager : ISubscriptionManager, ISessionLogoutService
                     // A failed send drops the socket both here and in the connection manager, so
                     // later updates skip it.
                     _ = _connectionManager.RemoveSocketAsync(socket);
-                    values.TryRemove(socket, out _);
+                    sockets.TryRemove(socket, out _);
                 }
                 catch (Exception ex)
                 {
                     this.logger.WriteError(ex, "SubscriptionManager.OnDataUpdated");
 
                     _ = _connectionManager.RemoveSocketAsync(socket);
-                    values.TryRemove(socket, out _);
+                    sockets.TryRemove(socket, out _);
                 }
             }
         }
