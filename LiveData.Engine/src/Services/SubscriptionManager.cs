@@ -112,12 +112,12 @@ internal class SubscriptionManager : ISubscriptionManager, ISessionLogoutService
     {
         // Views with no sockets left stop polling, and cache entries for sockets no longer
         // subscribed are removed.
-        foreach (var (eventName, bag) in _subscriptions)
+        foreach (var (viewId, bag) in _subscriptions)
         {
             if (bag.IsEmpty)
             {
-                _subscriptions.TryRemove(eventName, out _);
-                _dataProvider.Stop(eventName);
+                _subscriptions.TryRemove(viewId, out _);
+                _dataProvider.Stop(viewId);
             }
         }
 
