@@ -121,8 +121,8 @@ internal class SubscriptionManager : ISubscriptionManager, ISessionLogoutService
             }
         }
 
-        var list = _subscriptions.SelectMany(x => x.Value.Select(X => X.Key));
-        foreach (var item in _socketPushCache.Where(pair => !list.Contains(pair.Key)).Select(pair => pair.Key).ToList())
+        var subscribedSockets = _subscriptions.SelectMany(x => x.Value.Select(pair => pair.Key));
+        foreach (var item in _socketPushCache.Where(pair => !subscribedSockets.Contains(pair.Key)).Select(pair => pair.Key).ToList())
         {
             _socketPushCache.TryRemove(item, out _);
         }
