@@ -122,9 +122,9 @@ internal class SubscriptionManager : ISubscriptionManager, ISessionLogoutService
         }
 
         var subscribedSockets = _subscriptions.SelectMany(x => x.Value.Select(pair => pair.Key));
-        foreach (var item in _socketPushCache.Where(pair => !subscribedSockets.Contains(pair.Key)).Select(pair => pair.Key).ToList())
+        foreach (var socket in _socketPushCache.Where(pair => !subscribedSockets.Contains(pair.Key)).Select(pair => pair.Key).ToList())
         {
-            _socketPushCache.TryRemove(item, out _);
+            _socketPushCache.TryRemove(socket, out _);
         }
     }
 
