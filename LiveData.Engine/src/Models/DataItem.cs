@@ -34,10 +34,8 @@ public class DataItem
     /// </summary>
     public override string ToString()
     {
-        JsonElement jsonElement;
-        if (Value is JsonElement)
+        if (Value is JsonElement jsonElement)
         {
-            jsonElement = (JsonElement)Value;
             return jsonElement.ToString();
         }
         else if (Value is System.Collections.IEnumerable and not string)
