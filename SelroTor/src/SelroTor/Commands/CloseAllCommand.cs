@@ -21,7 +21,7 @@ public partial class CloseAllCommand : CommandBase
     /// open.
     /// </summary>
     [RelayCommand]
-    public override void Execute(object paramter = null)
+    public override void Execute(object parameter = null)
     {
         _dockManager.CloseAllViews(out var cancel);
     }

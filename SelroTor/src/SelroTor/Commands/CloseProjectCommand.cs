@@ -45,7 +45,7 @@ namespace SelroTor.Commands
 
 
         [RelayCommand(CanExecute = nameof(CanCloseProject))]
-        public override void Execute(object paramter = null)
+        public override void Execute(object parameter = null)
         {
             // The start page is shown only when the close actually went ahead.
             _projectCore.CloseProject(out var cancel);

@@ -29,7 +29,7 @@ namespace SelroTor.Commands
         }
 
         [RelayCommand]
-        public override void Execute(object paramter = null)
+        public override void Execute(object parameter = null)
         {
             using var frmProjectNew = new FrmProjectNew(appData);
 

@@ -36,12 +36,12 @@ namespace SelroTor.Commands
         private StaticDataContext DataContext => container.Resolve<StaticDataContext>();
 
         [RelayCommand]
-        public override void Execute(object paramter = null)
+        public override void Execute(object parameter = null)
         {
 
             // A null, empty or non-string parameter falls back to the file dialog, which starts in
             // the last project directory.
-            string projectPath = paramter as string;
+            string projectPath = parameter as string;
             if (string.IsNullOrEmpty(projectPath))
             {
                 using var fileDialog = new OpenFileDialog();

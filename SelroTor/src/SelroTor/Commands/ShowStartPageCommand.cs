@@ -24,7 +24,7 @@ namespace SelroTor.Commands
         }
 
         [RelayCommand]
-        public override void Execute(object paramter = null)
+        public override void Execute(object parameter = null)
         {
 
 

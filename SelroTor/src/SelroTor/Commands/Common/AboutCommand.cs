@@ -17,7 +17,7 @@ namespace SelroTor.Commands.Common
         }
 
         [RelayCommand]
-        public override void Execute(object paramter = null)
+        public override void Execute(object parameter = null)
         {
             // The about box is given the shared application data.
             FrmAbout.ShowAbout(appData);

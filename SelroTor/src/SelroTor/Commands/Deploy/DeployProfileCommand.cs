@@ -36,7 +36,7 @@ namespace SelroTor.Commands.Deploy
             return _canExecute;
         }
 
-        public override void Execute(object paramter = null)
+        public override void Execute(object parameter = null)
         {
             // The work is delegated to the main form's deploy-profile menu handler.
             container.Resolve<FrmMain>().miDeployInstanceProfile_Click(null, null);

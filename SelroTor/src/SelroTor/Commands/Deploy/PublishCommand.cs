@@ -33,7 +33,7 @@ namespace SelroTor.Commands.Deploy
             });
         }
 
-        public override void Execute(object paramter = null)
+        public override void Execute(object parameter = null)
         {
 
             // The work is delegated to the main form's upload handler, which is passed null sender

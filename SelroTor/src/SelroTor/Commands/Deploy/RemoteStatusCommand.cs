@@ -28,7 +28,7 @@ namespace SelroTor.Commands.Deploy
             });
         }
 
-        public override void Execute(object paramter = null)
+        public override void Execute(object parameter = null)
         {
             // The work is delegated to the main form's instance status handler.
             container.Resolve<FrmMain>().miDeployInstanceStatus_Click(null, null);

@@ -31,7 +31,7 @@ namespace SelroTor.Commands.File
         public bool CanSave { get; set; }
 
         [RelayCommand(CanExecute = nameof(CanSave))]
-        public override void Execute(object paramter = null)
+        public override void Execute(object parameter = null)
         {
             _dockManager.SaveAll();
 

@@ -18,7 +18,7 @@ namespace SelroTor.Commands.Tools
         }
 
         [RelayCommand]
-        public override void Execute(object paramter = null)
+        public override void Execute(object parameter = null)
         {
             // The language change is delegated to the main form's menu handler, which is passed
             // null sender and arguments.

@@ -20,7 +20,7 @@ namespace SelroTor.Commands.Trees
         }
 
         [RelayCommand]
-        public override void Execute(object paramter = null)
+        public override void Execute(object parameter = null)
         {
 
             // The reload is delegated to the main form's menu handler, which is passed null sender

@@ -15,7 +15,7 @@ namespace SelroTor.Commands.ViewModel
         }
 
         [RelayCommand]
-        public override void Execute(object paramter = null)
+        public override void Execute(object parameter = null)
         {
             // The project is closed through its command before the WPF application shuts down; a
             // project still open means the close prompt was cancelled, and the application stays.
