@@ -18,14 +18,14 @@ namespace SelroTor.Commands
         private readonly AppData appData;
         private readonly IDockManager editorProvider;
         private readonly IProjectCore projectCore;
-        private readonly ICommandCenter cmdc;
+        private readonly ICommandCenter cmdCenter;
 
-        public NewProjectCommand(AppData appData, IDockManager editorProvider, IProjectCore projectCore, ICommandCenter cmdc)
+        public NewProjectCommand(AppData appData, IDockManager editorProvider, IProjectCore projectCore, ICommandCenter cmdCenter)
         {
             this.appData = appData;
             this.editorProvider = editorProvider;
             this.projectCore = projectCore;
-            this.cmdc = cmdc;
+            this.cmdCenter = cmdCenter;
         }
 
         [RelayCommand]
@@ -47,7 +47,7 @@ namespace SelroTor.Commands
                 // paths share the same loading steps.
                 if (ScadaProject.Create(frmProjectNew.ProjectName, frmProjectNew.ProjectLocation, frmProjectNew.ProjectTemplate, out ScadaProject newProject, out string errMsg))
                 {
-                    cmdc.GetCommand<OpenProjectCommand>().Execute(newProject.FileName);
+                    cmdCenter.GetCommand<OpenProjectCommand>().Execute(newProject.FileName);
                 }
                 else
                 {

@@ -7,11 +7,11 @@ namespace SelroTor.Commands.ViewModel
     [RegisterAsCommand(Key = "ExitApplication")]
     internal partial class ExitCommand : CommandBase, IXvisualCommand
     {
-        private readonly ICommandCenter cmc;
+        private readonly ICommandCenter cmdCenter;
 
-        public ExitCommand(ICommandCenter cmc)
+        public ExitCommand(ICommandCenter cmdCenter)
         {
-            this.cmc = cmc;
+            this.cmdCenter = cmdCenter;
         }
 
         [RelayCommand]
@@ -19,7 +19,7 @@ namespace SelroTor.Commands.ViewModel
         {
             // The project is closed through its command before the WPF application shuts down; a
             // project still open means the close prompt was cancelled, and the application stays.
-            var closeProject = cmc.GetCommand<CloseProjectCommand>();
+            var closeProject = cmdCenter.GetCommand<CloseProjectCommand>();
             closeProject.Execute();
             if (!closeProject.CanCloseProject)
                 System.Windows.Application.Current.Shutdown();
