@@ -16,14 +16,14 @@ namespace SelroTor.Commands
 
 
         private readonly AppData appData;
-        private readonly IDockManager editorProvider;
+        private readonly IDockManager dockManager;
         private readonly IProjectCore projectCore;
         private readonly ICommandCenter cmdCenter;
 
-        public NewProjectCommand(AppData appData, IDockManager editorProvider, IProjectCore projectCore, ICommandCenter cmdCenter)
+        public NewProjectCommand(AppData appData, IDockManager dockManager, IProjectCore projectCore, ICommandCenter cmdCenter)
         {
             this.appData = appData;
-            this.editorProvider = editorProvider;
+            this.dockManager = dockManager;
             this.projectCore = projectCore;
             this.cmdCenter = cmdCenter;
         }
@@ -42,7 +42,7 @@ namespace SelroTor.Commands
             // open.
             if (frmProjectNew.ShowDialog() == DialogResult.OK)
             {
-                editorProvider.CloseStartPage();
+                dockManager.CloseStartPage();
                 // On success the project is opened through the open command by file name, so both
                 // paths share the same loading steps.
                 if (ScadaProject.Create(frmProjectNew.ProjectName, frmProjectNew.ProjectLocation, frmProjectNew.ProjectTemplate, out ScadaProject newProject, out string errMsg))
