@@ -34,6 +34,6 @@ namespace SelroTor
         /// <summary>
         /// Receives the DryIoc container when loaded; this module adds nothing to it.
         /// </summary>
-        public void Loaded(IContainer builder) { }
+        public void Loaded(IContainer container) { }
     }
 }

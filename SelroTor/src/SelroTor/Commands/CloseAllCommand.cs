@@ -11,9 +11,9 @@ public partial class CloseAllCommand : CommandBase
 {
     IDockManager _dockManager;
 
-    public CloseAllCommand(IDockManager _dockManager)
+    public CloseAllCommand(IDockManager dockManager)
     {
-        this._dockManager = _dockManager;
+        this._dockManager = dockManager;
     }
 
     /// <summary>

@@ -30,9 +30,9 @@ public partial class ProjectCore : ViewModelBase, IProjectCore
     ICommandCenter commandCenter;
     IContainer container;
 
-    public ProjectCore(IDockManager DockManager, AppData appData, IStatusProvider statusProvider, ICommandCenter commandCenter, IContainer container)
+    public ProjectCore(IDockManager dockManager, AppData appData, IStatusProvider statusProvider, ICommandCenter commandCenter, IContainer container)
     {
-        dockManager = DockManager;
+        this.dockManager = dockManager;
         this.appData = appData;
         this.statusProvider = statusProvider;
         this.commandCenter = commandCenter;
