@@ -56,7 +56,7 @@ namespace XvisualCommon.Interfaces
     public interface IProjectCore : INotifyPropertyChanged
     {
         ScadaProject CurrentProject { get; }
-        bool HasOpendProject { get; }
+        bool HasOpenedProject { get; }
         void OpenProject(string fileName);
         void CloseProject(out bool cancel);
     }

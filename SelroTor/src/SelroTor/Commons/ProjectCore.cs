@@ -88,7 +88,7 @@ public partial class ProjectCore : ViewModelBase, IProjectCore
 
             statusProvider.Title = string.Format(AppPhrases.ProjectTitle, appData.CurrentProject.Name);
 
-            // Setting CurrentProject raises change notification, which updates HasOpendProject and
+            // Setting CurrentProject raises change notification, which updates HasOpenedProject and
             // the close command's CanExecute.
             CurrentProject = appData.CurrentProject;
         }
@@ -162,13 +162,13 @@ public partial class ProjectCore : ViewModelBase, IProjectCore
     private ScadaProject _currentProject;
 
     [ObservableProperty]
-    private bool _hasOpendProject;
+    private bool _hasOpenedProject;
 
     /// <summary>
-    /// Keeps HasOpendProject in step with CurrentProject; it is never set anywhere else.
+    /// Keeps HasOpenedProject in step with CurrentProject; it is never set anywhere else.
     /// </summary>
     partial void OnCurrentProjectChanged(ScadaProject value)
     {
-        HasOpendProject = value != null;
+        HasOpenedProject = value != null;
     }
 }

@@ -22,7 +22,7 @@ namespace SelroTor.Commands.Deploy
 
             // Deployment is enabled only while a project is open; a null or non-bool value counts
             // as closed.
-            _projectCore.ObservePropertyChain(x => x.HasOpendProject, x =>
+            _projectCore.ObservePropertyChain(x => x.HasOpenedProject, x =>
             {
                 _canExecute = x is true;
                 RaiseCanExecuteChanged();

@@ -21,7 +21,7 @@ namespace SelroTor.Commands.Deploy
 
             // Downloading configuration is enabled only while a project is open; a null or
             // non-bool value disables it.
-            _projectCore.ObservePropertyChain(x => x.HasOpendProject, x =>
+            _projectCore.ObservePropertyChain(x => x.HasOpenedProject, x =>
             {
                 _canExecute = x is true;
                 RaiseCanExecuteChanged();
