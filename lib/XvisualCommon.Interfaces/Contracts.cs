@@ -66,6 +66,6 @@ namespace XvisualCommon.Interfaces
     /// </summary>
     public interface IEditorFactory
     {
-        IChildForm CreatEditor(object node);
+        IChildForm CreateEditor(object node);
     }
 }

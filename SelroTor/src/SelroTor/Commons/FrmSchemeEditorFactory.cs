@@ -23,7 +23,7 @@ public class FrmSchemeEditorFactory : IEditorFactory
         _container = container;
 	}
 
-    public IChildForm CreatEditor(object node)
+    public IChildForm CreateEditor(object node)
     {
         if (node is ViewMeta view)
         {

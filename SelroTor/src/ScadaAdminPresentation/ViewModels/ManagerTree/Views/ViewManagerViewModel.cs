@@ -541,7 +541,7 @@ namespace ScadaAdminPresentation.ViewModels.ManagerTree.Views
             // is the meta Id string, the same key that Remove checks with HasView.
             if (!DockManager.HasView(Meta.Id.ToString()))
             {
-                var editor = EditorFactory.CreatEditor(Meta);
+                var editor = EditorFactory.CreateEditor(Meta);
                 DockManager.SwitchOrActiveWinform<IChildForm>(Meta.Id.ToString(), () => { return editor; }, Meta.Name);
             }
             else
