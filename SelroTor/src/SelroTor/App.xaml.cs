@@ -125,7 +125,7 @@ namespace SelroTor
                 typeof(ScadaAdminPresentationCommon.PresentationCommonModule),
                 typeof(ScadaAdminPresentation.PresentationModule),
             };
-            containerRegistry.GetContainer().RegistModules(moduleTypes);
+            containerRegistry.GetContainer().RegisterModules(moduleTypes);
 
 
             // Built by hand with the IRegionManager that Prism registers before RegisterTypes

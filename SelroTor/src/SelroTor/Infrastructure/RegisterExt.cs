@@ -19,7 +19,7 @@ namespace SelroTor.Infrastructure
         /// IXvisualModule are skipped silently, and passing two modules from one assembly
         /// registers its types once.
         /// </summary>
-        public static void RegistModules(this IContainer container, params Type[] modules)
+        public static void RegisterModules(this IContainer container, params Type[] modules)
         {
             var scanned = new HashSet<Assembly>();
             foreach (var moduleType in modules)
