@@ -51,10 +51,10 @@ namespace SelroTor.Infrastructure
                     }
                     foreach (var type in types)
                     {
-                        var viewAttri = type.GetCustomAttribute<RegisterAsViewAttribute>();
-                        if (viewAttri != null)
+                        var viewAttr = type.GetCustomAttribute<RegisterAsViewAttribute>();
+                        if (viewAttr != null)
                         {
-                            RegisterView(container, type, viewAttri);
+                            RegisterView(container, type, viewAttr);
                         }
                     }
 
@@ -136,7 +136,7 @@ namespace SelroTor.Infrastructure
                 container.Register(type);
                 container.Register<object>(
                     made: Made.Of(
-                        some => typeof(ViewDecoratorHelper).GetMethod(nameof(ViewDecoratorHelper.DecorateView)).MakeGenericMethod(new Type[] { some.ServiceType })
+                        request => typeof(ViewDecoratorHelper).GetMethod(nameof(ViewDecoratorHelper.DecorateView)).MakeGenericMethod(new Type[] { request.ServiceType })
                         , parameters: Parameters.Of
                             .Type<IResolverContext>(request => request.Container)
                     ),
