@@ -89,8 +89,7 @@ namespace SelroTor
         }
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
-            var container = containerRegistry.GetContainer();
-            IOCHelper.Container = container;
+            IOCHelper.Container = containerRegistry.GetContainer();
             
             containerRegistry.GetContainer().RegisterInstance(args);
             containerRegistry.GetContainer().RegisterDelegate(AutoMapperService.GetMapper);

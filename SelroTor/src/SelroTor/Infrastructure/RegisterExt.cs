@@ -104,8 +104,7 @@ namespace SelroTor.Infrastructure
         /// </summary>
         private static void RegisterCommand(this IContainer container, Type type, RegisterAsCommandAttribute attr)
         {
-            var reuseLifeTime = Reuse.Singleton;
-            container.Register(type, reuse: reuseLifeTime);
+            container.Register(type, reuse: Reuse.Singleton);
             // The Lazy is read straight away, so it defers nothing; the delegate just resolves the
             // singleton registered above.
             container.RegisterDelegate(typeof(IXvisualCommand), r
