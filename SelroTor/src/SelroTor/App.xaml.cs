@@ -129,8 +129,8 @@ namespace SelroTor
 
             // Built by hand with the IRegionManager that Prism registers before RegisterTypes
             // runs, then registered as one shared instance.
-            var webConfigViewModel = new ApplicationOptionsViewModel(containerRegistry.GetContainer().Resolve<IRegionManager>());
-            containerRegistry.GetContainer().RegisterInstance(webConfigViewModel);
+            var applicationOptionsViewModel = new ApplicationOptionsViewModel(containerRegistry.GetContainer().Resolve<IRegionManager>());
+            containerRegistry.GetContainer().RegisterInstance(applicationOptionsViewModel);
             containerRegistry.GetContainer().Register<WebConfigViewModel>();
 
             containerRegistry.GetContainer().RegisterInstance(LoadingAttribute.LoadingManager);
