@@ -127,31 +127,31 @@ namespace SelroTor.Behaviors {
                         return newPasswordColumn;
                     }
                 case DataGridComboBoxColumn comboboxTemplate: {
-                        var newCheckBoxColumn = new DataGridComboBoxColumn {
+                        var newComboBoxColumn = new DataGridComboBoxColumn {
                             Header = comboboxTemplate.Header,
                             Width = comboboxTemplate.Width,
                             ElementStyle = comboboxTemplate.ElementStyle,
                             ItemsSource = comboboxTemplate.ItemsSource,
                             SelectedItemBinding = comboboxTemplate.SelectedItemBinding
                         };
-                        return newCheckBoxColumn;
+                        return newComboBoxColumn;
                     }
                 case DataGridTemplateColumn templateColumn: {
-                        var newCheckBoxColumn = new DataGridTemplateColumn {
+                        var newTemplateColumn = new DataGridTemplateColumn {
                             Header = template.Header,
                             Width = templateColumn.Width,
                             CellTemplate = templateColumn.CellTemplate,
                             CellEditingTemplate = templateColumn.CellEditingTemplate
                         };
-                        return newCheckBoxColumn;
+                        return newTemplateColumn;
                     }
 
-                case DataGridMultiComboBoxColumn mulCheckBoxTemplate: {
+                case DataGridMultiComboBoxColumn multiComboBoxTemplate: {
                         DataGridMultiComboBoxColumn newMultiComboBoxColumn = new DataGridMultiComboBoxColumn {
                             Header = template.Header,
-                            Width = mulCheckBoxTemplate.Width,
-                            ItemsSource = mulCheckBoxTemplate.ItemsSource,                     //没有在模版中，设置绑定
-                            SelectedItemsPropertyName = mulCheckBoxTemplate.SelectedItemsPropertyName
+                            Width = multiComboBoxTemplate.Width,
+                            ItemsSource = multiComboBoxTemplate.ItemsSource,                     //没有在模版中，设置绑定
+                            SelectedItemsPropertyName = multiComboBoxTemplate.SelectedItemsPropertyName
                         };
 
                         // SelectedItems is bound two-way to the RolesStrItems path and updates on
