@@ -126,14 +126,14 @@ namespace SelroTor.Behaviors {
 
         // ========== Helpers ==========
         // Visual-tree or logical-tree ancestry walk.
-        private bool IsDescendantOf(DependencyObject obj, DependencyObject ancestor) {
+        private bool IsDescendantOf(DependencyObject element, DependencyObject ancestor) {
             // A null start returns false, so a press whose source is not a DependencyObject counts
             // as outside.
-            while (obj != null) {
-                if (obj == ancestor) {
+            while (element != null) {
+                if (element == ancestor) {
                     return true;
                 }
-                obj = VisualTreeHelper.GetParent(obj) ?? LogicalTreeHelper.GetParent(obj);
+                element = VisualTreeHelper.GetParent(element) ?? LogicalTreeHelper.GetParent(element);
             }
             return false;
         }
