@@ -13,24 +13,24 @@ public class PageSizeIntToStrConverter : IValueConverter
 
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        ObservableCollection<int> intcollect = value as ObservableCollection<int>;
-        List<string> strCollect = new List<string>();
+        ObservableCollection<int> pageSizes = value as ObservableCollection<int>;
+        List<string> labels = new List<string>();
         // Null or empty input gives an empty array rather than null.
-        if (intcollect != null && intcollect.Count > 0)
+        if (pageSizes != null && pageSizes.Count > 0)
         {
-            foreach (int i in intcollect)
+            foreach (int pageSize in pageSizes)
             {
-                if (i > 99999)
+                if (pageSize > 99999)
                 {
-                    strCollect.Add("All");
+                    labels.Add("All");
                 }
                 else
                 {
-                    strCollect.Add(i.ToString());
+                    labels.Add(pageSize.ToString());
                 }
             }
         }
-        return strCollect.ToArray();
+        return labels.ToArray();
     }
 
     /// <summary>
@@ -39,27 +39,27 @@ public class PageSizeIntToStrConverter : IValueConverter
     /// </summary>
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        ObservableCollection<int> intcollect = value as ObservableCollection<int>;
-        IEnumerable<string> strCollect = value as IEnumerable<string>;
-        if (strCollect != null)
+        ObservableCollection<int> pageSizes = value as ObservableCollection<int>;
+        IEnumerable<string> labels = value as IEnumerable<string>;
+        if (labels != null)
         {
-            intcollect = new ObservableCollection<int>();
-            foreach (string s in strCollect)
+            pageSizes = new ObservableCollection<int>();
+            foreach (string label in labels)
             {
-                if (s.Equals("All"))
+                if (label.Equals("All"))
                 {
-                    intcollect.Add(100000);
+                    pageSizes.Add(100000);
                 }
                 else
                 {
-                    int v = 0;
-                    if (int.TryParse(s, out v))
+                    int pageSize = 0;
+                    if (int.TryParse(label, out pageSize))
                     {
-                        intcollect.Add(v);
+                        pageSizes.Add(pageSize);
                     }
                 }
             }
         }
-        return intcollect;
+        return pageSizes;
     }
 }

@@ -38,22 +38,22 @@ public class PageSizeSelectStrToIntConverter : IValueConverter
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        string str = value as string;
+        string label = value as string;
         // Tested with Contains in this order, so any text holding a "5" maps to 5 before "10" or
         // "20" are checked; unmatched text gives 5.
-        if (str.Contains("5"))
+        if (label.Contains("5"))
         {
             return 5;
         }
-        else if (str.Contains("10"))
+        else if (label.Contains("10"))
         {
             return 10;
         }
-        else if (str.Contains("20"))
+        else if (label.Contains("20"))
         {
             return 20;
         }
-        else if (str.Equals("All"))
+        else if (label.Equals("All"))
         {
             return 100000;
         }
