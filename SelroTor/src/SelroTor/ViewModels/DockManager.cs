@@ -96,7 +96,7 @@ public partial class DockManager : ObservableObject, IDockManager
         }
         else
         {
-            AddView(getContent.Invoke(), title??title, key);
+            AddView(getContent.Invoke(), title, key);
         }
     }
 
@@ -303,7 +303,7 @@ public partial class DockManager : ObservableObject, IDockManager
         {
             if (view.ControlWPF is ApplicationOptionsView appOptView)
             {
-                if ((appOptView.contentCtrl.Content as WebConfigView) is WebConfigView webCfgView)
+                if (appOptView.contentCtrl.Content is WebConfigView webCfgView)
                 {
                     if (webCfgView.DataContext is ICloseGuard closeGuard2)
                     {
