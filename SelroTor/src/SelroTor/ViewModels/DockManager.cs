@@ -138,7 +138,7 @@ public partial class DockManager : ObservableObject, IDockManager
         ActivePane = newPage;
     }
 
-    public UserControl GetViewByPrism(string title, string _ContentId, Scada.Forms.TreeNodeTag treeNode)
+    public UserControl GetViewByPrism(string title, string contentId, Scada.Forms.TreeNodeTag treeNode)
     {
         // Stays null when FormType matches neither branch or FormArgs[0] is not a known table
         // name, so callers can receive null.
@@ -150,7 +150,7 @@ public partial class DockManager : ObservableObject, IDockManager
             //切换页面上下文可以显示
             view.Tag = treeNode;
             var model = _container.Resolve<ApplicationOptionsViewModel>();
-            model.ContentId = _ContentId;
+            model.ContentId = contentId;
             ctrl = view;
         }
         else if (treeNode.FormType == typeof(UserControl)) {
@@ -165,7 +165,7 @@ public partial class DockManager : ObservableObject, IDockManager
                         UserControlGridViewModel model = view.DataContext as UserControlGridViewModel;
                         if (model != null)
                         {
-                            model.ContentId = _ContentId;
+                            model.ContentId = contentId;
                             // The IsInit check keeps Init from running again on a model that has
                             // already been initialised.
                             if (!model.IsInit)
@@ -184,7 +184,7 @@ public partial class DockManager : ObservableObject, IDockManager
                         RolesManagerViewModel model = view.DataContext as RolesManagerViewModel;
                         if (model != null)
                         {
-                            model.ContentId = _ContentId;
+                            model.ContentId = contentId;
                             if (!model.IsInit)
                             {
                                 model.Init();
@@ -405,9 +405,9 @@ public partial class DockManager : ObservableObject, IDockManager
     }
     #endregion
 
-    public bool HasView(string Id)
+    public bool HasView(string id)
     {
-        return Documents.FirstOrDefault(x => x.ContentId == Id) != null;
+        return Documents.FirstOrDefault(x => x.ContentId == id) != null;
     }
     #endregion
     /// <inheritdoc />
