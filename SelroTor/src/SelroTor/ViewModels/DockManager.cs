@@ -262,17 +262,17 @@ public partial class DockManager : ObservableObject, IDockManager
                     switch (tag.FormArgs[0])
                     {
                         case "UserTable":
-                            var model = ((FrameworkElement)view.ControlWPF).DataContext as UserControlGridViewModel;
-                            if (model != null)
+                            var usersModel = ((FrameworkElement)view.ControlWPF).DataContext as UserControlGridViewModel;
+                            if (usersModel != null)
                             {
-                                model.CloseClean();
+                                usersModel.CloseClean();
                             }
                             break;
                         case "RoleTable":
-                            var model2 = ((FrameworkElement)view.ControlWPF).DataContext as RolesManagerViewModel;
-                            if (model2 != null)
+                            var rolesModel = ((FrameworkElement)view.ControlWPF).DataContext as RolesManagerViewModel;
+                            if (rolesModel != null)
                             {
-                                model2.CloseClean();
+                                rolesModel.CloseClean();
                             }
                             break;
                     }
@@ -305,9 +305,9 @@ public partial class DockManager : ObservableObject, IDockManager
             {
                 if (appOptView.contentCtrl.Content is WebConfigView webCfgView)
                 {
-                    if (webCfgView.DataContext is ICloseGuard closeGuard2)
+                    if (webCfgView.DataContext is ICloseGuard webConfigGuard)
                     {
-                        var (allow, reason) = closeGuard2.CanClose();
+                        var (allow, reason) = webConfigGuard.CanClose();
                         if (!allow)
                         {
                             HandleCloseDenied(reason, out cancel);
@@ -415,12 +415,12 @@ public partial class DockManager : ObservableObject, IDockManager
     {
         // The start page form is closed directly here. CloseView then removes its document, and
         // its cancel result is discarded.
-        var find = Documents.FirstOrDefault(x => x.ContentId == Scada.Admin.App.Forms.FrmStartPage.PageID);
-        if (find != null)
+        var startPage = Documents.FirstOrDefault(x => x.ContentId == Scada.Admin.App.Forms.FrmStartPage.PageID);
+        if (startPage != null)
         {
-            if (find.Control is System.Windows.Forms.Form frm)
+            if (startPage.Control is System.Windows.Forms.Form form)
             {
-                frm.Close();
+                form.Close();
             }
         }
         CloseView(Scada.Admin.App.Forms.FrmStartPage.PageID, out bool _);
