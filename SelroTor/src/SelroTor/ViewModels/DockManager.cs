@@ -262,14 +262,14 @@ public partial class DockManager : ObservableObject, IDockManager
                     switch (tag.FormArgs[0])
                     {
                         case "UserTable":
-                            var usersModel = ((FrameworkElement)view.ControlWPF).DataContext as UserControlGridViewModel;
+                            var usersModel = view.ControlWPF.DataContext as UserControlGridViewModel;
                             if (usersModel != null)
                             {
                                 usersModel.CloseClean();
                             }
                             break;
                         case "RoleTable":
-                            var rolesModel = ((FrameworkElement)view.ControlWPF).DataContext as RolesManagerViewModel;
+                            var rolesModel = view.ControlWPF.DataContext as RolesManagerViewModel;
                             if (rolesModel != null)
                             {
                                 rolesModel.CloseClean();
