@@ -35,7 +35,7 @@ public partial class MainWindowViewModel : ObservableObject
     /// <summary>布局管理类</summary>
     private readonly IDockManager dockManager;
 
-    private readonly IRegionManager region;
+    private readonly IRegionManager regionManager;
     private readonly ICommandCenter cmdCenter;
     private readonly StartupEventArgs args;
     private readonly ILanguageManager languageManager;
@@ -49,13 +49,13 @@ public partial class MainWindowViewModel : ObservableObject
     #region 初始化
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE0290:使用主构造函数", Justification = "<挂起>")]
-    public MainWindowViewModel(AppData appData, IStatusProvider statusProvider, FrmMain frmMain, IDockManager dockManager, IRegionManager region, ICommandCenter cmdCenter, StartupEventArgs args, ILanguageManager languageManager, ILoadingManager loadingManager)
+    public MainWindowViewModel(AppData appData, IStatusProvider statusProvider, FrmMain frmMain, IDockManager dockManager, IRegionManager regionManager, ICommandCenter cmdCenter, StartupEventArgs args, ILanguageManager languageManager, ILoadingManager loadingManager)
     {
         this.appData = appData;
         this.statusProvider = statusProvider;
         this.frmMain = frmMain;
         this.dockManager = dockManager;
-        this.region = region;
+        this.regionManager = regionManager;
         this.cmdCenter = cmdCenter;
         this.args = args;
         this.languageManager = languageManager;
@@ -90,19 +90,19 @@ public partial class MainWindowViewModel : ObservableObject
         if (frmMain != null)
         {
             frmMain.LoadResource();
-            Type clientType = frmMain.GetType();
+            Type formType = frmMain.GetType();
             // The translation key is the form's full type name, namespace plus class name.
-            Scada.Forms.FormTranslator.Translate(frmMain, clientType.Namespace + "." + clientType.Name);
+            Scada.Forms.FormTranslator.Translate(frmMain, formType.Namespace + "." + formType.Name);
             appData.MainForm = frmMain;
             Title = frmMain.ProductName;
         }
 
         dockManager.AddTool<ProjectTreeView>(Lang["Explorer"]);
-        region.RegisterViewWithRegion<TopMenuView>("TopMenuRegion");
-        region.RegisterViewWithRegion<ToolBarView>("ToolBarRegion");
+        regionManager.RegisterViewWithRegion<TopMenuView>("TopMenuRegion");
+        regionManager.RegisterViewWithRegion<ToolBarView>("ToolBarRegion");
 
-        region.RegisterViewWithRegion<ScadaAdminPresentation.Views.ManagerTree.Views.ViewManangerView>("ViewManagerRegion");
-        region.RegisterViewWithRegion<ScadaAdminPresentation.Views.ManagerTree.Assets.AssetsManagerView>("AssetsManagerRegion");
+        regionManager.RegisterViewWithRegion<ScadaAdminPresentation.Views.ManagerTree.Views.ViewManangerView>("ViewManagerRegion");
+        regionManager.RegisterViewWithRegion<ScadaAdminPresentation.Views.ManagerTree.Assets.AssetsManagerView>("AssetsManagerRegion");
         // Only the first command-line argument is used. If there are no arguments, or the path
         // does not exist, the start page opens instead.
         var file = args?.Args?.FirstOrDefault();
@@ -119,8 +119,8 @@ public partial class MainWindowViewModel : ObservableObject
         // Application.Current.MainWindow, so Load must run after that window is set.
         cmdCenter.ShortcutsCommands.ForEach(x =>
         {
-            var ib = new InputBinding(cmdCenter.GetCommand(x.Key).ExecuteCommand, x.Value);
-            Application.Current.MainWindow.InputBindings.Add(ib);
+            var inputBinding = new InputBinding(cmdCenter.GetCommand(x.Key).ExecuteCommand, x.Value);
+            Application.Current.MainWindow.InputBindings.Add(inputBinding);
         });
     }
 
