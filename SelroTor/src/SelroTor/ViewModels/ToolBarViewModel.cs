@@ -20,8 +20,8 @@ public class ToolBarViewModel : ViewModelBase
 
     public ToolBarViewModel(ICommandCenter commandsCenter, IContainer container)
     {
-        var toobarMenuData = ResourceReader.ReadEmbeddedResourceAsJson<List<MenuItemViewModel>>("ToolBarConfig.json");
-        MenuItems.AddRange(toobarMenuData);
+        var toolBarMenuData = ResourceReader.ReadEmbeddedResourceAsJson<List<MenuItemViewModel>>("ToolBarConfig.json");
+        MenuItems.AddRange(toolBarMenuData);
 
         var defaultDic = container.Resolve<ILanguageDictionary>("SelroTor");
         //根菜单初始化时言语设置
