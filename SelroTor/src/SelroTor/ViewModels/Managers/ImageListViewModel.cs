@@ -151,9 +151,9 @@ namespace SelroTor.ViewModels.Managers
                 Filter = $"Image Files ({_manager.ExtsDesc})|{_manager.ExtsFilter}"
             };
 
-            bool? dr = dialog.ShowDialog();
+            bool? dialogResult = dialog.ShowDialog();
 
-            if (dr == false)
+            if (dialogResult == false)
             {
                 return;
             }
@@ -176,19 +176,19 @@ namespace SelroTor.ViewModels.Managers
             var targetFiles = fileInfos.Select(x => x.target);
 
             //文件名判重
-            var cross = NodeCollection.Select(x => x.FileInfo.FullName.ToLower())
+            var duplicateNames = NodeCollection.Select(x => x.FileInfo.FullName.ToLower())
                 .Intersect(targetFiles.Select(x => x.FullName.ToLower()));
 
             // true overwrites, false skips existing targets, and null (Cancel) aborts. With no
             // name clash it stays true, so a target created since the last refresh is still
             // overwritten.
-            bool? combinedper = true;
-            if (cross.Any())
+            bool? overwrite = true;
+            if (duplicateNames.Any())
             {
-                combinedper = DialogHelper.ShowYesNoCancel(
-                    string.Format(this["OverWriteTips"], cross.Count()), this["OverWriteTitle"]);
+                overwrite = DialogHelper.ShowYesNoCancel(
+                    string.Format(this["OverWriteTips"], duplicateNames.Count()), this["OverWriteTitle"]);
 
-                if (combinedper == null)
+                if (overwrite == null)
                 {
                     return;
                 }
@@ -202,11 +202,11 @@ namespace SelroTor.ViewModels.Managers
                 {
 
                     //覆盖
-                    if (combinedper == true)
+                    if (overwrite == true)
                     {
                         target.Delete();
                     }
-                    else if (combinedper == false)
+                    else if (overwrite == false)
                     {
                         continue;
                     }
