@@ -66,7 +66,7 @@ namespace SelroTor.ViewModels.Managers
                 List<FileInfo> fileInfos = e.Images.Select(x => new FileInfo(x)).ToList();
                 // Keyed by full path so an existing node keeps its check state when the folder is
                 // rescanned. Two entries with the same full path would make ToDictionary throw.
-                Dictionary<string,AssetsNode> sourceNodeInfos = NodeCollection.ToDictionary(d => d.FileInfo.FullName,ex => ex);
+                Dictionary<string,AssetsNode> sourceNodeInfos = NodeCollection.ToDictionary(d => d.FileInfo.FullName,d => d);
 
                 var toRemove = new List<AssetsNode>();
                 foreach (var node in NodeCollection)
@@ -83,19 +83,19 @@ namespace SelroTor.ViewModels.Managers
 
                 var newItems = new List<AssetsNode>();
 
-                foreach (var item in fileInfos)
+                foreach (var fileInfo in fileInfos)
                 {
                     // A surviving node is reused and only its FileInfo and Title are refreshed, so
                     // rename and selection state carried by the node object persist.
-                    if (sourceNodeInfos.TryGetValue(item.FullName,out var old))
+                    if (sourceNodeInfos.TryGetValue(fileInfo.FullName,out var existingNode))
                     {
-                        old.FileInfo = item;
-                        old.Title = item.Name;
-                        newItems.Add(old);
+                        existingNode.FileInfo = fileInfo;
+                        existingNode.Title = fileInfo.Name;
+                        newItems.Add(existingNode);
                         continue;
                     }
 
-                    var newItem = new AssetsNode(item);
+                    var newItem = new AssetsNode(fileInfo);
                     newItems.Add(newItem);
                 }
                 // Clearing and re-adding puts the collection in the order of e.Images rather than
