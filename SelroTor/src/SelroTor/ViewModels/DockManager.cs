@@ -455,8 +455,7 @@ public partial class DockManager : ObservableObject, IDockManager
         // The dock is never allowed to close a document itself. Removal happens only through
         // CloseView, so choosing Cancel in the save prompt keeps the tab open.
         args.Cancel = true;
-        var doc = args.Document;
-        CloseView(doc.ContentId, out bool cancel);
+        CloseView(args.Document.ContentId, out bool cancel);
     }
     #endregion
 }

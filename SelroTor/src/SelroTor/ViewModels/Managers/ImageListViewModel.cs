@@ -95,8 +95,7 @@ namespace SelroTor.ViewModels.Managers
                         continue;
                     }
 
-                    var newItem = new AssetsNode(fileInfo);
-                    newItems.Add(newItem);
+                    newItems.Add(new AssetsNode(fileInfo));
                 }
                 // Clearing and re-adding puts the collection in the order of e.Images rather than
                 // keeping the old order.
