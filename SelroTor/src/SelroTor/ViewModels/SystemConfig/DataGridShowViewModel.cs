@@ -38,7 +38,7 @@ namespace SelroTor.ViewModels.SystemConfig
             HeaderCheckCommand = new DelegateCommand(HeaderCheckExecute, HeaderCheckCanExecute);
             CellEditEndingCommand = new DelegateCommand<DataGridCellEditEndingEventArgs>(CellEditEndingExecute);
             ButtonCommand = new DelegateCommand(ButtonExecute);
-            SeachCommand = new DelegateCommand(SeachExecute);
+            SearchCommand = new DelegateCommand(SearchExecute);
             #endregion
 
             Watermark = "请输入搜索值";
@@ -61,10 +61,10 @@ namespace SelroTor.ViewModels.SystemConfig
             SelectedItems.Add("Australia");
         }
 
-        private void SeachExecute()
+        private void SearchExecute()
         {
-            // Reads the current search text, which SeachText keeps up to date through SetProperty.
-            var s = SeachText;
+            // Reads the current search text, which SearchText keeps up to date through SetProperty.
+            var s = SearchText;
         }
 
         public void InitDataGridColumns()
@@ -209,7 +209,7 @@ namespace SelroTor.ViewModels.SystemConfig
 
         }
 
-        public bool ButtonCanExecut()
+        public bool ButtonCanExecute()
         {
             return true;
         }
@@ -265,10 +265,10 @@ namespace SelroTor.ViewModels.SystemConfig
             set => SetProperty(ref _selectedItems, value);
         }
 
-        public string SeachText
+        public string SearchText
         {
-            get => _SeachText;
-            set => SetProperty(ref _SeachText, value);
+            get => _SearchText;
+            set => SetProperty(ref _SearchText, value);
         }
 
         public string Watermark { get => _Watermark; set => _Watermark = value; }
@@ -277,7 +277,7 @@ namespace SelroTor.ViewModels.SystemConfig
         #region 声明属性
         private ObservableCollection<string> _availableItems;
         private ObservableCollection<object> _selectedItems;
-        private string _SeachText;
+        private string _SearchText;
         private string _Watermark;
 
         #endregion
@@ -286,7 +286,7 @@ namespace SelroTor.ViewModels.SystemConfig
         public DelegateCommand HeaderCheckCommand { get; set; }
         public DelegateCommand ButtonCommand { get; set; }
         public DelegateCommand<DataGridCellEditEndingEventArgs> CellEditEndingCommand { get; set; }
-        public DelegateCommand SeachCommand { get; set; }
+        public DelegateCommand SearchCommand { get; set; }
         #endregion
     }
 }
