@@ -64,7 +64,7 @@ namespace SelroTor.ViewModels.SystemConfig
         private void SearchExecute()
         {
             // Reads the current search text, which SearchText keeps up to date through SetProperty.
-            var s = SearchText;
+            var searchText = SearchText;
         }
 
         public void InitDataGridColumns()
