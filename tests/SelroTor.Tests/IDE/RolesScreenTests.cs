@@ -88,7 +88,7 @@ namespace SelroTor.Tests.IDE
             // An edit alone refreshes the cached roles, and coming back to the page shows it.
             (vm.RoleModels[2].DefaultPageModel, vm.RoleModels[2].EditedType) = ("Alarms", EditType.Edited);
             Assert.False(vm.SubmitUserData(false));
-            Call(vm, "PageChangedExeuute");
+            Call(vm, "PageChangedExecute");
             Assert.Equal("Alarms", vm.RoleModels[2].DefaultPageModel);
         }
 
@@ -149,7 +149,7 @@ namespace SelroTor.Tests.IDE
             var found = vm.RoleModels.Select(r => r.NameModel).ToList();
             for (vm.CurrentPage = 2; vm.CurrentPage <= vm.TotalPages; vm.CurrentPage++)
             {
-                Call(vm, "PageChangedExeuute");
+                Call(vm, "PageChangedExecute");
                 found.AddRange(vm.RoleModels.Select(r => r.NameModel));
             }
 

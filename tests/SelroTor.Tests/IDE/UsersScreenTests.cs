@@ -135,7 +135,7 @@ namespace SelroTor.Tests.IDE
             for (int page = 2; page <= vm.TotalPages; page++)
             {
                 vm.CurrentPage = page;
-                Call(vm, "PageChangedExeuute");
+                Call(vm, "PageChangedExecute");
                 found.AddRange(vm.UserModels.Select(u => u.NameModel));
             }
 

@@ -430,7 +430,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// </summary>
         private void InitCommand()
         {
-            PageChangeCommand = new RelayCommand(PageChangedExeuute);
+            PageChangeCommand = new RelayCommand(PageChangedExecute);
 
             AddLineBtnCommand = new RelayCommand(AddLineBtnExecute);
 
@@ -596,7 +596,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// <summary>
         /// 切换页数
         /// </summary>
-        private void PageChangedExeuute()
+        private void PageChangedExecute()
         {
             // Paging runs over SearchAllRole while a search filter is active, and over the full
             // cache otherwise. Switching pages throws away pending change lists, so callers must
@@ -761,7 +761,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 else
                     TotalPages = 1;
                 CurrentPage = 1;
-                PageChangedExeuute();
+                PageChangedExecute();
                 HasUpdate = false;
                 UpDataIsModified(false);
                 return;
@@ -811,7 +811,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 else
                     TotalPages = 1;
                 CurrentPage = 1;
-                PageChangedExeuute();
+                PageChangedExecute();
                 IsRecover = false;
                 HasUpdate = false;
             }

@@ -480,7 +480,7 @@ namespace SelroTor.ViewModels.SystemConfig
         }
         private void InitCommand()
         {
-            PageChangeCommand = new RelayCommand(PageChangedExeuute);
+            PageChangeCommand = new RelayCommand(PageChangedExecute);
             AddLineBtnCommand = new RelayCommand(AddLineBtnExecute);
             SearchCommand = new RelayCommand(SearchExecute);
             CellEditEndingCommand = new RelayCommand<DataGridCellEditEndingEventArgs>(CellEditEndingExecute);
@@ -749,7 +749,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// <summary>
         /// 页码改变时执行方法
         /// </summary>
-        private void PageChangedExeuute()
+        private void PageChangedExecute()
         {
             if (!SearchFlag)
             {
@@ -922,7 +922,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     TotalPages = 1;
                 }
                 CurrentPage = 1;
-                PageChangedExeuute();
+                PageChangedExecute();
                 HasUpdate = false;
                 UpDataIsModified(false);
             }
@@ -976,7 +976,7 @@ namespace SelroTor.ViewModels.SystemConfig
                         TotalPages = 1;
                     }
                     CurrentPage = 1;
-                    PageChangedExeuute();
+                    PageChangedExecute();
                     IsRecover = false;
                     HasUpdate = false;
                     UpDataIsModified(false);
