@@ -129,7 +129,7 @@ namespace SelroTor.Tests.IDE
             var vm = Open();
             vm.AreAllItemsSelected = true;
             Call(vm, "SelectItemAllCheck");
-            Call(vm, "RefreshAllSeletctedState"); // as a row's IsSelect change runs it
+            Call(vm, "RefreshAllSelectedState"); // as a row's IsSelect change runs it
             Assert.Equal([false, false, true, true, true], vm.RoleModels.Select(r => r.IsSelect));
             Assert.Equal((true, true), (vm.AreAllItemsSelected, vm.AnyItemsSelected));
         }

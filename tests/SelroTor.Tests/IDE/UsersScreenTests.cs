@@ -153,7 +153,7 @@ namespace SelroTor.Tests.IDE
             var vm = Open(5);
             vm.AreAllItemsSelected = true;
             Call(vm, "SelectItemAllCheck");
-            Call(vm, "RefreshAllSeletctedState"); // as a row's IsSelect change runs it
+            Call(vm, "RefreshAllSelectedState"); // as a row's IsSelect change runs it
             Assert.Equal([false, false, true, true, true], vm.UserModels.Select(u => u.IsSelect));
             Assert.Equal((true, true), (vm.AreAllItemsSelected, vm.AnyItemsSelected));
         }

@@ -339,7 +339,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// </summary>
         private void OnItemIsSelectPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            RefreshAllSeletctedState();
+            RefreshAllSelectedState();
         }
 
         private void OnItemEnablePropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -414,7 +414,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// <summary>
         /// 刷新选择状态
         /// </summary>
-        private void RefreshAllSeletctedState()
+        private void RefreshAllSelectedState()
         {
             // Rows pending deletion are left out, and so are the built-in rows (their boxes are
             // disabled) when telling whether all are selected. The header checkbox is false when

@@ -340,7 +340,7 @@ namespace SelroTor.ViewModels.SystemConfig
         }
         private void OnItemIsSelectPropertyChanged(object? sender, PropertyChangedEventArgs e)
         {
-            RefreshAllSeletctedState();
+            RefreshAllSelectedState();
         }
         private void OnItemEnablePropertyChanged(object? sender, PropertyChangedEventArgs e)
         {
@@ -458,7 +458,7 @@ namespace SelroTor.ViewModels.SystemConfig
 
 
         }
-        private void RefreshAllSeletctedState()
+        private void RefreshAllSelectedState()
         {
             // Rows pending removal are not part of the selection state. Both the delete button and
             // the header check box ignore them.
