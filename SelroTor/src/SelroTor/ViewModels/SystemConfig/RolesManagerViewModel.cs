@@ -350,7 +350,7 @@ namespace SelroTor.ViewModels.SystemConfig
             if (item != null && item.EditedType == EditType.NoChange)
             {
                 item.EditedType = EditType.Edited;
-                UpDataIsModified(true);
+                UpdateIsModified(true);
             }
             HasUpdate = true;
         }
@@ -730,7 +730,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     RolesEdit.Clear();
                     RemoveRoleModel.Clear();
                     HasUpdate = false;
-                    UpDataIsModified(false);
+                    UpdateIsModified(false);
                 }
                 else if (result == false)
                 {
@@ -739,7 +739,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     RolesEdit.Clear();
                     RemoveRoleModel.Clear();
                     HasUpdate = false;
-                    UpDataIsModified(false);
+                    UpdateIsModified(false);
                 }
                 else
                 {
@@ -763,7 +763,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 CurrentPage = 1;
                 PageChangedExecute();
                 HasUpdate = false;
-                UpDataIsModified(false);
+                UpdateIsModified(false);
                 return;
             }
 
@@ -928,7 +928,7 @@ namespace SelroTor.ViewModels.SystemConfig
                         HasUpdate = true;
                     }
                 }
-                UpDataIsModified(true);
+                UpdateIsModified(true);
             }
         }
 
@@ -975,7 +975,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     RolesRemove.Clear();
                     RolesEdit.Clear();
                     RemoveRoleModel.Clear();
-                    UpDataIsModified(false);
+                    UpdateIsModified(false);
                     result = true;
                     return result;
                 }
@@ -987,14 +987,14 @@ namespace SelroTor.ViewModels.SystemConfig
                     result = true;
                     HasUpdate = false;
                     RemoveRoleModel.Clear();
-                    UpDataIsModified(false);
+                    UpdateIsModified(false);
                     return result;
                 }
                 // With Cancel, the tab stays flagged as modified and the action is blocked.
                 if (!resulttip.HasValue)
                 {
                     result = false;
-                    UpDataIsModified(true);
+                    UpdateIsModified(true);
                     return result;
                 }
             }
@@ -1115,7 +1115,7 @@ namespace SelroTor.ViewModels.SystemConfig
         private async Task SubmitPage(List<Scada.Data.Entities.Role> add, List<Scada.Data.Entities.Role> remove, List<Scada.Data.Entities.Role> updata)
         {
             await RoleService.SubmitPageAsync(add, remove, updata);
-            UpDataIsModified(false);
+            UpdateIsModified(false);
             // Other views are told about the update, add and remove lists. The same list instances
             // are cleared by the callers right after SubmitPage returns.
             WeakReferenceMessenger.Default.Send(new MessageRole(updata, add, remove));
@@ -1330,7 +1330,7 @@ namespace SelroTor.ViewModels.SystemConfig
         {
         }
 
-        private void UpDataIsModified(bool IsModified)
+        private void UpdateIsModified(bool IsModified)
         {
             // The matching dock document is found by ContentId, so ContentId must be set before
             // any edit marks the tab as modified.

@@ -273,7 +273,7 @@ namespace SelroTor.ViewModels.SystemConfig
                         if (aa != null)
                         {
                             uModel.RolesStrItems.Remove(aa);
-                            UpDataIsModified(true);
+                            UpdateIsModified(true);
                         }
                     }
                 }
@@ -349,7 +349,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 if (data.EditedType == EditType.NoChange)
                 {
                     data.EditedType = EditType.Edited;
-                    UpDataIsModified(true);
+                    UpdateIsModified(true);
                 }
             }
             // Toggling Enabled always counts as an update. Only a row that is still NoChange is
@@ -882,7 +882,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     RemoveUserModel.Clear();
 
                     HasUpdate = false;
-                    UpDataIsModified(false);
+                    UpdateIsModified(false);
                 }
                 else
                     if (result == false)
@@ -894,7 +894,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     RemoveUserModel.Clear();
 
                     HasUpdate = false;
-                    UpDataIsModified(false);
+                    UpdateIsModified(false);
                 }
                 else
                 {
@@ -924,7 +924,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 CurrentPage = 1;
                 PageChangedExecute();
                 HasUpdate = false;
-                UpDataIsModified(false);
+                UpdateIsModified(false);
             }
             else
             {
@@ -979,7 +979,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     PageChangedExecute();
                     IsRecover = false;
                     HasUpdate = false;
-                    UpDataIsModified(false);
+                    UpdateIsModified(false);
                 }
                 else
                 {
@@ -1021,7 +1021,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     UsersEdit.Clear();
                     RemoveUserModel.Clear();
 
-                    UpDataIsModified(false);
+                    UpdateIsModified(false);
                     flag = true;
                     return flag;
                 }
@@ -1032,7 +1032,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     UsersEdit.Clear();
                     RemoveUserModel.Clear();
 
-                    UpDataIsModified(false);
+                    UpdateIsModified(false);
                     flag = true;
                     HasUpdate = false;
                     return flag;
@@ -1040,7 +1040,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 else
                 {
                     // Cancel keeps the tab marked as modified and blocks the page change or close.
-                    UpDataIsModified(true); 
+                    UpdateIsModified(true); 
                     flag = false;
                     return flag;  //取消大back
                 }
@@ -1218,7 +1218,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     editedItem.EditedType = EditType.Edited;
                     HasUpdate = true;
                 }
-                UpDataIsModified(true);
+                UpdateIsModified(true);
             }
         }
         /// <summary>
@@ -1265,7 +1265,7 @@ namespace SelroTor.ViewModels.SystemConfig
         private async Task SubmitPage(List<User> add, List<User> remove, List<User> updata)
         {
             await UserService.SubmitPageAsync(add, remove, updata);
-            UpDataIsModified(false);
+            UpdateIsModified(false);
         }
         /// <summary>
         /// 将修改直接的数据从数据库中重新读取
@@ -1393,7 +1393,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// 选项卡是否被修改
         /// </summary>
         /// <param name="IsModified"></param>
-        private void UpDataIsModified(bool IsModified)
+        private void UpdateIsModified(bool IsModified)
         {
             // The tab is found by ContentId. Nothing is marked if no document has that ID.
             var view = _DockManager.Documents.FirstOrDefault(s => s.ContentId.Equals(ContentId));
