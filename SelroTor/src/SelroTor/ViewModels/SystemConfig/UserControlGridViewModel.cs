@@ -251,13 +251,13 @@ namespace SelroTor.ViewModels.SystemConfig
             _UserModels.CollectionChanged += CollectionChanged;
             Init();
             InitDataGridColumns();
-            WeakReferenceMessenger.Default.Register<MessageRole>(this, UpdataDataGridFormRoles);
+            WeakReferenceMessenger.Default.Register<MessageRole>(this, UpdateDataGridFromRoles);
             // Adding the first page's rows runs validation, which sets HasUpdate to true. It is
             // reset here so a freshly opened screen is not treated as modified.
             HasUpdate = false;
         }
 
-        private void UpdataDataGridFormRoles(object recipient, MessageRole messageRole)
+        private void UpdateDataGridFromRoles(object recipient, MessageRole messageRole)
         {
             InitRolesAll();
             if (messageRole.RemoveRoles.Count > 0)
@@ -1065,7 +1065,7 @@ namespace SelroTor.ViewModels.SystemConfig
         public void Dispose()
         {
             // Stops MessageRole deliveries to this instance. Otherwise the messenger would keep
-            // calling UpdataDataGridFormRoles.
+            // calling UpdateDataGridFromRoles.
             WeakReferenceMessenger.Default.UnregisterAll(this);
         }
         /// <summary>
@@ -1385,7 +1385,7 @@ namespace SelroTor.ViewModels.SystemConfig
             IsInit = false;
         }
 
-        public void UpdataRoles(List<Role> roles)
+        public void UpdateRoles(List<Role> roles)
         {
 
         }
