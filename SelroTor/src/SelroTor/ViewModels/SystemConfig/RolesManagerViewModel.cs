@@ -1112,13 +1112,13 @@ namespace SelroTor.ViewModels.SystemConfig
         /// <summary>
         /// 提交分页信息到数据库
         /// </summary>
-        private async Task SubmitPage(List<Scada.Data.Entities.Role> add, List<Scada.Data.Entities.Role> remove, List<Scada.Data.Entities.Role> updata)
+        private async Task SubmitPage(List<Scada.Data.Entities.Role> add, List<Scada.Data.Entities.Role> remove, List<Scada.Data.Entities.Role> update)
         {
-            await RoleService.SubmitPageAsync(add, remove, updata);
+            await RoleService.SubmitPageAsync(add, remove, update);
             UpdateIsModified(false);
             // Other views are told about the update, add and remove lists. The same list instances
             // are cleared by the callers right after SubmitPage returns.
-            WeakReferenceMessenger.Default.Send(new MessageRole(updata, add, remove));
+            WeakReferenceMessenger.Default.Send(new MessageRole(update, add, remove));
             WeakReferenceMessenger.Default.Send(new SelroTor.ViewModels.Messages.ConfigDataMessages.ConfigDatabaseUpdateMessage("Role"));
         }
 

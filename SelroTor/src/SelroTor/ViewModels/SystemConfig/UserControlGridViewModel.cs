@@ -1261,10 +1261,10 @@ namespace SelroTor.ViewModels.SystemConfig
         /// </summary>
         /// <param name="add">新增数据</param>
         /// <param name="remove">删除数据</param>
-        /// <param name="updata">更新数据</param>
-        private async Task SubmitPage(List<User> add, List<User> remove, List<User> updata)
+        /// <param name="update">更新数据</param>
+        private async Task SubmitPage(List<User> add, List<User> remove, List<User> update)
         {
-            await UserService.SubmitPageAsync(add, remove, updata);
+            await UserService.SubmitPageAsync(add, remove, update);
             UpdateIsModified(false);
         }
         /// <summary>
