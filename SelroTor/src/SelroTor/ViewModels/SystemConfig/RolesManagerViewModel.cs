@@ -706,7 +706,7 @@ namespace SelroTor.ViewModels.SystemConfig
         {
             // Unsaved edits must be saved, discarded or the search cancelled first, because the
             // search replaces RoleModels. Yes saves, No discards and Cancel aborts.
-            if (!JudgeUserDataEdited())
+            if (!JudgeUserDataUnchanged())
             {
                 var result = DialogHelper.ShowYesNoCancel(LanguageManager["RoleDataNoSave"], LanguageManager["Message"]);
                 if (result == true)
@@ -951,7 +951,7 @@ namespace SelroTor.ViewModels.SystemConfig
             // True lets the page change or close go ahead. False means an error, a cancel, or a
             // delete vetoed because the role is still in use.
             var result = true;
-            if (!JudgeUserDataEdited())
+            if (!JudgeUserDataUnchanged())
             {
                 var resulttip = DialogHelper.ShowYesNoCancel(LanguageManager["RoleDataNoSave"], LanguageManager["Message"]);
                 if (resulttip == true)
@@ -1082,7 +1082,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 return false;
             }
 
-            var result = JudgeUserDataEdited();
+            var result = JudgeUserDataUnchanged();
 
             if (result) return result;
             else
@@ -1183,7 +1183,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// 角色数据是否被编辑过
         /// </summary>
         /// <returns></returns>
-        private bool JudgeUserDataEdited()
+        private bool JudgeUserDataUnchanged()
         {
             RolesRemove.Clear();
             RolesAdd.Clear();

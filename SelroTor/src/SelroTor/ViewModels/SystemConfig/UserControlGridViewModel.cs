@@ -161,7 +161,7 @@ namespace SelroTor.ViewModels.SystemConfig
             get { return _PageSize; }
             set
             {
-                // Saved before SetProperty so JudgeUserDataEdited can query the page size that was
+                // Saved before SetProperty so JudgeUserDataUnchanged can query the page size that was
                 // in effect before the change. On the first assignment the stored size is still 0,
                 // so 10 is recorded instead.
                 oldPageSize = _PageSize > 0 ? _PageSize : 10;
@@ -828,7 +828,7 @@ namespace SelroTor.ViewModels.SystemConfig
                         else
                         {
                             // A stored row stays visible but disabled until the save.
-                            // RemoveUserModel keeps it so JudgeUserDataEdited can build
+                            // RemoveUserModel keeps it so JudgeUserDataUnchanged can build
                             // UsersRemove from it.
                             UserModels[i].RowEnable = false;
                             UserModels[i].IsDelete = true;
@@ -856,7 +856,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// </summary>
         private void SearchExecute()
         {
-            if (!JudgeUserDataEdited())
+            if (!JudgeUserDataUnchanged())
             {
                 // Yes saves and continues, No discards and continues, and Cancel, or closing the
                 // dialog, stops the search.
@@ -1004,7 +1004,7 @@ namespace SelroTor.ViewModels.SystemConfig
         private async Task<bool> ConfirmProceedWithUnsavedChangesAsync()
         {
             bool flag = true;
-            if (!JudgeUserDataEdited())
+            if (!JudgeUserDataUnchanged())
             {
                 bool? result = DialogHelper.ShowYesNoCancel(LanguageManager["UserDataNoSave"], LanguageManager["Message"]);//是否保存更改
                 if (result == true)
@@ -1235,11 +1235,11 @@ namespace SelroTor.ViewModels.SystemConfig
             }
             // Here true means nothing needs saving. With prompt set to true the method only
             // reports whether there are changes and does not save.
-            bool flag = JudgeUserDataEdited();
+            bool flag = JudgeUserDataUnchanged();
             if (flag) return flag;
             if (!prompt)
             {
-                // UsersAdd, UsersRemove and UsersEdit were just rebuilt by JudgeUserDataEdited, so
+                // UsersAdd, UsersRemove and UsersEdit were just rebuilt by JudgeUserDataUnchanged, so
                 // they match the current rows.
                 SubmitPage(UsersAdd, UsersRemove, UsersEdit).GetAwaiter().GetResult();
                 ReadCurrentPageUserData();
@@ -1419,7 +1419,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// 判断当前页数据是否有修改
         /// </summary>
         /// <returns></returns>
-        private bool JudgeUserDataEdited()
+        private bool JudgeUserDataUnchanged()
         {
             List<User> list = new List<User>();
             UsersEdit.Clear();
