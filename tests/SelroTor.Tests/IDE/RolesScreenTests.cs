@@ -57,7 +57,7 @@ namespace SelroTor.Tests.IDE
             edited.EditedType = EditType.Edited; // as the enabled box's change marks it
             var removed = vm.RoleModels[3];
             removed.EditedType = EditType.Remove; // as the confirmed delete leaves it
-            Get<List<RoleModel>>(vm, "RemoveRoleModel").Add(removed);
+            Get<List<RoleModel>>(vm, "RemoveRoleModels").Add(removed);
             List<string> told = null;
             string editorTold = null;
             object usersScreen = new();

@@ -60,7 +60,7 @@ namespace SelroTor.Tests.IDE
             edited.EditedType = EditType.Edited; // as the grid's cell edit ending marks it
             var removed = vm.UserModels[3];
             removed.EditedType = EditType.Remove; // as the confirmed delete leaves it
-            Get<List<UserModel>>(vm, "RemoveUserModel").Add(removed);
+            Get<List<UserModel>>(vm, "RemoveUserModels").Add(removed);
 
             Assert.False(vm.SubmitUserData(false));
 

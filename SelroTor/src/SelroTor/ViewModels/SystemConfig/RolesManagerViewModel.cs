@@ -84,7 +84,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// <summary>
         /// 角色待删除集合
         /// </summary>
-        private List<SelroTor.Models.RoleModel> RemoveRoleModel { get; set; } = new();
+        private List<SelroTor.Models.RoleModel> RemoveRoleModels { get; set; } = new();
 
         private bool SearchFlag = false;
 
@@ -681,7 +681,7 @@ namespace SelroTor.ViewModels.SystemConfig
                             RoleModels[i].RowEnable = false;
                             RoleModels[i].IsDelete = true;
                             RoleModels[i].EditedType = EditType.Remove;
-                            RemoveRoleModel.Add(RoleModels[i]);
+                            RemoveRoleModels.Add(RoleModels[i]);
                             HasUpdate = true;
                         }
                     }
@@ -728,7 +728,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     RolesAdd.Clear();
                     RolesRemove.Clear();
                     RolesEdit.Clear();
-                    RemoveRoleModel.Clear();
+                    RemoveRoleModels.Clear();
                     HasUpdate = false;
                     UpdateIsModified(false);
                 }
@@ -737,7 +737,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     RolesAdd.Clear();
                     RolesRemove.Clear();
                     RolesEdit.Clear();
-                    RemoveRoleModel.Clear();
+                    RemoveRoleModels.Clear();
                     HasUpdate = false;
                     UpdateIsModified(false);
                 }
@@ -974,7 +974,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     RolesAdd.Clear();
                     RolesRemove.Clear();
                     RolesEdit.Clear();
-                    RemoveRoleModel.Clear();
+                    RemoveRoleModels.Clear();
                     UpdateIsModified(false);
                     result = true;
                     return result;
@@ -986,7 +986,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     RolesEdit.Clear();
                     result = true;
                     HasUpdate = false;
-                    RemoveRoleModel.Clear();
+                    RemoveRoleModels.Clear();
                     UpdateIsModified(false);
                     return result;
                 }
@@ -1103,7 +1103,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     RolesRemove.Clear();
                     RolesEdit.Clear();
                     HasUpdate = false;
-                    RemoveRoleModel.Clear();
+                    RemoveRoleModels.Clear();
                 }
             }
             return result;
@@ -1125,7 +1125,7 @@ namespace SelroTor.ViewModels.SystemConfig
         public bool JudgeRoleCited()
         {
             bool result = false;
-            if (RemoveRoleModel.Count > 0)
+            if (RemoveRoleModels.Count > 0)
             {
                 List<SelroTor.Models.RoleModel> interceptRemove = new List<SelroTor.Models.RoleModel>();
                 List<SelroTor.Models.RoleModel> updateList = new List<SelroTor.Models.RoleModel>();
@@ -1142,18 +1142,18 @@ namespace SelroTor.ViewModels.SystemConfig
                     }
                 }
 
-                // The loop runs backwards because entries are removed from RemoveRoleModel while
+                // The loop runs backwards because entries are removed from RemoveRoleModels while
                 // iterating.
-                for (int i = RemoveRoleModel.Count - 1; i >= 0; i--)
+                for (int i = RemoveRoleModels.Count - 1; i >= 0; i--)
                 {
                     // A role still assigned to users is taken out of the pending deletes and its
                     // row is restored. The whole save is then abandoned, because callers return
                     // when this is true.
-                    if (UserService.VerifyRoleCitedbyId(RemoveRoleModel[i].ID))
+                    if (UserService.VerifyRoleCitedbyId(RemoveRoleModels[i].ID))
                     {
                         result = true;
-                        interceptRemove.Add(RemoveRoleModel[i]);
-                        RemoveRoleModel.RemoveAt(i);
+                        interceptRemove.Add(RemoveRoleModels[i]);
+                        RemoveRoleModels.RemoveAt(i);
                     }
                 }
                 if (result)
@@ -1168,7 +1168,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     }
                     // HasUpdate is cleared only when the vetoed deletes were the only pending
                     // change.
-                    if (RemoveRoleModel.Count == 0 && updateList.Count == 0 && addList.Count == 0)
+                    if (RemoveRoleModels.Count == 0 && updateList.Count == 0 && addList.Count == 0)
                     {
                         HasUpdate = false;
                     }
@@ -1201,7 +1201,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 }
                 CurrentRoles.Add(RoleModelCloneToRole(item));
             }
-            foreach (var item in RemoveRoleModel)
+            foreach (var item in RemoveRoleModels)
             {
                 RolesRemove.Add(RoleModelCloneToRole(item));
             }

@@ -44,7 +44,7 @@ namespace SelroTor.ViewModels.SystemConfig
         private List<User> UsersEdit { get; set; } = new List<User>();
         private List<User> UsersAdd { get; set; } = new List<User>();
         private List<User> UsersRemove { get; set; } = new List<User>();
-        private List<UserModel> RemoveUserModel = new List<UserModel>();
+        private List<UserModel> RemoveUserModels = new List<UserModel>();
         public string ContentId { get; set; }
         public bool IsInit { get; set; }
         private UserService UserService { get; set; }
@@ -783,7 +783,7 @@ namespace SelroTor.ViewModels.SystemConfig
             UsersAdd.Clear();
             UsersRemove.Clear();
             UsersEdit.Clear();
-            RemoveUserModel.Clear();
+            RemoveUserModels.Clear();
 
             HasUpdate = false;
         }
@@ -828,12 +828,12 @@ namespace SelroTor.ViewModels.SystemConfig
                         else
                         {
                             // A stored row stays visible but disabled until the save.
-                            // RemoveUserModel keeps it so JudgeUserDataUnchanged can build
+                            // RemoveUserModels keeps it so JudgeUserDataUnchanged can build
                             // UsersRemove from it.
                             UserModels[i].RowEnable = false;
                             UserModels[i].IsDelete = true;
                             UserModels[i].EditedType = EditType.Remove;
-                            RemoveUserModel.Add((UserModels[i]));
+                            RemoveUserModels.Add((UserModels[i]));
                             HasUpdate = true;
                         }
                     }
@@ -879,7 +879,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     UsersAdd.Clear();
                     UsersRemove.Clear();
                     UsersEdit.Clear();
-                    RemoveUserModel.Clear();
+                    RemoveUserModels.Clear();
 
                     HasUpdate = false;
                     UpdateIsModified(false);
@@ -891,7 +891,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     UsersAdd.Clear();
                     UsersRemove.Clear();
                     UsersEdit.Clear();
-                    RemoveUserModel.Clear();
+                    RemoveUserModels.Clear();
 
                     HasUpdate = false;
                     UpdateIsModified(false);
@@ -1019,7 +1019,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     UsersAdd.Clear();
                     UsersRemove.Clear();
                     UsersEdit.Clear();
-                    RemoveUserModel.Clear();
+                    RemoveUserModels.Clear();
 
                     UpdateIsModified(false);
                     flag = true;
@@ -1030,7 +1030,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     UsersAdd.Clear();
                     UsersRemove.Clear();
                     UsersEdit.Clear();
-                    RemoveUserModel.Clear();
+                    RemoveUserModels.Clear();
 
                     UpdateIsModified(false);
                     flag = true;
@@ -1251,7 +1251,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 UsersAdd.Clear();
                 UsersRemove.Clear();
                 UsersEdit.Clear();
-                RemoveUserModel.Clear();
+                RemoveUserModels.Clear();
                 HasUpdate = false;
             }
             return flag;
@@ -1439,7 +1439,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 // so the whole page can be compared with the earlier query.
                 list.Add(UserModelCloneToUser(key));
             }
-            foreach (UserModel item in RemoveUserModel)
+            foreach (UserModel item in RemoveUserModels)
             {
                 if (item.EditedType == EditType.Remove)
                 {
