@@ -80,7 +80,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// <summary>
         /// 查询到的全部角色
         /// </summary>
-        private List<Scada.Data.Entities.Role> SearchAllRole { get; set; } = new();
+        private List<Scada.Data.Entities.Role> SearchAllRoles { get; set; } = new();
         /// <summary>
         /// 角色待删除集合
         /// </summary>
@@ -598,7 +598,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// </summary>
         private void PageChangedExecute()
         {
-            // Paging runs over SearchAllRole while a search filter is active, and over the full
+            // Paging runs over SearchAllRoles while a search filter is active, and over the full
             // cache otherwise. Switching pages throws away pending change lists, so callers must
             // confirm unsaved edits first.
             if (!SearchFlag)
@@ -621,12 +621,12 @@ namespace SelroTor.ViewModels.SystemConfig
             {
                 RoleModels.Clear();
                 int startIndex = (CurrentPage - 1) * PageSize;
-                int count = SearchAllRole.Count - startIndex > PageSize ? PageSize : SearchAllRole.Count - startIndex;
+                int count = SearchAllRoles.Count - startIndex > PageSize ? PageSize : SearchAllRoles.Count - startIndex;
                 for (int i = 0; i < count; i++)
                 {
-                    RoleModels.Add(RoleCloneToRoleModel(SearchAllRole[startIndex + i]));
+                    RoleModels.Add(RoleCloneToRoleModel(SearchAllRoles[startIndex + i]));
                 }
-                TotalItems = SearchAllRole.Count;
+                TotalItems = SearchAllRoles.Count;
             }
             RolesAdd.Clear();
             RolesRemove.Clear();
@@ -798,15 +798,15 @@ namespace SelroTor.ViewModels.SystemConfig
             {
                 //模糊匹配
                 SearchFlag = true;
-                SearchAllRole.Clear();
-                SearchAllRole = new List<Scada.Data.Entities.Role>(searchRolesList);
-                TotalItems = SearchAllRole.Count();
-                if (SearchAllRole.Count > PageSize)
+                SearchAllRoles.Clear();
+                SearchAllRoles = new List<Scada.Data.Entities.Role>(searchRolesList);
+                TotalItems = SearchAllRoles.Count();
+                if (SearchAllRoles.Count > PageSize)
                 {
-                    if (SearchAllRole.Count % PageSize == 0)
-                        TotalPages = SearchAllRole.Count / PageSize;
+                    if (SearchAllRoles.Count % PageSize == 0)
+                        TotalPages = SearchAllRoles.Count / PageSize;
                     else
-                        TotalPages = ((SearchAllRole.Count / PageSize) + 1);
+                        TotalPages = ((SearchAllRoles.Count / PageSize) + 1);
                 }
                 else
                     TotalPages = 1;

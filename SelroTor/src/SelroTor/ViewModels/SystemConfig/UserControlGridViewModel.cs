@@ -51,7 +51,7 @@ namespace SelroTor.ViewModels.SystemConfig
         public RoleService RoleService { get; set; }
         private List<Role> RoleList { get; set; }
         private List<User> UserList { get; set; }
-        private List<User> SearchAllUser { get; set; } = new List<User>();
+        private List<User> SearchAllUsers { get; set; } = new List<User>();
         private Role GuestRole = new();
         #region 属性
         /// <summary>
@@ -771,13 +771,13 @@ namespace SelroTor.ViewModels.SystemConfig
             {
                 UserModels.Clear();
                 int position = (CurrentPage - 1) * PageSize;
-                int offsets = SearchAllUser.Count - position;
+                int offsets = SearchAllUsers.Count - position;
                 int PageMaxFill = offsets > PageSize ? PageSize : offsets;
                 for (int i = 0; i < PageMaxFill; i++)
                 {
-                    UserModels.Add(UserCloneToUserModel(SearchAllUser[position + i]));
+                    UserModels.Add(UserCloneToUserModel(SearchAllUsers[position + i]));
                 }
-                TotalItems = SearchAllUser.Count;
+                TotalItems = SearchAllUsers.Count;
             }
             //清空临时更改列表
             UsersAdd.Clear();
@@ -957,18 +957,18 @@ namespace SelroTor.ViewModels.SystemConfig
                 if (result.Count() > 0)
                 {
                     SearchFlag = true;
-                    SearchAllUser.Clear();
-                    SearchAllUser = new List<User>(result);
-                    TotalItems = SearchAllUser.Count;
-                    if (SearchAllUser.Count > PageSize)
+                    SearchAllUsers.Clear();
+                    SearchAllUsers = new List<User>(result);
+                    TotalItems = SearchAllUsers.Count;
+                    if (SearchAllUsers.Count > PageSize)
                     {
-                        if (SearchAllUser.Count % PageSize == 0)
+                        if (SearchAllUsers.Count % PageSize == 0)
                         {
-                            TotalPages = SearchAllUser.Count / PageSize;
+                            TotalPages = SearchAllUsers.Count / PageSize;
                         }
                         else
                         {
-                            TotalPages = SearchAllUser.Count / PageSize + 1;
+                            TotalPages = SearchAllUsers.Count / PageSize + 1;
                         }
                     }
                     else
