@@ -378,15 +378,15 @@ namespace SelroTor.ViewModels.SystemConfig
                 // currently edited. Second, against the stored values of every user in UserAll.
                 // Both checks trim and ignore case, and a row is never compared with its own ID.
                 // For example, " Admin" clashes with a stored "admin".
-                IEnumerable<UserModel> errorItem = UserModels.Where(x => x.ID != userModel.ID && x?.DisplayNameModel?.Trim()?.ToLower() == userModel.DisplayNameModel.Trim().ToLower());//根据用户名判断其他行以确定是否重复，忽略大小写判断是否重复
-                int count1 = UserAll.Where(x => x.ID != userModel.ID).Count(x => x?.DisplayName?.Trim()?.ToLower() == userModel.DisplayNameModel.Trim().ToLower());
-                if (errorItem.Count() + count1 > 0)
+                IEnumerable<UserModel> sameNamesInCur = UserModels.Where(x => x.ID != userModel.ID && x?.DisplayNameModel?.Trim()?.ToLower() == userModel.DisplayNameModel.Trim().ToLower());//根据用户名判断其他行以确定是否重复，忽略大小写判断是否重复
+                int sameNamesInAllPage = UserAll.Where(x => x.ID != userModel.ID).Count(x => x?.DisplayName?.Trim()?.ToLower() == userModel.DisplayNameModel.Trim().ToLower());
+                if (sameNamesInCur.Count() + sameNamesInAllPage > 0)
                 {
                     // The clashing rows are flagged too, so both sides of a duplicate show the
                     // error.
-                    foreach (var key in errorItem)
+                    foreach (var item in sameNamesInCur)
                     {
-                        key.SetDisplayNameModelError(LanguageManager["UserNameAlreadyExists"]);
+                        item.SetDisplayNameModelError(LanguageManager["UserNameAlreadyExists"]);
                     }
                     userModel.SetDisplayNameModelError(LanguageManager["UserNameAlreadyExists"]);
                     HasUpdate = true;
@@ -415,13 +415,13 @@ namespace SelroTor.ViewModels.SystemConfig
                 // Login accounts follow the same duplicate rule as display names.
                 // ReadCurrentPageUserData relies on login names being unique to match new rows to
                 // their stored keys.
-                IEnumerable<UserModel> errorItem = UserModels.Where(x => x.ID != userModel.ID && x?.NameModel?.Trim()?.ToLower() == userModel.NameModel.Trim().ToLower());//根据登录名判断其他行以确定是否重复，忽略大小写判断是否重复
-                int count1 = UserAll.Where(x => x.ID != userModel.ID).Count(x => x?.Name?.Trim()?.ToLower() == userModel.NameModel.Trim().ToLower());//使用数据查询其他项是否有登录名相同
-                if (errorItem.Count() + count1 > 0)
+                IEnumerable<UserModel> sameNamesInCur = UserModels.Where(x => x.ID != userModel.ID && x?.NameModel?.Trim()?.ToLower() == userModel.NameModel.Trim().ToLower());//根据登录名判断其他行以确定是否重复，忽略大小写判断是否重复
+                int sameNamesInAllPage = UserAll.Where(x => x.ID != userModel.ID).Count(x => x?.Name?.Trim()?.ToLower() == userModel.NameModel.Trim().ToLower());//使用数据查询其他项是否有登录名相同
+                if (sameNamesInCur.Count() + sameNamesInAllPage > 0)
                 {
-                    foreach (var key in errorItem)
+                    foreach (var item in sameNamesInCur)
                     {
-                        key.SetNameModelError(LanguageManager["AccountAlreadyExists"]);
+                        item.SetNameModelError(LanguageManager["AccountAlreadyExists"]);
                     }
                     userModel.SetNameModelError(LanguageManager["AccountAlreadyExists"]);
                     HasUpdate = true;
