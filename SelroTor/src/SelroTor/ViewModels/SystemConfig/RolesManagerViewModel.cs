@@ -379,9 +379,6 @@ namespace SelroTor.ViewModels.SystemConfig
                 var normalizedName = roleModel.NameModel.Trim().ToLower();
                 var sameNamesInCur = RoleModels
                 .Where(x => x.ID != roleModel.ID && x?.NameModel?.Trim()?.ToLower() == normalizedName);
-                var sameNamesInCurPage = RoleModels
-                .Where(x => x.ID != roleModel.ID)
-                .Count(x => x?.NameModel?.Trim()?.ToLower() == normalizedName);
                 var sameNamesInAllPage = RolesAll
                 .Where(x => x.ID != roleModel.ID)
                 .Count(x => x?.Name?.Trim()?.ToLower() == normalizedName);
