@@ -417,9 +417,9 @@ namespace SelroTor.ViewModels.SystemConfig
             // disabled) when telling whether all are selected. The header checkbox is false when
             // none are selected, true when all are, and null (indeterminate) when only some are.
             AnyItemsSelected = RoleModels.Where(x => x.EditedType != EditType.Remove).Any(x => x.IsSelect);
-            var IsTrue = RoleModels.Where(x => x.EditedType != EditType.Remove && x.IsDefult).All(x => x.IsSelect);
-            var IsFalse = RoleModels.Where(x => x.EditedType != EditType.Remove).All(x => !x.IsSelect);
-            AreAllItemsSelected = IsFalse ? false : IsTrue ? true : null;
+            var allSelected = RoleModels.Where(x => x.EditedType != EditType.Remove && x.IsDefult).All(x => x.IsSelect);
+            var noneSelected = RoleModels.Where(x => x.EditedType != EditType.Remove).All(x => !x.IsSelect);
+            AreAllItemsSelected = noneSelected ? false : allSelected ? true : null;
         }
 
         /// <summary>

@@ -204,14 +204,14 @@ namespace SelroTor.ViewModels.SystemConfig
         {
             if (AreAllItemsSelected.HasValue)
             {
-                bool _check = AreAllItemsSelected.Value;
-                foreach (var key in UserModels)
+                bool isChecked = AreAllItemsSelected.Value;
+                foreach (var item in UserModels)
                 {
                     // Rows with ID 1 or 2 are never touched by select-all, to match their disabled
                     // check boxes.
-                    if (key.ID != 1 && key.ID != 2)
+                    if (item.ID != 1 && item.ID != 2)
                     {
-                        key.IsSelect = _check;
+                        item.IsSelect = isChecked;
                     }
                 }
             }
@@ -465,7 +465,7 @@ namespace SelroTor.ViewModels.SystemConfig
             AnyItemsSelected = UserModels.Where(x => x.EditedType != EditType.Remove)
                .Any(x => x.IsSelect);
 
-            var result = UserModels.Where(x => x.EditedType != EditType.Remove && x.IsDefult).All(x => x.IsSelect);
+            var allSelected = UserModels.Where(x => x.EditedType != EditType.Remove && x.IsDefult).All(x => x.IsSelect);
             // The header box is three-state: false when none are selected, true when all are, and
             // null when only some are. With no visible rows it shows false. The built-in rows,
             // whose boxes are disabled, do not keep it from showing true.
@@ -475,7 +475,7 @@ namespace SelroTor.ViewModels.SystemConfig
             }
             else
             {
-                AreAllItemsSelected = result ? true : null;
+                AreAllItemsSelected = allSelected ? true : null;
             }
         }
         private void InitCommand()
