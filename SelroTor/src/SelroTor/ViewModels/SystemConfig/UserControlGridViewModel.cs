@@ -565,8 +565,8 @@ namespace SelroTor.ViewModels.SystemConfig
             UserList = UserService.LoadAllAsync().GetAwaiter().GetResult();
             UserAll = new ObservableCollection<User>(UserList);
             //处理页面数据,首次只读取PageSize数量的用户记录
-            int PageMaxFill = UserAll.Count > PageSize ? PageSize : UserAll.Count;
-            for (int i = 0; i < PageMaxFill; i++)
+            int count = UserAll.Count > PageSize ? PageSize : UserAll.Count;
+            for (int i = 0; i < count; i++)
             {
                 UserModels.Add(UserCloneToUserModel(UserAll[i]));
             }
@@ -756,12 +756,12 @@ namespace SelroTor.ViewModels.SystemConfig
                 UserModels.Clear();
                 // The start offset is (page − 1) × size. For example, page 3 at 10 per page starts
                 // at 20. With 23 users, 3 rows remain, so the page holds 3 rows.
-                int position = (CurrentPage - 1) * PageSize;
-                int offsets = UserAll.Count - position;
-                int PageMaxFill = offsets > PageSize ? PageSize : offsets;
-                for (int i = 0; i < PageMaxFill; i++)
+                int startIndex = (CurrentPage - 1) * PageSize;
+                int remaining = UserAll.Count - startIndex;
+                int count = remaining > PageSize ? PageSize : remaining;
+                for (int i = 0; i < count; i++)
                 {
-                    UserModels.Add(UserCloneToUserModel(UserAll[position + i]));
+                    UserModels.Add(UserCloneToUserModel(UserAll[startIndex + i]));
                 }
                 userModelsCloneList.Clear();
                 userModelsCloneList = new List<UserModel>(UserModels);
@@ -770,12 +770,12 @@ namespace SelroTor.ViewModels.SystemConfig
             else
             {
                 UserModels.Clear();
-                int position = (CurrentPage - 1) * PageSize;
-                int offsets = SearchAllUsers.Count - position;
-                int PageMaxFill = offsets > PageSize ? PageSize : offsets;
-                for (int i = 0; i < PageMaxFill; i++)
+                int startIndex = (CurrentPage - 1) * PageSize;
+                int remaining = SearchAllUsers.Count - startIndex;
+                int count = remaining > PageSize ? PageSize : remaining;
+                for (int i = 0; i < count; i++)
                 {
-                    UserModels.Add(UserCloneToUserModel(SearchAllUsers[position + i]));
+                    UserModels.Add(UserCloneToUserModel(SearchAllUsers[startIndex + i]));
                 }
                 TotalItems = SearchAllUsers.Count;
             }
@@ -1284,12 +1284,12 @@ namespace SelroTor.ViewModels.SystemConfig
                     // After a removal the current page is rebuilt from the reloaded list, so the
                     // deleted rows disappear and later users move up.
                     UserModels.Clear();
-                    int position = (CurrentPage - 1) * PageSize;
-                    int offsets = UserAll.Count - position;
-                    int PageMaxFill = offsets > PageSize ? PageSize : offsets;
-                    for (int i = 0; i < PageMaxFill; i++)
+                    int startIndex = (CurrentPage - 1) * PageSize;
+                    int remaining = UserAll.Count - startIndex;
+                    int count = remaining > PageSize ? PageSize : remaining;
+                    for (int i = 0; i < count; i++)
                     {
-                        UserModels.Add(UserCloneToUserModel(UserAll[position + i]));
+                        UserModels.Add(UserCloneToUserModel(UserAll[startIndex + i]));
                     }
                     userModelsCloneList.Clear();
                     userModelsCloneList = new List<UserModel>(UserModels);
