@@ -639,11 +639,11 @@ namespace SelroTor.ViewModels.SystemConfig
             // New IDs start at 100 and go one above the highest ID on the current page or among
             // the stored roles. For example, if the page holds IDs 1, 2 and 104, the next row
             // gets 105, or 108 when a stored role on another page has ID 107.
-            var roleModel = RoleModels.Count > 0 ? RoleModels.Aggregate((s1, s2) => s1.ID > s2.ID ? s1 : s2) : null;
+            var maxModel = RoleModels.Count > 0 ? RoleModels.Aggregate((s1, s2) => s1.ID > s2.ID ? s1 : s2) : null;
 
             RoleModels.Add(new SelroTor.Models.RoleModel
             {
-                ID = Math.Max(roleModel == null || roleModel.ID < 100 ? 100 : roleModel.ID + 1, RolesAll.Count > 0 ? RolesAll.Max(x => x.ID) + 1 : 0),
+                ID = Math.Max(maxModel == null || maxModel.ID < 100 ? 100 : maxModel.ID + 1, RolesAll.Count > 0 ? RolesAll.Max(x => x.ID) + 1 : 0),
                 EditedType = EditType.AddNew,
                 HasErrors = true,
                 IsNameEditable = false,
