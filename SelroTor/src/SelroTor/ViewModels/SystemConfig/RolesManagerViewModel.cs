@@ -1272,26 +1272,26 @@ namespace SelroTor.ViewModels.SystemConfig
                 RoleList = RoleList.OrderBy(r => r.ID).ToList();
                 foreach (var item in RoleList)
                 {
-                    var data = RolesAll.FirstOrDefault(s => s.ID == item.ID);
-                    if (data != null)
+                    var roleData = RolesAll.FirstOrDefault(s => s.ID == item.ID);
+                    if (roleData != null)
                     {
-                        data.ID = item.ID;
-                        data.Enabled = item.Enabled;
-                        data.Name = item.Name;
-                        data.Descr = item.Descr;
-                        data.DefaultPage = item.DefaultPage;
+                        roleData.ID = item.ID;
+                        roleData.Enabled = item.Enabled;
+                        roleData.Name = item.Name;
+                        roleData.Descr = item.Descr;
+                        roleData.DefaultPage = item.DefaultPage;
                     }
                 }
             }
             RoleList.Clear();
 
-            bool SelectIsTrue = false;
+            bool anySelected = false;
             foreach (var roleModel in RoleModels)
             {
                 roleModel.IsNameEditable = true;
-                if (roleModel.IsSelect) SelectIsTrue = true;
+                if (roleModel.IsSelect) anySelected = true;
             }
-            if (!SelectIsTrue)
+            if (!anySelected)
             {
                 AnyItemsSelected = false;
             }

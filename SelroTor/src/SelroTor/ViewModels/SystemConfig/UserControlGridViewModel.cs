@@ -1304,13 +1304,13 @@ namespace SelroTor.ViewModels.SystemConfig
                         // A new row's database key is found by its login name, because the row was
                         // sent with ID 0. This only works if login names are unique, which
                         // validation enforces.
-                        var formId = UserAll.FirstOrDefault(s => { return s.Name.Equals(addItem.Name); });//根据新增加的条目查找数据库中新增的行的主键
-                        if (formId != null)
+                        var storedUser = UserAll.FirstOrDefault(s => { return s.Name.Equals(addItem.Name); });//根据新增加的条目查找数据库中新增的行的主键
+                        if (storedUser != null)
                         {
-                            var UserAddItem = UserModels.FirstOrDefault(s => { return s.NameModel.Equals(addItem.Name); });//查找当前页面中相同帐户的条目更新主键
-                            if (UserAddItem != null)
+                            var addedRow = UserModels.FirstOrDefault(s => { return s.NameModel.Equals(addItem.Name); });//查找当前页面中相同帐户的条目更新主键
+                            if (addedRow != null)
                             {
-                                UserAddItem.ID = formId.ID;
+                                addedRow.ID = storedUser.ID;
                             }
                         }
                     }
@@ -1321,20 +1321,20 @@ namespace SelroTor.ViewModels.SystemConfig
                 UserList = UserService.LoadAllAsync().GetAwaiter().GetResult();
                 foreach (var item in UserList)
                 {
-                    var UserAddItem = UserAll.FirstOrDefault(s => { return s.ID == item.ID; });
-                    if (UserAddItem != null)
+                    var originalUser = UserAll.FirstOrDefault(s => { return s.ID == item.ID; });
+                    if (originalUser != null)
                     {
-                        UserAddItem.Enabled = item.Enabled;
-                        UserAddItem.Name = item.Name;
-                        UserAddItem.DisplayName = item.DisplayName;
-                        UserAddItem.Roles = item.Roles;
-                        UserAddItem.Descr = item.Descr;
-                        UserAddItem.Password = item.Password;
+                        originalUser.Enabled = item.Enabled;
+                        originalUser.Name = item.Name;
+                        originalUser.DisplayName = item.DisplayName;
+                        originalUser.Roles = item.Roles;
+                        originalUser.Descr = item.Descr;
+                        originalUser.Password = item.Password;
                     }
                 }
                 UserList.Clear();
             }
-            bool flag = false;
+            bool anySelected = false;
             foreach (var item in UserModels)
             {
                 // After a save, every row on the page gets IsNameEditable = true. Because this
@@ -1342,12 +1342,12 @@ namespace SelroTor.ViewModels.SystemConfig
                 item.IsNameEditable = true;
                 if (item.IsSelect)
                 {
-                    flag = true;
+                    anySelected = true;
                 }
                 // Every row is marked unchanged so the next edit check starts from a clean page.
                 item.EditedType = EditType.NoChange;
             }
-            if (!flag)
+            if (!anySelected)
             {
                 AnyItemsSelected = false;
             }
