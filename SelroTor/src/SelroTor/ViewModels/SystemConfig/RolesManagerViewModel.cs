@@ -443,8 +443,7 @@ namespace SelroTor.ViewModels.SystemConfig
         /// </summary>
         private void InitRolesAll()
         {
-            Task<List<Scada.Data.Entities.Role>> rolelist = RoleService.LoadAllAsync();
-            RoleList = rolelist.GetAwaiter().GetResult();
+            RoleList = RoleService.LoadAllAsync().GetAwaiter().GetResult();
             RoleList = RoleList.OrderBy(r => r.ID).ToList();
             RolesAll = new ObservableCollection<Scada.Data.Entities.Role>(RoleList);
             // Only the first page (PageSize rows) is turned into RoleModels, and the snapshot is
@@ -1230,8 +1229,7 @@ namespace SelroTor.ViewModels.SystemConfig
             // alone only refresh the fields of the cached RolesAll entries.
             if (RolesAdd.Count > 0 || RolesRemove.Count > 0)
             {
-                var allRoles = RoleService.LoadAllAsync();
-                RoleList = allRoles.GetAwaiter().GetResult();
+                RoleList = RoleService.LoadAllAsync().GetAwaiter().GetResult();
                 RoleList = RoleList.OrderBy(r => r.ID).ToList();
                 RolesAll = new ObservableCollection<Scada.Data.Entities.Role>(RoleList);
                 #region 有删除按钮，页面数据没有问题
@@ -1267,8 +1265,7 @@ namespace SelroTor.ViewModels.SystemConfig
             }
             else
             {
-                var allRoles = RoleService.LoadAllAsync();
-                RoleList = allRoles.GetAwaiter().GetResult();
+                RoleList = RoleService.LoadAllAsync().GetAwaiter().GetResult();
                 RoleList = RoleList.OrderBy(r => r.ID).ToList();
                 foreach (var item in RoleList)
                 {
