@@ -704,8 +704,8 @@ namespace SelroTor.ViewModels.SystemConfig
             // search replaces RoleModels. Yes saves, No discards and Cancel aborts.
             if (!JudgeUserDataUnchanged())
             {
-                var result = DialogHelper.ShowYesNoCancel(LanguageManager["RoleDataNoSave"], LanguageManager["Message"]);
-                if (result == true)
+                var answer = DialogHelper.ShowYesNoCancel(LanguageManager["RoleDataNoSave"], LanguageManager["Message"]);
+                if (answer == true)
                 {
                     if (JudgeUserModelHasError())
                     {
@@ -728,7 +728,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     HasUpdate = false;
                     UpdateIsModified(false);
                 }
-                else if (result == false)
+                else if (answer == false)
                 {
                     RolesAdd.Clear();
                     RolesRemove.Clear();
@@ -769,27 +769,27 @@ namespace SelroTor.ViewModels.SystemConfig
             }
             var allRolesList = new List<Scada.Data.Entities.Role>(RolesAll);
 
-            int ID = -1;
+            int searchId = -1;
             // A numeric search that matches an ID exactly finds only that role, which is then
             // paged and counted as any search result.
-            if (int.TryParse(SearchText, out ID))
+            if (int.TryParse(SearchText, out searchId))
             {
-                var searchRole = allRolesList.FindFirst(s => s.ID == ID);
+                var searchRole = allRolesList.FindFirst(s => s.ID == searchId);
                 if (searchRole != null)
                 {
                     allRolesList = new List<Scada.Data.Entities.Role> { searchRole };
                 }
             }
-            string GuiD = string.Empty;
+            string defaultPage = string.Empty;
             // Only the first view whose name contains the text is used. Roles are matched on the
             // "/Id" stored in DefaultPage.
             var viewNode = ViewNodes.FirstOrDefault(s => s.Name.Contains(SearchText));
             if (viewNode != null)
             {
-                GuiD = "/" + viewNode.Id.ToString();
+                defaultPage = "/" + viewNode.Id.ToString();
             }
             // Contains is ordinal and case-sensitive here, unlike the duplicate-name check.
-            var searchRolesList = allRolesList.Where(s => s.ID == ID || s.Name.Contains(SearchText) || (s.Descr != null && s.Descr.Contains(SearchText)) || (GuiD != string.Empty && s.DefaultPage != null && s.DefaultPage.Contains(GuiD)));
+            var searchRolesList = allRolesList.Where(s => s.ID == searchId || s.Name.Contains(SearchText) || (s.Descr != null && s.Descr.Contains(SearchText)) || (defaultPage != string.Empty && s.DefaultPage != null && s.DefaultPage.Contains(defaultPage)));
             if (searchRolesList.Count() > 0)
             {
                 //模糊匹配

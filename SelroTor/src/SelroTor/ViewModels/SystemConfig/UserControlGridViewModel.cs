@@ -860,8 +860,8 @@ namespace SelroTor.ViewModels.SystemConfig
             {
                 // Yes saves and continues, No discards and continues, and Cancel, or closing the
                 // dialog, stops the search.
-                bool? result = DialogHelper.ShowYesNoCancel(LanguageManager["UserDataNoSave"], LanguageManager["Message"]);//是否保存更改
-                if (result == true)
+                bool? answer = DialogHelper.ShowYesNoCancel(LanguageManager["UserDataNoSave"], LanguageManager["Message"]);//是否保存更改
+                if (answer == true)
                 {
                     // With validation errors the save is refused and nothing else happens; the
                     // search is abandoned and the edits stay.
@@ -885,7 +885,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     UpdateIsModified(false);
                 }
                 else
-                    if (result == false)
+                    if (answer == false)
                 {
                     //不保存,清除记录的更改
                     UsersAdd.Clear();
@@ -935,30 +935,30 @@ namespace SelroTor.ViewModels.SystemConfig
                     userModelsCloneList = new List<UserModel>(UserModels);
                 }
 
-                var listUser = new List<User>(UserAll);
+                var allUsersList = new List<User>(UserAll);
                 List<int> roleIds = new();
                 // A numeric search also matches users holding the role with that ID, but only when
                 // the role is among the selectable AllRoles.
-                if (int.TryParse(SearchText, out var value))
+                if (int.TryParse(SearchText, out var searchId))
                 {
                     for (int i = 0; i < AllRoles.Count; i++)
                     {
-                        if (AllRoles[i].ID == value)
+                        if (AllRoles[i].ID == searchId)
                         {
-                            roleIds.Add(value);
+                            roleIds.Add(searchId);
                         }
                     }
                 }
                 // Login and display names are matched ignoring case. IDs are matched as
                 // substrings, so "1" also finds 10 and 21. The description match is
                 // case-sensitive.
-                var result = listUser.Where(s => { return (s.Name?.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0
+                var searchUsersList = allUsersList.Where(s => { return (s.Name?.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0
                     || s.ID.ToString()?.Contains(SearchText) == true || s.Descr?.Contains(SearchText) == true || s.DisplayName?.IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) >= 0 || s.Roles.Where(x => roleIds.Contains(x)).ToList().Count>0); });
-                if (result.Count() > 0)
+                if (searchUsersList.Count() > 0)
                 {
                     SearchFlag = true;
                     SearchAllUsers.Clear();
-                    SearchAllUsers = new List<User>(result);
+                    SearchAllUsers = new List<User>(searchUsersList);
                     TotalItems = SearchAllUsers.Count;
                     if (SearchAllUsers.Count > PageSize)
                     {
@@ -992,7 +992,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     CurrentPage = 1;
                     IsRecover = false;
                 }
-                listUser.Clear();
+                allUsersList.Clear();
             }
         }
 
