@@ -946,20 +946,20 @@ namespace SelroTor.ViewModels.SystemConfig
         {
             // True lets the page change or close go ahead. False means an error, a cancel, or a
             // delete vetoed because the role is still in use.
-            var result = true;
+            var canProceed = true;
             if (!JudgeUserDataUnchanged())
             {
-                var resulttip = DialogHelper.ShowYesNoCancel(LanguageManager["RoleDataNoSave"], LanguageManager["Message"]);
-                if (resulttip == true)
+                var answer = DialogHelper.ShowYesNoCancel(LanguageManager["RoleDataNoSave"], LanguageManager["Message"]);
+                if (answer == true)
                 {
                     if (JudgeUserModelHasError())
                     {
-                        result = false;
-                        return result;
+                        canProceed = false;
+                        return canProceed;
                     }
                     if (JudgeRoleCited())
                     {
-                        return result = false;
+                        return canProceed = false;
                     }
                     await SubmitPage(RolesAdd, RolesRemove, RolesEdit);
                     ReadCurrentPageUserData();
@@ -972,29 +972,29 @@ namespace SelroTor.ViewModels.SystemConfig
                     RolesEdit.Clear();
                     RemoveRoleModels.Clear();
                     UpdateIsModified(false);
-                    result = true;
-                    return result;
+                    canProceed = true;
+                    return canProceed;
                 }
-                else if (resulttip == false)
+                else if (answer == false)
                 {
                     RolesAdd.Clear();
                     RolesRemove.Clear();
                     RolesEdit.Clear();
-                    result = true;
+                    canProceed = true;
                     HasUpdate = false;
                     RemoveRoleModels.Clear();
                     UpdateIsModified(false);
-                    return result;
+                    return canProceed;
                 }
                 // With Cancel, the tab stays flagged as modified and the action is blocked.
-                if (!resulttip.HasValue)
+                if (!answer.HasValue)
                 {
-                    result = false;
+                    canProceed = false;
                     UpdateIsModified(true);
-                    return result;
+                    return canProceed;
                 }
             }
-            return result;
+            return canProceed;
         }
 
         /// <summary>

@@ -1003,16 +1003,16 @@ namespace SelroTor.ViewModels.SystemConfig
         /// </summary>
         private async Task<bool> ConfirmProceedWithUnsavedChangesAsync()
         {
-            bool flag = true;
+            bool canProceed = true;
             if (!JudgeUserDataUnchanged())
             {
-                bool? result = DialogHelper.ShowYesNoCancel(LanguageManager["UserDataNoSave"], LanguageManager["Message"]);//是否保存更改
-                if (result == true)
+                bool? answer = DialogHelper.ShowYesNoCancel(LanguageManager["UserDataNoSave"], LanguageManager["Message"]);//是否保存更改
+                if (answer == true)
                 {
                     if (JudgeUserModelHasError())
                     {
-                        flag = false;
-                        return flag;
+                        canProceed = false;
+                        return canProceed;
                     }
                     await SubmitPage(UsersAdd, UsersRemove, UsersEdit);
                     ReadCurrentPageUserData();
@@ -1022,10 +1022,10 @@ namespace SelroTor.ViewModels.SystemConfig
                     RemoveUserModels.Clear();
 
                     UpdateIsModified(false);
-                    flag = true;
-                    return flag;
+                    canProceed = true;
+                    return canProceed;
                 }
-                else if (result == false)
+                else if (answer == false)
                 {
                     UsersAdd.Clear();
                     UsersRemove.Clear();
@@ -1033,19 +1033,19 @@ namespace SelroTor.ViewModels.SystemConfig
                     RemoveUserModels.Clear();
 
                     UpdateIsModified(false);
-                    flag = true;
+                    canProceed = true;
                     HasUpdate = false;
-                    return flag;
+                    return canProceed;
                 }
                 else
                 {
                     // Cancel keeps the tab marked as modified and blocks the page change or close.
                     UpdateIsModified(true); 
-                    flag = false;
-                    return flag;  //取消大back
+                    canProceed = false;
+                    return canProceed;  //取消大back
                 }
             }
-            return flag;
+            return canProceed;
         }
 
         /// <summary>
