@@ -1004,10 +1004,7 @@ namespace SelroTor.ViewModels.SystemConfig
         {
             // This blocks synchronously. The save that the method awaits completes at once, so it
             // completes on the calling thread and cannot deadlock here.
-            var Data = this.ConfirmProceedWithUnsavedChangesAsync();
-
-            bool OK = Data.GetAwaiter().GetResult();
-            return (OK, string.Empty);
+            return (this.ConfirmProceedWithUnsavedChangesAsync().GetAwaiter().GetResult(), string.Empty);
         }
 
         /// <summary>
