@@ -1075,9 +1075,9 @@ namespace SelroTor.ViewModels.SystemConfig
                 return false;
             }
 
-            var result = JudgeUserDataUnchanged();
+            var unchanged = JudgeUserDataUnchanged();
 
-            if (result) return result;
+            if (unchanged) return unchanged;
             else
             {
                 if (!prompt)
@@ -1099,7 +1099,7 @@ namespace SelroTor.ViewModels.SystemConfig
                     RemoveRoleModels.Clear();
                 }
             }
-            return result;
+            return unchanged;
         }
 
         /// <summary>
@@ -1181,7 +1181,7 @@ namespace SelroTor.ViewModels.SystemConfig
             RolesRemove.Clear();
             RolesAdd.Clear();
             RolesEdit.Clear();
-            List<Scada.Data.Entities.Role> CurrentRoles = new List<Scada.Data.Entities.Role>();
+            List<Scada.Data.Entities.Role> currentRoles = new List<Scada.Data.Entities.Role>();
             foreach (var item in RoleModels)
             {
                 if (item.EditedType == EditType.Edited)
@@ -1192,7 +1192,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 {
                     RolesAdd.Add(RoleModelCloneToRole(item));
                 }
-                CurrentRoles.Add(RoleModelCloneToRole(item));
+                currentRoles.Add(RoleModelCloneToRole(item));
             }
             foreach (var item in RemoveRoleModels)
             {
@@ -1211,9 +1211,9 @@ namespace SelroTor.ViewModels.SystemConfig
                 // before the new value is stored, so this queries the page as it was before the
                 // switch being confirmed.
                 RoleService.Query(OldCurrentPage, OldPageSize);
-                var result = RoleService.Compare(CurrentRoles);
-                CurrentRoles.Clear();
-                return result;
+                var unchanged = RoleService.Compare(currentRoles);
+                currentRoles.Clear();
+                return unchanged;
             }
         }
 

@@ -1235,8 +1235,8 @@ namespace SelroTor.ViewModels.SystemConfig
             }
             // Here true means nothing needs saving. With prompt set to true the method only
             // reports whether there are changes and does not save.
-            bool flag = JudgeUserDataUnchanged();
-            if (flag) return flag;
+            bool unchanged = JudgeUserDataUnchanged();
+            if (unchanged) return unchanged;
             if (!prompt)
             {
                 // UsersAdd, UsersRemove and UsersEdit were just rebuilt by JudgeUserDataUnchanged, so
@@ -1254,7 +1254,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 RemoveUserModels.Clear();
                 HasUpdate = false;
             }
-            return flag;
+            return unchanged;
         }
         /// <summary>
         /// 保存修改项的数据到数据库
@@ -1421,23 +1421,23 @@ namespace SelroTor.ViewModels.SystemConfig
         /// <returns></returns>
         private bool JudgeUserDataUnchanged()
         {
-            List<User> list = new List<User>();
+            List<User> currentUsers = new List<User>();
             UsersEdit.Clear();
             UsersAdd.Clear();
             UsersRemove.Clear();
-            foreach (var key in UserModels)
+            foreach (var item in UserModels)
             {
-                if (key.EditedType == EditType.Edited)
+                if (item.EditedType == EditType.Edited)
                 {
-                    UsersEdit.Add(UserModelCloneToUser(key));
+                    UsersEdit.Add(UserModelCloneToUser(item));
                 }
-                else if (key.EditedType == EditType.AddNew)
+                else if (item.EditedType == EditType.AddNew)
                 {
-                    UsersAdd.Add(UserModelCloneToUser(key));
+                    UsersAdd.Add(UserModelCloneToUser(item));
                 }
                 // Every row on the page goes into the comparison list, not only the marked ones,
                 // so the whole page can be compared with the earlier query.
-                list.Add(UserModelCloneToUser(key));
+                currentUsers.Add(UserModelCloneToUser(item));
             }
             foreach (UserModel item in RemoveUserModels)
             {
@@ -1455,9 +1455,9 @@ namespace SelroTor.ViewModels.SystemConfig
             //先获取未修改前的数据
             UserService.Query(_OldCurrentPage - 1, oldPageSize, null);
             //修改后与修改前的数据对比
-            bool flag = UserService.CompareWithLastQuery(list);
-            list.Clear();
-            return flag;
+            bool unchanged = UserService.CompareWithLastQuery(currentUsers);
+            currentUsers.Clear();
+            return unchanged;
         }
         /// <summary>
         /// 单个用户转换为UserModel数据结构
