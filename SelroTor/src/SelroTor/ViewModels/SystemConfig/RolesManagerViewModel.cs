@@ -853,8 +853,8 @@ namespace SelroTor.ViewModels.SystemConfig
                 }
                 if (args.Column.Header.Equals(LanguageManager["EnabledStatus"]))
                 {
-                    var ExpairTimeCheckBox = TemplatesProvider.Instance.FindVisualChild<CheckBox>(args.EditingElement);
-                    if (ExpairTimeCheckBox != null && ExpairTimeCheckBox.IsChecked == editedItem.EnabledModel)
+                    var enabledCheckBox = TemplatesProvider.Instance.FindVisualChild<CheckBox>(args.EditingElement);
+                    if (enabledCheckBox != null && enabledCheckBox.IsChecked == editedItem.EnabledModel)
                     {
                         return;
                     }
@@ -889,7 +889,7 @@ namespace SelroTor.ViewModels.SystemConfig
                         // not a change. The two-way selection binding has already copied the pick
                         // into DefaultPageModel, so the stored role is compared.
                         var roleData = RolesAll.FirstOrDefault(s => s.ID == editedItem.ID);
-                        if (!(defaultPageComboBox.SelectedItem is string DefaultPage) || roleData != null && DefaultPage.Equals(RoleCloneToRoleModel(roleData).DefaultPageModel))
+                        if (!(defaultPageComboBox.SelectedItem is string defaultPage) || roleData != null && defaultPage.Equals(RoleCloneToRoleModel(roleData).DefaultPageModel))
                         {
                             return;
                         }

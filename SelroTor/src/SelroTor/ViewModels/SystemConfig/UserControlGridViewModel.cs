@@ -1077,12 +1077,12 @@ namespace SelroTor.ViewModels.SystemConfig
             if (args.EditAction == DataGridEditAction.Commit)
             {
                 var editedItem = args.Row.Item as UserModel;
-                if (args.Column is System.Windows.Controls.DataGridCheckBoxColumn column) //启用列
+                if (args.Column is System.Windows.Controls.DataGridCheckBoxColumn checkBoxColumn) //启用列
                 {
                     // Columns are recognised by their localized header text, so these checks rely
                     // on LanguageManager returning the same strings that were used to build the
                     // columns.
-                    if (column.Header.Equals(LanguageManager["EnabledStatus"]))
+                    if (checkBoxColumn.Header.Equals(LanguageManager["EnabledStatus"]))
                     {
                         if (editedItem.EditedType == EditType.NoChange)
                         {
@@ -1165,10 +1165,10 @@ namespace SelroTor.ViewModels.SystemConfig
                         List<int> roleIds = new List<int>();
                         foreach (var item in editedItem.RolesStrItems)
                         {
-                            var currendRole = AllRoles.FirstOrDefault(s => s.Name.Equals(item));//根据选中的角色名称查找对应的角色
-                            if (currendRole != null)
+                            var currentRole = AllRoles.FirstOrDefault(s => s.Name.Equals(item));//根据选中的角色名称查找对应的角色
+                            if (currentRole != null)
                             {
-                                roleIds.Add(currendRole.ID);
+                                roleIds.Add(currentRole.ID);
                             }
                         }
                         var originalUser = UserAll.FirstOrDefault(s => s.ID == editedItem.ID);
