@@ -1354,8 +1354,8 @@ namespace SelroTor.ViewModels.SystemConfig
             });
 
             textBlockFactory.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
-            var wpfStyle = (System.Windows.Style)Application.Current.Resources["MaterialDesignDataGridTextColumnStyle"];
-            textBlockFactory.SetValue(FrameworkElement.StyleProperty, wpfStyle);
+            var textColumnStyle = (System.Windows.Style)Application.Current.Resources["MaterialDesignDataGridTextColumnStyle"];
+            textBlockFactory.SetValue(FrameworkElement.StyleProperty, textColumnStyle);
 
             cellTemplateTextBlock.VisualTree = textBlockFactory;
             return cellTemplateTextBlock;
@@ -1375,8 +1375,8 @@ namespace SelroTor.ViewModels.SystemConfig
             // This binds IsNameEditable to IsReadOnly. New rows start with it set to false so the
             // name can be typed, and it is set to true after a save.
             textBoxFactory.SetBinding(TextBox.IsReadOnlyProperty, new Binding(isReadOnlyProperty));
-            var wpfStyle = (System.Windows.Style)Application.Current.Resources["MaterialDesignTextBox"];
-            textBoxFactory.SetValue(FrameworkElement.StyleProperty, wpfStyle);
+            var textBoxStyle = (System.Windows.Style)Application.Current.Resources["MaterialDesignTextBox"];
+            textBoxFactory.SetValue(FrameworkElement.StyleProperty, textBoxStyle);
 
             editingTemplateTextBox.VisualTree = textBoxFactory;
             return editingTemplateTextBox;
@@ -1395,21 +1395,21 @@ namespace SelroTor.ViewModels.SystemConfig
         private DataTemplate CreateEditingTemplateComboxColumn(string ItemSourceName, string SelectItemNames)
         {
             DataTemplate editingTemplateCombox = new DataTemplate();
-            FrameworkElementFactory textBoxFactory = new FrameworkElementFactory(typeof(ComboBox));
-            textBoxFactory.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
+            FrameworkElementFactory comboBoxFactory = new FrameworkElementFactory(typeof(ComboBox));
+            comboBoxFactory.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
 
             // This binds to this view model rather than the row, because each row's DataContext is
             // a RoleModel. The converter turns view nodes into the name strings stored in
             // DefaultPageModel.
-            textBoxFactory.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(ItemSourceName)
+            comboBoxFactory.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(ItemSourceName)
             {
                 Source = this,
                 Mode = BindingMode.TwoWay,
                 Converter = new GUIDListToStringListConverter()
             });
-            textBoxFactory.SetBinding(Selector.SelectedItemProperty, new Binding(SelectItemNames));
+            comboBoxFactory.SetBinding(Selector.SelectedItemProperty, new Binding(SelectItemNames));
 
-            editingTemplateCombox.VisualTree = textBoxFactory;
+            editingTemplateCombox.VisualTree = comboBoxFactory;
             return editingTemplateCombox;
         }
 

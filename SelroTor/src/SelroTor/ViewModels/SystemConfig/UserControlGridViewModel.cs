@@ -675,16 +675,16 @@ namespace SelroTor.ViewModels.SystemConfig
         private DataTemplate CreateCellTemplate(string propertyName)
         {
             DataTemplate template = new DataTemplate();
-            FrameworkElementFactory factoryModelsTextCell = new FrameworkElementFactory(typeof(TextBlock));
-            factoryModelsTextCell.SetBinding(TextBlock.TextProperty, new Binding(propertyName)
+            FrameworkElementFactory textBlockFactory = new FrameworkElementFactory(typeof(TextBlock));
+            textBlockFactory.SetBinding(TextBlock.TextProperty, new Binding(propertyName)
             {
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus
             });
-            factoryModelsTextCell.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
-            var cellStyleProvider = Application.Current.Resources["MaterialDesignDataGridTextColumnStyle"] as Style;
-            factoryModelsTextCell.SetValue(FrameworkElement.StyleProperty, cellStyleProvider);
-            template.VisualTree = factoryModelsTextCell;
+            textBlockFactory.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
+            var textColumnStyle = Application.Current.Resources["MaterialDesignDataGridTextColumnStyle"] as Style;
+            textBlockFactory.SetValue(FrameworkElement.StyleProperty, textColumnStyle);
+            template.VisualTree = textBlockFactory;
             return template;
         }
         /// <summary>
@@ -696,51 +696,51 @@ namespace SelroTor.ViewModels.SystemConfig
         private DataTemplate CreateEditingTemplate(string propertyName, string isReadOnlyProperty)
         {
             DataTemplate template = new DataTemplate();
-            FrameworkElementFactory factoryModelsTextCellEditing = new FrameworkElementFactory(typeof(TextBox));
-            factoryModelsTextCellEditing.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
-            factoryModelsTextCellEditing.SetBinding(TextBox.TextProperty, new Binding(propertyName)
+            FrameworkElementFactory textBoxFactory = new FrameworkElementFactory(typeof(TextBox));
+            textBoxFactory.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
+            textBoxFactory.SetBinding(TextBox.TextProperty, new Binding(propertyName)
             {
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus
             });
-            factoryModelsTextCellEditing.SetBinding(TextBox.IsReadOnlyProperty, new Binding(isReadOnlyProperty));
-            var cellStyleProvider = Application.Current.Resources["MaterialDesignTextBox"] as Style;
-            factoryModelsTextCellEditing.SetValue(FrameworkElement.StyleProperty, cellStyleProvider);
-            template.VisualTree = factoryModelsTextCellEditing;
+            textBoxFactory.SetBinding(TextBox.IsReadOnlyProperty, new Binding(isReadOnlyProperty));
+            var textBoxStyle = Application.Current.Resources["MaterialDesignTextBox"] as Style;
+            textBoxFactory.SetValue(FrameworkElement.StyleProperty, textBoxStyle);
+            template.VisualTree = textBoxFactory;
             return template;
         }
 
         private DataTemplate CreateCellTemplateComboxColumn(string propertyName, string enablePropertyName)
         {
             DataTemplate template = new DataTemplate();
-            FrameworkElementFactory factoryCombox = new FrameworkElementFactory(typeof(TextBlock));
-            factoryCombox.SetBinding(TextBlock.TextProperty, new Binding(propertyName)
+            FrameworkElementFactory textBlockFactory = new FrameworkElementFactory(typeof(TextBlock));
+            textBlockFactory.SetBinding(TextBlock.TextProperty, new Binding(propertyName)
             {
                 Converter = new RoleSelectItemsToStringConverter(),
             });
-            factoryCombox.SetBinding(UIElement.IsEnabledProperty, new Binding(enablePropertyName));//禁用该单元格
-            factoryCombox.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);//设置对齐方式
-            template.VisualTree = factoryCombox;
+            textBlockFactory.SetBinding(UIElement.IsEnabledProperty, new Binding(enablePropertyName));//禁用该单元格
+            textBlockFactory.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);//设置对齐方式
+            template.VisualTree = textBlockFactory;
             return template;
         }
         private DataTemplate CreateEditingTemplateComboxColumn(string ItemSourceName, string SelectItemNames, string enablePropertyName)
         {
             DataTemplate template = new DataTemplate();
-            FrameworkElementFactory factoryCombox = new FrameworkElementFactory(typeof(Xceed.Wpf.Toolkit.CheckComboBox));
+            FrameworkElementFactory comboBoxFactory = new FrameworkElementFactory(typeof(Xceed.Wpf.Toolkit.CheckComboBox));
 
-            factoryCombox.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
+            comboBoxFactory.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
             // The role list comes from the view model (Source = this), while the selected items
             // bind to the row. Checking a role therefore edits that row's RolesStrItems list
             // directly.
-            factoryCombox.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(ItemSourceName)
+            comboBoxFactory.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(ItemSourceName)
             {
                 Source = this,
                 Mode = BindingMode.TwoWay
 
             });
-            factoryCombox.SetBinding(Xceed.Wpf.Toolkit.Primitives.Selector.SelectedItemsOverrideProperty, new Binding(SelectItemNames));
-            factoryCombox.SetBinding(UIElement.IsEnabledProperty, new Binding(enablePropertyName));//禁用该单元格
-            template.VisualTree = factoryCombox;
+            comboBoxFactory.SetBinding(Xceed.Wpf.Toolkit.Primitives.Selector.SelectedItemsOverrideProperty, new Binding(SelectItemNames));
+            comboBoxFactory.SetBinding(UIElement.IsEnabledProperty, new Binding(enablePropertyName));//禁用该单元格
+            template.VisualTree = comboBoxFactory;
             return template;
         }
         //管理员帐户和来宾帐户需要单独处理
