@@ -526,9 +526,9 @@ namespace SelroTor.ViewModels.SystemConfig
                 CellTemplate = CreateCellTemplate(nameof(UserModel.NameModel)),
                 CellEditingTemplate = CreateEditingTemplate(nameof(UserModel.NameModel), nameof(UserModel.IsNameEditable))
             });
-            var cellStyleProvider = Application.Current.Resources["MaterialDesignDataGridTextColumnStyle"] as Style;
+            var textColumnStyle = Application.Current.Resources["MaterialDesignDataGridTextColumnStyle"] as Style;
 
-            var passwordColumn1 = new XvisualControls.Controls.DataGridPasswordColumn
+            var passwordColumn = new XvisualControls.Controls.DataGridPasswordColumn
             {
                 Header = LanguageManager["Password"],
                 Width = 90,
@@ -536,9 +536,9 @@ namespace SelroTor.ViewModels.SystemConfig
                 MaskChar = '*',
                 MaskLength = 8,
                 ShowPlainText = false,
-                CellStyle = cellStyleProvider
+                CellStyle = textColumnStyle
             };
-            DataGridColumns.Add(passwordColumn1);
+            DataGridColumns.Add(passwordColumn);
             DataGridColumns.Add(new DataGridTemplateColumn
             {
                 Header = LanguageManager["EnabledStatus"],//启用状态
