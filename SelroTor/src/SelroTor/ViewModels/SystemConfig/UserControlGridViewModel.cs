@@ -333,9 +333,9 @@ namespace SelroTor.ViewModels.SystemConfig
         }
         private void OnItemPropertyChanged(object? sender, PropertyChangedEventArgs e)
         {
-            if (sender is UserModel data)
+            if (sender is UserModel item)
             {
-                ValidCurrentPage(data, e.PropertyName);
+                ValidCurrentPage(item, e.PropertyName);
             }
         }
         private void OnItemIsSelectPropertyChanged(object? sender, PropertyChangedEventArgs e)
@@ -344,11 +344,11 @@ namespace SelroTor.ViewModels.SystemConfig
         }
         private void OnItemEnablePropertyChanged(object? sender, PropertyChangedEventArgs e)
         {
-            if (sender is UserModel data)
+            if (sender is UserModel item)
             {
-                if (data.EditedType == EditType.NoChange)
+                if (item.EditedType == EditType.NoChange)
                 {
-                    data.EditedType = EditType.Edited;
+                    item.EditedType = EditType.Edited;
                     UpdateIsModified(true);
                 }
             }
