@@ -264,15 +264,15 @@ namespace SelroTor.ViewModels.SystemConfig
             {
                 foreach (var item in messageRole.RemoveRoles)
                 {
-                    foreach (var uModel in UserModels)
+                    foreach (var userModel in UserModels)
                     {
                         // Role names are matched exactly, including case. Each deleted role is
                         // removed from every row on the page, and each such row marks the tab as
                         // modified.
-                        string aa = uModel.RolesStrItems.FirstOrDefault(s => s.Equals(item.Name));
-                        if (aa != null)
+                        string roleName = userModel.RolesStrItems.FirstOrDefault(s => s.Equals(item.Name));
+                        if (roleName != null)
                         {
-                            uModel.RolesStrItems.Remove(aa);
+                            userModel.RolesStrItems.Remove(roleName);
                             UpdateIsModified(true);
                         }
                     }
@@ -1485,10 +1485,10 @@ namespace SelroTor.ViewModels.SystemConfig
             {
                 // Role IDs that are not in AllRoles are dropped silently, so such roles are not
                 // shown and are not written back on save.
-                var rolename = AllRoles.FirstOrDefault(x => x.ID == user.Roles[i]);
-                if (rolename != null)
+                var role = AllRoles.FirstOrDefault(x => x.ID == user.Roles[i]);
+                if (role != null)
                 {
-                    model.RolesStrItems.Add(rolename.Name);
+                    model.RolesStrItems.Add(role.Name);
                 }
             }
             return model;
