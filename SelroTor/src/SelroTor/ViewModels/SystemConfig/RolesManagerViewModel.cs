@@ -1016,7 +1016,7 @@ namespace SelroTor.ViewModels.SystemConfig
             // AddNew rows are sent with ID 0. The ID shown in the grid (100 and up) is only a
             // placeholder, and the real key is read back by name in ReadCurrentPageUserData. A
             // stored role whose page names no known view keeps its stored page.
-            var roleData = new Scada.Data.Entities.Role
+            return new Scada.Data.Entities.Role
             {
                 ID = roleModel.EditedType == EditType.AddNew ? 0 : roleModel.ID,
                 Name = roleModel.NameModel,
@@ -1025,7 +1025,6 @@ namespace SelroTor.ViewModels.SystemConfig
                     : roleModel.EditedType == EditType.AddNew ? "/" : RolesAll.FirstOrDefault(s => s.ID == roleModel.ID)?.DefaultPage,
                 Descr = roleModel.DescrModel
             };
-            return roleData;
         }
 
         /// <summary>
@@ -1053,7 +1052,7 @@ namespace SelroTor.ViewModels.SystemConfig
                         DefualtPage = different.Name;
                 }
             }
-            var roleModel = new SelroTor.Models.RoleModel
+            return new SelroTor.Models.RoleModel
             {
                 ID = role.ID,
                 NameModel = role.Name,
@@ -1062,7 +1061,6 @@ namespace SelroTor.ViewModels.SystemConfig
                 EnabledModel = role.Enabled,
                 IsDefult = role.ID == 1 || role.ID == 2 ? false : true
             };
-            return roleModel;
         }
 
         /// <summary>
