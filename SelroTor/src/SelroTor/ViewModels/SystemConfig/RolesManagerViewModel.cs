@@ -1033,23 +1033,23 @@ namespace SelroTor.ViewModels.SystemConfig
         /// <param name="role"></param>
         private SelroTor.Models.RoleModel RoleCloneToRoleModel(Scada.Data.Entities.Role role)
         {
-            string DefualtPage = string.Empty;
+            string defaultPage = string.Empty;
             // DefaultPage is normally "/" plus a view Id, so the first character is dropped before
             // matching. If that fails, the raw value is tried as a bare Id. Values of length 0 or
             // 1 leave the default page empty.
             if (!role.DefaultPage.IsNullOrEmpty() && role.DefaultPage.Length > 1)
             {
-                var GuidStr = string.Empty;
-                GuidStr = role.DefaultPage.Remove(0, 1);
-                var view = ViewNodes.FirstOrDefault(s => s.Id.ToString().Equals(GuidStr));
+                var viewId = string.Empty;
+                viewId = role.DefaultPage.Remove(0, 1);
+                var view = ViewNodes.FirstOrDefault(s => s.Id.ToString().Equals(viewId));
                 if (view != null)
-                    DefualtPage = view.Name;
+                    defaultPage = view.Name;
                 else
                 {
-                    GuidStr = role.DefaultPage;
-                    var different = ViewNodes.FirstOrDefault(s => s.Id.ToString().Equals(GuidStr));
-                    if (different != null)
-                        DefualtPage = different.Name;
+                    viewId = role.DefaultPage;
+                    var bareIdView = ViewNodes.FirstOrDefault(s => s.Id.ToString().Equals(viewId));
+                    if (bareIdView != null)
+                        defaultPage = bareIdView.Name;
                 }
             }
             return new SelroTor.Models.RoleModel
@@ -1057,7 +1057,7 @@ namespace SelroTor.ViewModels.SystemConfig
                 ID = role.ID,
                 NameModel = role.Name,
                 DescrModel = role.Descr,
-                DefaultPageModel = DefualtPage,
+                DefaultPageModel = defaultPage,
                 EnabledModel = role.Enabled,
                 IsDefult = role.ID == 1 || role.ID == 2 ? false : true
             };
