@@ -1323,9 +1323,9 @@ namespace SelroTor.ViewModels.SystemConfig
         {
             // The matching dock document is found by ContentId, so ContentId must be set before
             // any edit marks the tab as modified.
-            var AvalonDockView = _DockManager.Documents.FirstOrDefault(s => s.ContentId.Equals(this.ContentId));
-            if (AvalonDockView != null)
-                AvalonDockView.SetIsModified_WPF(IsModified);
+            var view = _DockManager.Documents.FirstOrDefault(s => s.ContentId.Equals(this.ContentId));
+            if (view != null)
+                view.SetIsModified_WPF(IsModified);
         }
 
         #endregion
